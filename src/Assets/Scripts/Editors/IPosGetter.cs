@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IPosGetter
+{
+    Vector2 pos { get; }
+}

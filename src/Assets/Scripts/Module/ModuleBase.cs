@@ -1,0 +1,7 @@
+public class ModuleBase : MyMonoObject
+{
+    public virtual void onSwitchScene()
+    {
+
+    }
+}

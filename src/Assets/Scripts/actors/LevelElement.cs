@@ -1,0 +1,6 @@
+public enum LevelElement
+{
+    forest,
+    ice,
+    rock
+}

@@ -1,0 +1,6 @@
+public enum StorageBoxState
+{
+    Unopen,
+    Opened,
+    Empty
+}

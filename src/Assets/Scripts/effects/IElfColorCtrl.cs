@@ -1,0 +1,7 @@
+using UnityEngine;
+using LitJson;
+
+public interface IElfColorCtrl
+{
+    void setAlpha(float alpha);
+}

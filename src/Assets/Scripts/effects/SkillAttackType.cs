@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum SkillAttackType
+{
+    ScrollSkill,
+    BaseSkill,
+    SpSkill,
+    Null,
+}

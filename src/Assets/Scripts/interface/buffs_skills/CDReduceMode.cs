@@ -1,0 +1,6 @@
+public enum CDReduceMode
+{
+    value,
+    maxPercent,
+    nowPercent
+}

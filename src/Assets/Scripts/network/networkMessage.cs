@@ -1,0 +1,8 @@
+using UnityEngine;
+using LitJson;
+using UnityEngine.Networking;
+
+public enum EquipPart{
+	Equip,
+	Scroll,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum BulletType
+{
+    normal,
+    bomb,
+    tornado
+}

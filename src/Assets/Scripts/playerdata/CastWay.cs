@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum CastWay
+{
+    Self, Pos, Dir, Target
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum DisCompare
+{
+    Equal,
+    Greater,
+    Less,
+    GreaterEqual,
+    LessEqual
+}

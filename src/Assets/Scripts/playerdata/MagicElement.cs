@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum MagicElement
+{
+    Null,
+    Fire,
+    Ice,
+    Wind,
+    Lightning,
+    Dark,
+    White
+}

@@ -1,0 +1,8 @@
+public enum NewMedalType
+{
+    medal,
+    item,
+    heroMap,
+    heroSkin,
+    emotion,
+}

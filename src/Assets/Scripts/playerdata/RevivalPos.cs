@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum RevivalPos
+{
+    none,
+    random,
+    startPoint,
+}

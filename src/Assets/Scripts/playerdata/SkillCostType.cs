@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum SkillCostType
+{
+    mp,
+    hp,
+    sp,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum BuffEffectHint
+{
+    Null,
+    FootHint,
+    BodyHint,
+    ElfFollow,
+}

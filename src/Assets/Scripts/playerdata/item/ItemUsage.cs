@@ -1,0 +1,9 @@
+public enum ItemUsage
+{
+    Nothing,
+    Food,
+    AddBuff,
+    HeroValue,
+    HeroFragment,
+    FoodForAddBuff
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum StoreGoodType
+{
+    item,
+    food,
+    equip,
+    scroll,
+}

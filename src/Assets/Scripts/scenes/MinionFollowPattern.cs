@@ -1,0 +1,6 @@
+public enum MinionFollowPattern
+{
+    None,
+    Forward,
+    Rotate,
+}

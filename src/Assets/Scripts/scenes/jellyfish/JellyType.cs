@@ -1,0 +1,5 @@
+public enum JellyType
+{
+    Jellyfish,
+    Mouse
+}

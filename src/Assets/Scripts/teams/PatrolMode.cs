@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum PatrolMode
+{
+    NULL,
+    Horzion,
+    Vertical,
+    PatrolRange,
+    Attatk,
+    Stand,
+}

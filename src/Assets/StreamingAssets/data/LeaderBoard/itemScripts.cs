@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum ItemValueType
+{
+    None,
+    Amount,
+    NumTime,
+    SkillIndex,
+    Level,
+    Owner,
+}

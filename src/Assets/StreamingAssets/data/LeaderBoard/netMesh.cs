@@ -1,0 +1,5 @@
+using UnityEngine;
+
+
+
+public enum ObsType {none, obstacle, mess}    // 0 - not an obstacle, 1 - obstacle, 2 - mess

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum RankType
+{
+    hp,
+    killScore,
+    bossScore,
+    lastRound,
+    noob,
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum TeleportType
+{
+    cycle,
+    p2p_oneway,
+}

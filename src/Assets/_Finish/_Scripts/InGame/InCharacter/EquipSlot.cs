@@ -1,0 +1,6 @@
+public class EquipSlot
+{
+    public EquipPart type;
+    public int index;
+    public ItemInfo item;
+}

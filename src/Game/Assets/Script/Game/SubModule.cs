@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SubModule : MyNetMonoObject
+{
+    public Entity owner;
+    public byte index;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using SWS;
+
+public class BuffUI : UIBase {
+
+    
+    public BuffUI() {
+    }
+
+    
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Selletro;
+
+public class OCSwitchButton : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+    }
+}

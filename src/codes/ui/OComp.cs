@@ -1,0 +1,16 @@
+using UnityEngine;
+using Selletro;
+
+
+public class OComp : UIBase
+{
+
+    public UILabel label;
+    [HideInInspector]
+    public bool isSelected = false;
+
+    public void setLabel(string str)
+    {
+        label.text = str;
+    }
+}
