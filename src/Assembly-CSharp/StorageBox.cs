@@ -1,10 +1,7 @@
-using NodeCanvas.StateMachines;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
-using NodeCanvas.BehaviourTrees;
 using System;
 //hp代表一種退化:每1hp = N 金幣/幣食/食物。
 

@@ -49,6 +49,7 @@ public class FootprintModule : NetModuleBase
         }
     }
     
+    public void CallRpc_clearFootprint(ushort gridIndex) { Rpc_clearFootprint(gridIndex); }
     [ClientRpc]
     private void Rpc_clearFootprint(ushort gridIndex)
     {
@@ -130,6 +131,7 @@ public class FootprintModule : NetModuleBase
         }
     }
     
+    public void CallRpc_resetFootprint(ushort gridIndex, byte level) { Rpc_resetFootprint(gridIndex, level); }
     [ClientRpc]
     private void Rpc_resetFootprint(ushort gridIndex, byte level)
     {

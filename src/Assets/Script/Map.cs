@@ -4,6 +4,10 @@ using System;
 
 public class MapLevelReader
 {
+	public const int MAP_SIZE = Map.ROOM_WIDTH;//一個房間的格數
+	public const int MAP_ARR_SIZE = MAP_SIZE * MAP_SIZE;
+	public const char ENT_CHAR_INIT = ' ';//沒有實體
+
 	public Dictionary<string, MapLevelData> levelDataDic = new Dictionary<string, MapLevelData>();
 	
 	public void setup(string content)
@@ -343,6 +347,11 @@ public class Map {
 	public const ushort WOOD 	= 32;
 	public const ushort TILE 	= 64;
 	public const int SIZE = 5776;
+	public const int ARR_SIZE = SIZE;
+	public const int X_SIZE = WIDTH;
+	public const int Z_SIZE = HEIGHT;
+	public const ushort TILE_INIT = 0;//沒有地板(熔岩)
+	public const ushort MASK_MAP_TILE_UNSTEALTH = 256;//不能在牆中隱身的格子
 	public static readonly Vector2 CENTER = new Vector2(((float)WIDTH)/2, ((float)HEIGHT/2));
 	public static Rect RECT = new Rect(0, 0, WIDTH, HEIGHT);
 

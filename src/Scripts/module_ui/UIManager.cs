@@ -5,6 +5,11 @@ using System;
 public class UIManager : ModuleBase {
     public const float UI_SIZE = 3.0f;
 
+    public static class Page {
+        public const int Lobby = PageConst.MULTI;
+        public const int LobbyMain = PageConst.MULTI_ROOMLIST;
+    }
+
     class LabelEntry {
         public UILabel label;
         public string key;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
-public class UIUtility {
+public static class UIUtility {
     //-----二级代理
-    public static Vector3 getLabelSize(UILabel label) {
+    public static Vector3 getLabelSize(this UILabel label) {
         Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(label.transform);
         return new Vector3() {
             x = bounds.size.x * label.transform.localScale.x,

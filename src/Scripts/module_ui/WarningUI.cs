@@ -66,6 +66,9 @@ public class WarningUI : MyPanel {
         }
     }
 
+    public void set(string str) {
+        set(str, FORMAT_CONFIRM);
+    }
     public void set(string str, int format) {
         text = str;
         onButtonClick = null;

@@ -236,7 +236,7 @@ public class RoundResultUI : MyPanel
         }
     }
 
-    public void refreshRank(int _currRound, bool showAnim)
+    public void refreshRank(int _currRound, bool showAnim = true)
     {
         currRound = _currRound;
         bool isFinalResults = currRound < 0;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Selletro;
 
 public class OCKeySet : OComp
 {

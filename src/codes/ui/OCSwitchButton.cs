@@ -1,5 +1,4 @@
 using UnityEngine;
-using Selletro;
 
 public class OCSwitchButton : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Selletro;
 
 public class QuestTipUI : MyPanel
 {

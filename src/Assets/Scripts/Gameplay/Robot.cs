@@ -156,7 +156,7 @@ public class Robot : Player {
                 if (intelligence == 0) {
                     limitTime = 0.8f;
                 }
-                if (attackTimer >= limitTime && canActing()) {
+                if (attackTimer >= limitTime && canActing(false)) {
                     checkAttack();
                 }
             }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using LitJson;
-using PowerCollections;
 
 public class DebugModule : ModuleBase
 {

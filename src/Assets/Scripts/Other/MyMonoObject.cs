@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.Assertions;
 
 public class MyMonoObject : MonoBehaviour
 {

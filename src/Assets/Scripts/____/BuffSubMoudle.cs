@@ -85,6 +85,7 @@ public class BuffSubModule : SubModule {
     void syncAddBuff(Buff buff) {        
         CallRpc_syncAddBuff (buff);
     }
+    public void CallRpc_syncAddBuff(Buff buff) { Rpc_syncAddBuff(buff); }
     [ClientRpc]
     void Rpc_syncAddBuff(Buff buff) {
         Buff findBuff = null;
@@ -423,6 +424,7 @@ public class BuffSubModule : SubModule {
     void syncRemoveBuff(BuffData buffData) {
         CallRpc_syncRemoveBuff(buffData.index);
     }
+    public void CallRpc_syncRemoveBuff(ushort buffIndex) { Rpc_syncRemoveBuff(buffIndex); }
     [ClientRpc]
     void Rpc_syncRemoveBuff(ushort buffIndex) {
         foreach (Buff b in buffList) {
@@ -449,6 +451,7 @@ public class BuffSubModule : SubModule {
             CallRpc_onHurt();
         }
     }
+    public void CallRpc_onHurt() { Rpc_onHurt(); }
     [ClientRpc]
     void Rpc_onHurt() {
         foreach (Buff b in buffList) {
@@ -470,6 +473,7 @@ public class BuffSubModule : SubModule {
             CallRpc_onSwitchScene();
         }
     }
+    public void CallRpc_onSwitchScene() { Rpc_onSwitchScene(); }
     [ClientRpc]
     void Rpc_onSwitchScene() {
         foreach (Buff b in buffList) {
@@ -491,6 +495,7 @@ public class BuffSubModule : SubModule {
             CallRpc_onDead();
         }
     }
+    public void CallRpc_onDead() { Rpc_onDead(); }
     [ClientRpc]
     void Rpc_onDead() {
         foreach (Buff b in buffList) {
@@ -512,6 +517,7 @@ public class BuffSubModule : SubModule {
             CallRpc_onUseSkill();
         }
     }
+    public void CallRpc_onUseSkill() { Rpc_onUseSkill(); }
     [ClientRpc]
     void Rpc_onUseSkill() {
         foreach (Buff b in buffList) {
@@ -532,6 +538,7 @@ public class BuffSubModule : SubModule {
             CallRpc_onMove();
         }
     }
+    public void CallRpc_onMove() { Rpc_onMove(); }
     [ClientRpc]
     void Rpc_onMove() {
         foreach (Buff b in buffList) {

@@ -6,4 +6,6 @@ public enum SkillAttackType
     BaseSkill,
     SpSkill,
     Null,
+    Angel,
+    Skill = ScrollSkill,
 }

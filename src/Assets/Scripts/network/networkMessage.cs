@@ -5,4 +5,5 @@ using UnityEngine.Networking;
 public enum EquipPart{
 	Equip,
 	Scroll,
+	None,
 }

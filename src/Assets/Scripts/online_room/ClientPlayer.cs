@@ -6,6 +6,7 @@ public class ClientPlayer : NetworkBehaviour
 	[SyncVar] public string userName;
 	[SyncVar] public bool isHost;
 	[SyncVar] public bool isReady;
+	public bool NetworkisReady { get { return isReady; } set { isReady = value; } }
 
 	LobbyModule lobby;
 

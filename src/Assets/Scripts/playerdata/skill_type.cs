@@ -10,4 +10,8 @@ public enum SkillType
     Summon = 5,
     Thorn = 6,
     AddBuff = 7,
+    Sword = Hit,
+    Melee = Hit,
+    Normal = Hit,
+    active = Hit,
 }

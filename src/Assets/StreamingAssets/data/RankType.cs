@@ -7,4 +7,6 @@ public enum RankType
     bossScore,
     lastRound,
     noob,
+    hpFactor = hp,
+    hpPercent = hp,
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Commons.Utils;
 
 public class ValueType {
     public const byte HP = 0;

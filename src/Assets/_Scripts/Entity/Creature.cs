@@ -304,6 +304,7 @@ public class Creature : AssetsPoint
 			this.CallRpc_dash(pos, MyUtility.v2ToAngleB(dir), dashPower);
 	}	
 	
+	public void CallRpc_dash(Vector2 currPos, byte angle, float dashPower) { Rpc_dash(currPos, angle, dashPower); }
 	[ClientRpc]
 	void Rpc_dash(Vector2 currPos, byte angle, float dashPower)
 	{
@@ -353,6 +354,7 @@ public class Creature : AssetsPoint
 		CallRpc_onBlockBullet();
 	}
 
+	public void CallRpc_onBlockBullet() { Rpc_onBlockBullet(); }
 	[ClientRpc]
 	void Rpc_onBlockBullet()
 	{
@@ -370,6 +372,7 @@ public class Creature : AssetsPoint
 		CallRpc_block(MyUtility.v2ToAngleB(dir), time);
 	}
 	
+	public void CallRpc_block(byte angle, float time) { Rpc_block(angle, time); }
 	[ClientRpc]
 	void Rpc_block(byte angle, float time)
 	{		
@@ -570,12 +573,14 @@ public class Creature : AssetsPoint
 		CallCmd_useItem(request); 
 	}
 		
+	public void CallCmd_useItem(UseItemRequest request) { Cmd_useItem(request); }
 	[Command]
 	void Cmd_useItem(UseItemRequest request)
 	{
 		CallRpc_useItem( request );
 	}	
 
+	public void CallRpc_useItem(UseItemRequest request) { Rpc_useItem(request); }
 	[ClientRpc]
 	void Rpc_useItem(UseItemRequest request)
 	{	
@@ -651,6 +656,7 @@ public class Creature : AssetsPoint
 		CallCmd_useSkillCheck(request);
 	}
 	
+	public void CallCmd_useSkillCheck(UseSkillRequest request) { Cmd_useSkillCheck(request); }
 	[Command]
 	void Cmd_useSkillCheck(UseSkillRequest request)
 	{
@@ -670,6 +676,7 @@ public class Creature : AssetsPoint
 		CallRpc_useSkill(request);
 	}		
 	
+	public void CallRpc_onNoSkillReason(ushort skillIndex, NoSkillReason reason, float cdTime, string msg) { Rpc_onNoSkillReason(skillIndex, reason, cdTime, msg); }
 	[ClientRpc]
 	void Rpc_onNoSkillReason(ushort skillIndex, NoSkillReason reason, float cdTime, string msg)
 	{
@@ -688,6 +695,7 @@ public class Creature : AssetsPoint
 		}
 	}
 	
+	public void CallRpc_useSkill(UseSkillRequest request) { Rpc_useSkill(request); }
 	[ClientRpc]
 	void Rpc_useSkill(UseSkillRequest request)
 	{
@@ -982,6 +990,7 @@ public class Creature : AssetsPoint
 		}
 	}
 	
+	public void CallCmd_syncIsStopped(bool _isStopped) { Cmd_syncIsStopped(_isStopped); }
 	[Command]
 	void Cmd_syncIsStopped(bool _isStopped)
 	{
@@ -991,6 +1000,7 @@ public class Creature : AssetsPoint
 			buffSub.onMove();	
 	}
 	
+	public void CallRpc_syncIsStopped(bool _isStopped) { Rpc_syncIsStopped(_isStopped); }
 	[ClientRpc]
 	void Rpc_syncIsStopped(bool _isStopped)
 	{
@@ -1014,12 +1024,14 @@ public class Creature : AssetsPoint
 		}
 	}
 	
+	public void CallCmd_syncForward(byte angle) { Cmd_syncForward(angle); }
 	[Command(channel = 1)]
 	void Cmd_syncForward(byte angle)
 	{		
 		CallRpc_syncForward(angle);
 	}		
 	
+	public void CallRpc_syncForward(byte angle) { Rpc_syncForward(angle); }
 	[ClientRpc(channel = 1)]
 	void Rpc_syncForward(byte angle)
 	{
@@ -1141,7 +1153,7 @@ public class Creature : AssetsPoint
 	
 	#region Interface
 
-	public void wear(ItemInfo equip, int index)
+	public void wear(ItemInfo equip, int index = -1)
 	{
 		equipBody.wear(equip, index);
 	}	
@@ -1197,6 +1209,7 @@ public class Creature : AssetsPoint
 		}
 	}
 	
+	public void CallCmd_onCollideWall() { Cmd_onCollideWall(); }
 	[Command]
 	void Cmd_onCollideWall()
 	{
@@ -1319,6 +1332,7 @@ public class Creature : AssetsPoint
 		CallRpc_teleportHide(time, showEffect);
 	}
 	
+	public void CallRpc_teleportHide(float time, bool showEffect) { Rpc_teleportHide(time, showEffect); }
 	[ClientRpc]
 	void Rpc_teleportHide(float time, bool showEffect)
 	{
@@ -1366,12 +1380,14 @@ public class Creature : AssetsPoint
 		CallCmd_debug_setValue(type, value);
 	}
 	
+	public void CallCmd_debug_setValue(byte type, float value) { Cmd_debug_setValue(type, value); }
 	[Command]
 	void Cmd_debug_setValue(byte type, float value)
 	{
 		CallRpc_debug_setValue(type, value);
 	}
 	
+	public void CallRpc_debug_setValue(byte type, float value) { Rpc_debug_setValue(type, value); }
 	[ClientRpc]
 	void Rpc_debug_setValue(byte type, float value)
 	{

@@ -12,6 +12,7 @@ public class Building :TriggerObj{
     /// </summary>
     [UnityEngine.Networking.SyncVar]
     public ObsType obsType;
+    public ObsType NetworkobsType { set { obsType = value; } get { return obsType; } }
 
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using I2.Loc;
 using System.Collections.Generic;
 
 public class VersionCheckModule : ModuleBase

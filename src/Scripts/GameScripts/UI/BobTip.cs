@@ -43,7 +43,7 @@ public class BobTip : MyPanel
 			return;	// entity dead
         if (ent == null)
             return;
-		transform.localPosition = Camera.main.WorldToScreenPoint(ent.pos + adjustPos + new Vector3(0, 1, 0));
+		transform.localPosition = Camera.main.WorldToScreenPoint((Vector3)(ent.pos + adjustPos) + new Vector3(0, 1, 0));
 
 		// change background transparency
 		float xLeft = transform.localPosition.x - bobWeight;

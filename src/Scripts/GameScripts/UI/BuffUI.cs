@@ -1,5 +1,4 @@
 using UnityEngine;
-using SWS;
 
 public class BuffUI : UIBase {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NGUIExtension;
 /// <summary>
 /// 背包UI，顯示並使用背包欄位中的物品
 /// </summary>

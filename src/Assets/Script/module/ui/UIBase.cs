@@ -9,7 +9,7 @@ public class UIBase : MyMonoObject {
     public void show() {
         delayShow = true;
         delayHide = false;
-        invoke(applyDelayShow);
+        invoke(applyDelayShow, 0);
     }
     public void showNow() {
         delayShow = true;

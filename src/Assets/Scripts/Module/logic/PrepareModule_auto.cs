@@ -192,7 +192,7 @@ public class PrepareModule : NetModuleBase {
 
             for (int i = 0; i < this.playerInfos.Length; i++) {
                 var entity = myGame.entityFactory.create(
-                        data.heroKindID, Map.CENTER, forceCreate: false) as Player;
+                        data.heroKindID, Map.CENTER, spawn: false) as Player;
 
                 var statu = this.getNetPlayerState(this.playerInfos[i].clientIndex);
 

@@ -6,4 +6,5 @@ public enum BuffEffectHint
     FootHint,
     BodyHint,
     ElfFollow,
+    None = Null,
 }

@@ -6,4 +6,7 @@ public enum StoreGoodType
     food,
     equip,
     scroll,
+    consumable = item,
+    drug = item,
+    none = item,
 }

@@ -2,4 +2,4 @@ using UnityEngine;
 
 
 
-public enum ObsType {none, obstacle, mess}    // 0 - not an obstacle, 1 - obstacle, 2 - mess
+public enum ObsType {none, obstacle, mess, NoObs = none}    // 0 - not an obstacle, 1 - obstacle, 2 - mess

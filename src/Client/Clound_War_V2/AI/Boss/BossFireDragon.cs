@@ -109,6 +109,7 @@ public class BossFireDragon : Boss
         CallRpc_onFireBG();
     }
 
+    public void CallRpc_onFireBG() { Rpc_onFireBG(); }
     [ClientRpc]
     void Rpc_onFireBG()
     {
@@ -119,6 +120,7 @@ public class BossFireDragon : Boss
         }
     }
 
+    public void CallRpc_onCancelFireBG() { Rpc_onCancelFireBG(); }
     [ClientRpc]
     void Rpc_onCancelFireBG()
     {
@@ -428,6 +430,7 @@ public class BossFireDragon : Boss
         }
     }
 
+    public void CallRpc_skillFireFall() { Rpc_skillFireFall(); }
     [ClientRpc]
     void Rpc_skillFireFall()
     {

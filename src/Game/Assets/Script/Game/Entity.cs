@@ -15,6 +15,7 @@ public class Entity : MyNetMonoObject, IPosGetter
     object[] prevValues;
     [SyncVar]
     public byte camp;
+    public byte Networkcamp { set { camp = value; } get { return camp; } }
     public Entity owner;
     public Action<Vector2, bool> onFlyToAct;
     public bool isImportant; //在開啟調整畫面大小功能時也會保持顯示

@@ -379,6 +379,7 @@ public class RuleModule : NetModuleBase
 		CallRpc_setupLevelSchedule((byte)roundCount, levelScheduleForest, levelScheduleIce, levelScheduleRock);
 	}
     
+	public void CallRpc_setupLevelSchedule(byte roundCount, byte[] levelScheduleForest, byte[] levelScheduleIce, byte[] levelScheduleRock) { Rpc_setupLevelSchedule(roundCount, levelScheduleForest, levelScheduleIce, levelScheduleRock); }
 	[ClientRpc]
 	private void Rpc_setupLevelSchedule(byte roundCount, byte[] levelScheduleForest, byte[] levelScheduleIce, byte[] levelScheduleRock)
 	{
@@ -436,12 +437,14 @@ public class RuleModule : NetModuleBase
 		CallRpc_setNextMapLevel((byte)index);
 	}
 
+	public void CallRpc_setNextMapLevel(byte index) { Rpc_setNextMapLevel(index); }
 	[ClientRpc]
 	private void Rpc_setNextMapLevel(byte index)
 	{
 		nextLevelIndex = index;
 	}
 
+	public void CallRpc_firstInGame() { Rpc_firstInGame(); }
 	[ClientRpc]
 	private void Rpc_firstInGame()
 	{
@@ -449,6 +452,7 @@ public class RuleModule : NetModuleBase
 		bm.fadeOut(0.5f);
 	}
 
+	public void CallRpc_gotoMarket() { Rpc_gotoMarket(); }
 	[ClientRpc]
 	private void Rpc_gotoMarket()
 	{
@@ -507,6 +511,7 @@ public class RuleModule : NetModuleBase
 		CallRpc_onMarketDone();
 	}
 
+	public void CallRpc_onMarketDone() { Rpc_onMarketDone(); }
 	[ClientRpc]
 	private void Rpc_onMarketDone()
 	{
@@ -776,6 +781,7 @@ public class RuleModule : NetModuleBase
         CallRpc_roundStart();
     }
     
+	public void CallRpc_roundStart() { Rpc_roundStart(); }
 	[ClientRpc]
 	private void Rpc_roundStart()
 	{
@@ -1102,6 +1108,7 @@ public class RuleModule : NetModuleBase
         }
     }
     
+	public void CallRpc_roundEnd(byte[] rankIndexArr, GameObject victoryObj, byte _endResult) { Rpc_roundEnd(rankIndexArr, victoryObj, _endResult); }
 	[ClientRpc]
 	private void Rpc_roundEnd(byte[] rankIndexArr, GameObject victoryObj, byte _endResult)
 	{
@@ -1324,6 +1331,7 @@ public class RuleModule : NetModuleBase
 
 		CallRpc_allPlayerGotKey();
 	}
+	public void CallRpc_allPlayerGotKey() { Rpc_allPlayerGotKey(); }
 	[ClientRpc]
 	private void Rpc_allPlayerGotKey()
 	{
@@ -1630,6 +1638,7 @@ public class RuleModule : NetModuleBase
 	}
 
 	
+	public void CallRpc_routeTeleplot(LevelElement levelElement, bool nextStasgeIsBoss) { Rpc_routeTeleplot(levelElement, nextStasgeIsBoss); }
 	[ClientRpc]
 	public void Rpc_routeTeleplot(LevelElement levelElement, bool nextStasgeIsBoss)
 	{
@@ -2483,6 +2492,7 @@ public class RuleModule : NetModuleBase
 
 	}
 
+	public void CallRpc_setHeroFragmentOwner(short index, GameObject ownerObj) { Rpc_setHeroFragmentOwner(index, ownerObj); }
 	[ClientRpc]
 	private void Rpc_setHeroFragmentOwner(short index, GameObject ownerObj)
 	{
@@ -2533,6 +2543,7 @@ public class RuleModule : NetModuleBase
 		CallRpc_synTimeCount(timeCount);
 	}
 
+	public void CallRpc_synTimeCount(float synTimeCount) { Rpc_synTimeCount(synTimeCount); }
 	[ClientRpc]
 	private void Rpc_synTimeCount(float synTimeCount)
 	{

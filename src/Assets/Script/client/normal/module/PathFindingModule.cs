@@ -1,4 +1,3 @@
-using Lockstep.Game;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;

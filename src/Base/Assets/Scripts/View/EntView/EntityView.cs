@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Map_System;
 
 [RequireComponent(typeof(Entity))]
 public class EntityView : ModuleBehaviour

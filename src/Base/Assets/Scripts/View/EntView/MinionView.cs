@@ -1,5 +1,4 @@
 using UnityEngine;
-using Map_System;
 
 public class MinionView : AssetsPointView
 {

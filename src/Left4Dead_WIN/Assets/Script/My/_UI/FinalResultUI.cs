@@ -1,5 +1,4 @@
 using System;
-using LJNetwork;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -1,5 +1,4 @@
 using System;
-using LJNetwork;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LJNetwork;
 
 public class HeroUI : MyPanel
 {

@@ -36,6 +36,7 @@ public class MedalModule:NetModuleBase {
 		CallRpc_syncRoundInfo(resultArr,(byte)roundIndex);
 	}
 
+	public void CallRpc_syncRoundInfo(RoundResult[] resultArr,byte roundIndex) { Rpc_syncRoundInfo(resultArr, roundIndex); }
 	[ClientRpc ]
 	void Rpc_syncRoundInfo(RoundResult[] resultArr,byte roundIndex){
 		if(!isServer ){
@@ -79,6 +80,7 @@ public class MedalModule:NetModuleBase {
 
 		myApp.endGameRecord.sendAnalysis();
 	}
+	public void CallRpc_syncFinalResult(RoundResult[] resultArr) { Rpc_syncFinalResult(resultArr); }
 	[ClientRpc ]
 	void Rpc_syncFinalResult(RoundResult[] resultArr){
 		if(!isServer ){
@@ -90,6 +92,7 @@ public class MedalModule:NetModuleBase {
 		}
 	}
 
+	public void CallRpc_receiveMedalOwner(FinalMetalOwenr[] finalMetalOwners) { Rpc_receiveMedalOwner(finalMetalOwners); }
 	[ClientRpc ]
 	void Rpc_receiveMedalOwner(FinalMetalOwenr[] finalMetalOwners){
 		RoundResultUI ui2=ui.getUI<RoundResultUI>();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Obj;
 using System.Collections.Generic;
 using System.Text;
 

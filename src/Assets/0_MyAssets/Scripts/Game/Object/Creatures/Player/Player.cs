@@ -1,5 +1,3 @@
-using MyClass;
-using MyEnum;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections.Generic;
@@ -67,6 +65,7 @@ public class Player : Creature {
     public float heroFragmentDefMax;                               // 寶石碎片防禦值最大値
     [SyncVar]
     public bool outOfWallStealth;                               // 是否在牆中隱身
+    public bool NetworkoutOfWallStealth { set { outOfWallStealth = value; } get { return outOfWallStealth; } }
     public int rank;                                                // 軍階
     public int soulAccLevel;                                        // 玩家Buff屬性_段數等級
     bool checkOutOfWall = true;                                         // 確認是否在牆內

@@ -1,0 +1,37 @@
+// Stands in for the Database object's inspector values: the data/ tables as TextAssets, the data containers and the
+// prefabs that the editor assigned (blank placeholders).
+using System;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void setupDatabase(Database db)
+    {
+        db.versionData = text("versionData");
+        db.databaseValue = text("databaseValue");
+        db.stringTableTxt = new[] { text("stringTable_tchinese"), text("stringTable_english"), text("stringTable_schinese") };
+        db.mapLevelData = text("mapLevelData");
+        db.storeGoodData = text("storeGoodData");
+        db.itemDataTable = text("itemDataTable");
+        db.equipDataTable = text("equipDataTable");
+        db.skillDataTable = text("skillDataTable");
+        db.buffDataTable = text("buffDataTable");
+        db.entityValueTable = text("entityValueTable");
+        db.heroDataTable = text("heroDataTable");
+
+        db.dataInsTemp = ScriptableObject.CreateInstance<DataInsTemp>();
+        db.entityDataContainer = ScriptableObject.CreateInstance<EntityDataContainer>();
+        db.entityDataContainer.prefabList = entityPrefabs();
+        db.heroDataContainer = ScriptableObject.CreateInstance<HeroDataContainer>();
+        Array heroes = Enum.GetValues(typeof(Hero));
+        db.heroDataContainer.dataArr = new HeroData[heroes.Length];
+        foreach (Hero hero in heroes) {
+            db.heroDataContainer.dataArr[(int)hero] = new HeroData { hero = hero, prefab = heroModel(hero.ToString()) };
+        }
+        db.soundDataList = ScriptableObject.CreateInstance<SoundDataList>();
+        db.soundDataList.clipList = new AudioClip[0];
+        db.fontLangs = new FontLang[0];
+        db.iconAtlas = new GameObject("iconAtlas").AddComponent<UIAtlas>();
+        db.iconAtlas.transform.SetParent(db.transform);
+    }
+}

@@ -1,0 +1,149 @@
+// The host's player loop and its input lines (shared/design.md, "The host").
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class HostApp
+{
+    public static bool quit { get { return Engine.quit; } }
+
+    public static void Boot()
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Engine.Reset();
+        SceneManager_Register();
+        Scenes.buildBoot();
+    }
+
+    static void SceneManager_Register()
+    {
+        UnityEngine.SceneManagement.SceneManager.RegisterBuilder("LobbyScene", Scenes.buildLobby);
+        UnityEngine.SceneManagement.SceneManager.RegisterBuilder("PlayScene", Scenes.buildPlay);
+    }
+
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n && !Engine.quit; i++) {
+            Engine.RunFrame();
+        }
+    }
+
+    public static void Execute(string line, TextWriter output)
+    {
+        string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) {
+            return;
+        }
+        switch (parts[0]) {
+            case "frames": Frames(int.Parse(parts[1])); break;
+            case "key": Input.SetKey(key(parts[1]), true); Frames(1); Input.SetKey(key(parts[1]), false); Frames(1); break;
+            case "hold": Input.SetKey(key(parts[1]), true); Frames(1); break;
+            case "release": Input.SetKey(key(parts[1]), false); Frames(1); break;
+            case "axis": Input.SetAxis(parts[1], float.Parse(parts[2], CultureInfo.InvariantCulture)); break;
+            case "mouse": Input.SetMouse(new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), 0)); break;
+            case "click": click(parts[1], output); break;
+            case "type": type(parts[1], parts.Length > 2 ? parts[2] : "", output); break;
+            case "screen": Screen_print(output); break;
+            case "export": export(); break;
+            case "quit": Application.Quit(); break;
+            default: output.WriteLine("unknown input: " + line); break;
+        }
+    }
+
+    static KeyCode key(string name)
+    {
+        return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    public static GameObject find(string path)
+    {
+        string[] names = path.Split('/');
+        foreach (GameObject go in Engine.AllGameObjects.ToList()) {
+            if (go && go.transform.parent == null && go.name == names[0]) {
+                Transform t = names.Length > 1 ? go.transform.Find(string.Join("/", names.Skip(1))) : go.transform;
+                if (t) {
+                    return t.gameObject;
+                }
+            }
+        }
+        return null;
+    }
+
+    static void click(string path, TextWriter output)
+    {
+        GameObject go = find(path);
+        if (!go) {
+            output.WriteLine("no object at " + path);
+            return;
+        }
+        UICamera.Click(go);
+        Frames(1);
+    }
+
+    static void type(string path, string text, TextWriter output)
+    {
+        GameObject go = find(path);
+        if (!go) {
+            output.WriteLine("no object at " + path);
+            return;
+        }
+        InputField field = go.GetComponent<InputField>();
+        Input.SetKey(KeyCode.Return, true);
+        if (field) {
+            field.Submit(text);
+        } else {
+            go.GetComponent<UIInput>().text = text;
+        }
+        Frames(1);
+        Input.SetKey(KeyCode.Return, false);
+        Frames(1);
+    }
+
+    static string pathOf(Transform t)
+    {
+        return t.parent ? pathOf(t.parent) + "/" + t.name : t.name;
+    }
+
+    static void Screen_print(TextWriter output)
+    {
+        GameObject ui = GameObject.Find("UI");
+        if (!ui) {
+            return;
+        }
+        foreach (UIBase panel in ui.GetComponentsInChildren<UIBase>(false)) {
+            if (!(panel is MyPanel) && !(panel.transform.parent == ui.transform)) {
+                continue;
+            }
+            output.WriteLine("[" + panel.GetType().Name + "] " + pathOf(panel.transform));
+            foreach (UILabel label in panel.GetComponentsInChildren<UILabel>(false)) {
+                if (label.enabled && !string.IsNullOrEmpty(label.text) && label.GetComponentInParent_panel() == panel) {
+                    output.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | "));
+                }
+            }
+        }
+    }
+
+    static UIBase GetComponentInParent_panel(this UILabel label)
+    {
+        for (Transform t = label.transform; t; t = t.parent) {
+            UIBase b = t.GetComponent<UIBase>();
+            if (b is MyPanel || (b && t.parent && t.parent.name == "UI")) {
+                return b;
+            }
+        }
+        return null;
+    }
+
+    static void export()
+    {
+        DataExporter exporter = new DataExporter();
+        exporter.exportBuff();
+        exporter.exportSkill();
+        exporter.exportEquip();
+        exporter.exportItem();
+        exporter.exportHero();
+    }
+}

@@ -1,0 +1,180 @@
+// Stands in for Unity's scene and prefab files: the boot scene, LobbyScene and PlayScene, with the objects that the
+// game finds by name, the components it gets from them and the prefabs the inspector hands in (blank placeholders).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Networking;
+
+public static partial class Scenes
+{
+    static readonly Assembly game = typeof(MyApp).Assembly;
+
+    // The panels under "UI", one object each, named after the class (two BlackMasks are told apart by name).
+    static readonly string[] panels = {
+        "AltarUI", "BagUI", "BossUI", "CompassUI", "ControlSupportMain", "CreateRoomUI", "DebugUI", "EmotionKeyUI",
+        "EmotionSetUI", "EmotionUI", "EndingCheck", "EntityStateUI", "FinalResultUI", "FragmentTipUI", "HeroPickUI",
+        "HeroUI", "HurtScreenHint", "InGameChatUI", "InGameOptionUI", "ItemCollectUI", "KeySetUI", "KillMsgUI",
+        "LoginBGUI", "MedalCollectUI", "MenuUI", "MoneyPerformUI", "MultiCharUI", "OptionUI", "QuestTipUI", "RankUI",
+        "RoomCharUI", "RoomListUI", "RoundResultUI", "SceneModeUI", "SellUI", "SingleCharUI", "StartCountDownUI",
+        "StatusInfoUI", "StoreUI", "TimeOutUI", "TimeOutWarning", "TipUI", "TutorBobTipUI", "TutorUI", "VersionCheckUI",
+        "WaitingPanel", "WarningUI"
+    };
+
+    // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
+    static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
+        { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
+        { "UIManager.cursorDataArr", 4 },
+    };
+
+    public static string dataDir
+    {
+        get {
+            for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir)) {
+                if (File.Exists(Path.Combine(dir, "data", "versionData.txt"))) {
+                    return Path.Combine(dir, "data");
+                }
+            }
+            return Path.Combine(Directory.GetCurrentDirectory(), "data");
+        }
+    }
+
+    static TextAsset text(string name)
+    {
+        return new TextAsset(File.ReadAllText(Path.Combine(dataDir, name + ".txt"))) { name = name };
+    }
+
+    public static void buildBoot()
+    {
+        Engine.loading = true;
+        new GameObject("Canvas");
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        new GameObject("Rebindable Manager").AddComponent<RebindableData>();
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+
+        GameObject netObj = new GameObject("NetManager");
+        netObj.SetActive(false);
+        NetManager net = netObj.AddComponent<NetManager>();
+        net.playerPrefab = prefab("ClientPlayer", typeof(NetworkIdentity), typeof(ClientPlayer));
+
+        Database db = new GameObject("Database").AddComponent<Database>();
+        setupDatabase(db);
+
+        GameObject ui = new GameObject("UI");
+        foreach (string name in panels) {
+            addPanel(ui, name, name);
+        }
+        addPanel(ui, "BlackMask", "BlackMask");
+        addPanel(ui, "BlackMask", "InGameMask");
+        ui.AddComponent<UIManager>();
+
+        new GameObject("MyApp").AddComponent<MyAppBehaviour>().net = net;
+        fillScene();
+        Engine.FinishLoading(typeof(Database), typeof(MyAppBehaviour));
+    }
+
+    static void addPanel(GameObject ui, string type, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(ui.transform);
+        go.AddComponent<UIPanel>();
+        go.AddComponent(game.GetType(type));
+    }
+
+    public static void buildLobby()
+    {
+        fillScene();
+    }
+
+    static GameObject prefab(string name, params Type[] types)
+    {
+        GameObject go = Engine.NewPrefab(name);
+        foreach (Type t in types) {
+            fill(go.AddComponent(t), 0);
+        }
+        return go;
+    }
+
+    // Unity's inspector would have set these: each unset field gets a blank placeholder with the component it names.
+    static void fillScene()
+    {
+        foreach (GameObject go in Engine.AllGameObjects.ToList()) {
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) {
+                fill(mb, 0);
+            }
+        }
+    }
+
+    static bool isInspectorField(FieldInfo f)
+    {
+        return !f.IsStatic && !f.IsInitOnly && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null)
+            && f.GetCustomAttribute<NonSerializedAttribute>() == null && f.GetCustomAttribute<HideInInspector>() == null
+            && f.DeclaringType.Assembly == game;
+    }
+
+    static void fill(Component comp, int depth)
+    {
+        if (depth > 3 || comp.GetType().Assembly != game) {
+            return;
+        }
+        foreach (FieldInfo f in comp.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(isInspectorField)) {
+            Type ft = f.FieldType;
+            object value = f.GetValue(comp);
+            string key = f.DeclaringType.Name + "." + f.Name;
+            if (ft.IsArray && isPlaceable(ft.GetElementType()) && arraySizes.TryGetValue(key, out int size)
+                && (value == null || ((Array)value).Length == 0)) {
+                Array arr = Array.CreateInstance(ft.GetElementType(), size);
+                for (int i = 0; i < size; i++) {
+                    arr.SetValue(placeholder(comp, ft.GetElementType(), f.Name + i, depth), i);
+                }
+                f.SetValue(comp, arr);
+            } else if (isPlaceable(ft) && (value == null || (value is UnityEngine.Object o && !o))) {
+                f.SetValue(comp, placeholder(comp, ft, f.Name, depth));
+            } else if (ft.IsArray && ft.GetElementType().IsSerializable && !ft.GetElementType().IsPrimitive
+                       && ft.GetElementType() != typeof(string) && value == null && arraySizes.TryGetValue(key, out size)) {
+                Array arr = Array.CreateInstance(ft.GetElementType(), size);
+                for (int i = 0; i < size; i++) {
+                    arr.SetValue(Activator.CreateInstance(ft.GetElementType()), i);
+                }
+                f.SetValue(comp, arr);
+            }
+        }
+    }
+
+    static bool isPlaceable(Type t)
+    {
+        return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform)
+            && t != typeof(Component) && t != typeof(MonoBehaviour) && t != typeof(Behaviour));
+    }
+
+    static object placeholder(Component owner, Type type, string name, int depth)
+    {
+        if (type != typeof(GameObject)) {
+            foreach (GameObject live in Engine.AllGameObjects) {
+                Component existing = live.GetComponent(type);
+                if (existing && existing.GetType() == type && (existing is UIBase && live.transform.parent && live.transform.parent.name == "UI"
+                    || existing is ModuleBase || existing is NetworkBehaviour || existing is Database)) {
+                    return existing;
+                }
+            }
+        }
+        if (typeof(NetworkBehaviour).IsAssignableFrom(type) || typeof(ModuleBase).IsAssignableFrom(type)) {
+            return null;
+        }
+        bool isPrefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+        GameObject go = isPrefab ? Engine.NewPrefab(name) : new GameObject(name);
+        if (!isPrefab) {
+            go.transform.SetParent(owner.transform);
+        }
+        if (type == typeof(GameObject)) {
+            return go;
+        }
+        Component c = go.AddComponent(type);
+        fill(c, depth + 1);
+        return c;
+    }
+}

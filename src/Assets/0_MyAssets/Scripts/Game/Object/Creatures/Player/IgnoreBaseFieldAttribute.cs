@@ -1,0 +1,11 @@
+using System;
+
+public class IgnoreBaseFieldAttribute : Attribute
+{
+    public string fieldName;
+
+    public IgnoreBaseFieldAttribute(string fieldName)
+    {
+        this.fieldName = fieldName;
+    }
+}

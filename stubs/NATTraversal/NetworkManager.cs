@@ -1,0 +1,49 @@
+// Stand-in for the NAT Traversal plug-in's NATTraversal.NetworkManager and NATHelper (written from the game's calls):
+// no facilitator, matchmaker or hole punching; hosting is UNET's host mode.
+using System;
+using UnityEngine.Networking;
+using UnityEngine.Networking.Match;
+
+namespace NATTraversal
+{
+    public class NATHelper
+    {
+        public ulong guid = (ulong)new Random().NextInt64(1, long.MaxValue);
+        public void stopPortForwarding() { }
+        public void StopPunchingThrough() { }
+    }
+
+    public class NetworkManager : UnityEngine.Networking.NetworkManager
+    {
+        public NATHelper natHelper = new NATHelper();
+        public string hostExternalIP = "127.0.0.1";
+        public string hostInternalIP = "127.0.0.1";
+
+        public virtual void Start() { }
+
+        public void StartHostAll(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, int eloScore, int requestDomain, Action<CreateMatchResponse> callback)
+        {
+            bool ok = StartHost() != null;
+            if (callback != null) callback(new CreateMatchResponse { success = ok, address = hostExternalIP, port = networkPort });
+        }
+
+        // There is no real host to reach: the joining client is "connected" in this process only (NetworkClient.active,
+        // OnClientConnect, so the lobby shows its room page); no player or room state comes from the host.
+        public void StartClientAll(string publicIP, string internalIP, ulong guid)
+        {
+            networkAddress = publicIP;
+            NetworkConnection conn = new NetworkConnection { connectionId = 1, address = publicIP };
+            client = new NetworkClient { connection = conn };
+            NetworkClient.active = isNetworkActive = true;
+            OnStartClient(client);
+            OnClientConnect(conn);
+        }
+
+        public virtual void OnDoneConnectingToFacilitator(ulong guid) { }
+        public virtual void OnHolePunchedClient(int natListenPort, int natConnectPort, bool success) { }
+        public virtual void OnHolePunchedServer(int natListenPort, ulong clientGUID) { }
+        public virtual void OnMultiClientConnect(NetworkConnection conn) { }
+        public virtual void OnConnectionReplacedClient(NetworkConnection oldConnection, NetworkConnection newConnection) { }
+        public virtual void OnConnectionReplacedServer(NetworkConnection oldConnection, NetworkConnection newConnection) { }
+    }
+}

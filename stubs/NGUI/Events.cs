@@ -1,0 +1,61 @@
+// Stand-in for NGUI 2.x UIEventListener and UICamera (written from the game's calls; Click/Hover/Drag are for the host).
+using UnityEngine;
+
+public class UIEventListener : MonoBehaviour
+{
+    public delegate void VoidDelegate(GameObject go);
+    public delegate void BoolDelegate(GameObject go, bool state);
+    public delegate void VectorDelegate(GameObject go, Vector2 delta);
+
+    public VoidDelegate onClick;
+    public BoolDelegate onHover;
+    public VectorDelegate onDrag;
+
+    void OnClick() { if (onClick != null) onClick(gameObject); }
+
+    void OnHover(bool isOver) { if (onHover != null) onHover(gameObject, isOver); }
+
+    void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
+
+    public static UIEventListener Get(GameObject go)
+    {
+        UIEventListener l = go.GetComponent<UIEventListener>();
+        return l != null ? l : go.AddComponent<UIEventListener>();
+    }
+}
+
+public class UICamera : MonoBehaviour
+{
+    public static GameObject hoveredObject;
+    static Camera cam;
+
+    public static Camera currentCamera
+    {
+        get { return cam != null ? cam : Camera.main; }
+        set { cam = value; }
+    }
+
+    // A mouse click on go as NGUI delivers it: OnPress(true), OnPress(false), OnClick. Inactive objects and
+    // disabled colliders (disabled buttons) take no clicks.
+    public static void Click(GameObject go)
+    {
+        if (!go.activeInHierarchy) return;
+        BoxCollider c = go.GetComponent<BoxCollider>();
+        if (c != null && !c.enabled) return;
+        go.SendMessage("OnPress", true);
+        go.SendMessage("OnPress", false);
+        go.SendMessage("OnClick");
+    }
+
+    public static void Hover(GameObject go, bool isOver)
+    {
+        if (isOver) hoveredObject = go;
+        else if (hoveredObject == go) hoveredObject = null;
+        go.SendMessage("OnHover", isOver);
+    }
+
+    public static void Drag(GameObject go, Vector2 delta)
+    {
+        go.SendMessage("OnDrag", delta);
+    }
+}

@@ -1,0 +1,47 @@
+// Stand-in for Unity's UnityEngine.Bounds and Ray (written from the game's calls).
+using System;
+
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        public Vector3 center, extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
+        public void Encapsulate(Vector3 p)
+        {
+            Vector3 lo = min, hi = max;
+            lo = new Vector3(Math.Min(lo.x, p.x), Math.Min(lo.y, p.y), Math.Min(lo.z, p.z));
+            hi = new Vector3(Math.Max(hi.x, p.x), Math.Max(hi.y, p.y), Math.Max(hi.z, p.z));
+            center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
+        }
+        // Slab test: does the ray (forward from its origin) touch the box?
+        public bool IntersectRay(Ray ray)
+        {
+            float t0 = 0f, t1 = float.PositiveInfinity;
+            float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
+            float[] lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
+            for (int i = 0; i < 3; i++)
+            {
+                if (d[i] == 0f) { if (o[i] < lo[i] || o[i] > hi[i]) return false; continue; }
+                float a = (lo[i] - o[i]) / d[i], b = (hi[i] - o[i]) / d[i];
+                t0 = Math.Max(t0, Math.Min(a, b)); t1 = Math.Min(t1, Math.Max(a, b));
+                if (t0 > t1) return false;
+            }
+            return true;
+        }
+        public override string ToString() => "Center: " + center + ", Extents: " + extents;
+    }
+
+    public struct Ray
+    {
+        Vector3 o, d;
+        public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
+        public Vector3 origin { get => o; set => o = value; }
+        public Vector3 direction { get => d; set => d = value.normalized; }
+        public Vector3 GetPoint(float distance) => o + d * distance;
+    }
+}

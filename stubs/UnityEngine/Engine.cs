@@ -1,0 +1,202 @@
+// Stand-in for Unity's player loop (engine side, called by the host): frames, messages, end-of-frame destroys, scene loads.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        public static bool quit;
+        internal static readonly List<GameObject> all = new List<GameObject>();
+        internal static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
+        internal static readonly List<Invocation> invokes = new List<Invocation>();
+        internal static GameObject constructing;
+        static readonly List<Action> frameEnd = new List<Action>();
+        static readonly Dictionary<(Type, string), (MethodInfo, int)> methods = new Dictionary<(Type, string), (MethodInfo, int)>();
+        static bool inFrame, quitSent;
+        static readonly List<Component> pending = new List<Component>();
+
+        // While a scene loads its objects are live but not awoken; FinishLoading wakes them in the script execution order.
+        public static bool loading;
+
+        public static void FinishLoading(params Type[] order)
+        {
+            loading = false;
+            var list = new List<Component>(pending);
+            pending.Clear();
+            int rank(Component c) { int i = Array.FindIndex(order, t => t.IsInstanceOfType(c)); return i < 0 ? order.Length : i; }
+            foreach (var c in System.Linq.Enumerable.OrderBy(list, rank)) sync(c);
+        }
+
+        internal sealed class Invocation { internal MonoBehaviour target; internal string method; internal float due, repeat; }
+
+        public static IEnumerable<GameObject> AllGameObjects => all.FindAll(g => !g.destroyed && !g.isAsset);
+
+        public static GameObject NewPrefab(string name) => new GameObject(name) { prefab = true };
+
+        public static void RunFrame()
+        {
+            inFrame = true;
+            Time.advance();
+            each(null);
+            each("FixedUpdate");
+            try { Physics2D.Step(Time.fixedDeltaTime); } catch (Exception e) { Debug.LogException(e); }
+            each("Update");
+            runInvokes();
+            each("LateUpdate");
+            each("OnGUI");
+            runDestroys();
+            inFrame = false;
+            while (frameEnd.Count > 0) { var a = frameEnd[0]; frameEnd.RemoveAt(0); a(); }
+            Input.EndFrame();
+        }
+
+        // Objects and components made during a pass are appended, so walking by index up to the count at the start is safe.
+        static void each(string message)
+        {
+            for (int i = 0, n = all.Count; i < n; i++)
+            {
+                var go = all[i];
+                if (go.destroyed) continue;
+                for (int j = 0, m = go.comps.Count; j < m && j < go.comps.Count; j++)
+                {
+                    var c = go.comps[j];
+                    if (c.destroyed || !c.onEnabled) continue;
+                    if (!c.started) { c.started = true; send(c, "Start"); }
+                    if (message != null && c.onEnabled) send(c, message);
+                }
+            }
+        }
+
+        static void runInvokes()
+        {
+            foreach (var v in invokes.FindAll(v => v.due <= Time.time))
+            {
+                if (!invokes.Contains(v)) continue;
+                if (v.repeat > 0) v.due += v.repeat; else invokes.Remove(v);
+                if (!v.target.destroyed) send(v.target, v.method);
+                else invokes.Remove(v);
+            }
+        }
+
+        static void runDestroys()
+        {
+            List<(Object obj, float due)> due;
+            while ((due = destroyQueue.FindAll(d => d.due <= Time.time)).Count > 0)
+            {
+                destroyQueue.RemoveAll(d => d.due <= Time.time);
+                foreach (var d in due) destroyNow(d.obj);
+            }
+            all.RemoveAll(g => g.destroyed);
+        }
+
+        internal static void destroyNow(Object o)
+        {
+            if (o.destroyed || o is Transform) return;
+            if (o is GameObject go)
+            {
+                var tree = new List<Component>();
+                collect(go, tree);
+                foreach (var c in tree) if (c.onEnabled) { c.onEnabled = false; send(c, "OnDisable"); }
+                foreach (var c in tree) if (c.awoken) send(c, "OnDestroy");
+                foreach (var c in tree) c.destroyed = c._go.destroyed = true;
+                go.transform._parent?.children.Remove(go.transform);
+                return;
+            }
+            if (o is Component k)
+            {
+                if (k.onEnabled) { k.onEnabled = false; send(k, "OnDisable"); }
+                if (k.awoken) send(k, "OnDestroy");
+                k._go.comps.Remove(k);
+            }
+            o.destroyed = true;
+        }
+
+        static void collect(GameObject go, List<Component> l)
+        {
+            l.AddRange(go.comps);
+            foreach (var t in go.transform.children) collect(t._go, l);
+        }
+
+        internal static Component create(Type type, GameObject go)
+        {
+            var prev = constructing;
+            constructing = go;
+            try { var c = (Component)Activator.CreateInstance(type, true); c._go = go; return c; }
+            finally { constructing = prev; }
+        }
+
+        // Brings Awake/OnEnable/OnDisable in line with the object's activity and the behaviour's enabled flag.
+        internal static void sync(GameObject go)
+        {
+            if (go.destroyed || go.isAsset) return;
+            foreach (var c in go.comps.ToArray()) sync(c);
+            foreach (var t in go.transform.children.ToArray()) sync(t._go);
+        }
+
+        internal static void sync(Component c)
+        {
+            var go = c._go;
+            if (c.destroyed || c is Transform || go.isAsset || !go.comps.Contains(c)) return;
+            if (loading) { if (!pending.Contains(c)) pending.Add(c); return; }
+            if (!c.awoken && go.activeInHierarchy) { c.awoken = true; send(c, "Awake"); }
+            bool on = !c.destroyed && go.activeInHierarchy && (!(c is Behaviour b) || b._enabled);
+            if (on != c.onEnabled) { c.onEnabled = on; send(c, on ? "OnEnable" : "OnDisable"); }
+        }
+
+        // Unity finds messages by name on the most derived class that declares one, private ones too.
+        internal static void send(Component c, string name, object arg = null)
+        {
+            var type = c.GetType();
+            if (!methods.TryGetValue((type, name), out var m))
+            {
+                for (var t = type; m.Item1 == null && t != null && t != typeof(Component); t = t.BaseType)
+                    foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (mi.Name == name && !mi.ContainsGenericParameters && mi.GetParameters().Length <= 1) { m = (mi, mi.GetParameters().Length); break; }
+                methods[(type, name)] = m;
+            }
+            if (m.Item1 == null) return;
+            try { m.Item1.Invoke(c, m.Item2 == 0 ? null : new[] { arg }); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            catch (ArgumentException e) { Debug.LogException(e); }
+        }
+
+        internal static void atFrameEnd(Action a)
+        {
+            if (inFrame) frameEnd.Add(a); else a();
+        }
+
+        internal static void loadScene(Action builder)
+        {
+            foreach (var go in all.ToArray())
+                if (!go.destroyed && go.transform._parent == null && !go.prefab && !go.dontDestroy) destroyNow(go);
+            all.RemoveAll(g => g.destroyed);
+            loading = true;
+            builder();
+            if (loading) FinishLoading();
+        }
+
+        internal static void applicationQuit()
+        {
+            quit = true;
+            atFrameEnd(() =>
+            {
+                if (quitSent) return;
+                quitSent = true;
+                foreach (var go in AllGameObjects) foreach (var c in go.comps.ToArray()) if (c.awoken && !c.destroyed) send(c, "OnApplicationQuit");
+            });
+        }
+
+        public static void Reset()
+        {
+            foreach (var go in all.ToArray()) if (go.transform._parent == null) destroyNow(go);
+            all.Clear(); destroyQueue.Clear(); invokes.Clear(); frameEnd.Clear(); pending.Clear();
+            quit = quitSent = inFrame = loading = false;
+            Time.reset();
+            Application.reset();
+            PlayerPrefs.reload();
+            SceneManagement.SceneManager.reset();
+        }
+    }
+}

@@ -1,0 +1,201 @@
+// Stand-in for Unity's UnityEngine.Physics2D and RaycastHit2D (written from the game's calls): a per-frame step that
+// moves bodies, raises trigger/collision messages and pushes dynamic bodies out of solid colliders; ray queries.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public struct RaycastHit2D
+    {
+        public Collider2D collider;
+        public Vector2 point;
+        public float distance;
+        public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
+    }
+
+    public static class Physics2D
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        sealed class PairComparer : IEqualityComparer<(Collider2D, Collider2D)>
+        {
+            public bool Equals((Collider2D, Collider2D) a, (Collider2D, Collider2D) b)
+            {
+                return ReferenceEquals(a.Item1, b.Item1) && ReferenceEquals(a.Item2, b.Item2);
+            }
+            public int GetHashCode((Collider2D, Collider2D) p)
+            {
+                return RuntimeHelpers.GetHashCode(p.Item1) * 31 + RuntimeHelpers.GetHashCode(p.Item2);
+            }
+        }
+
+        // Pairs touching after the last step, true for a trigger pair.
+        static Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>(new PairComparer());
+        const float Skin = 0.01f;
+
+        static List<Collider2D> LiveColliders()
+        {
+            List<Collider2D> list = new List<Collider2D>();
+            foreach (GameObject go in Engine.AllGameObjects)
+                if (go.activeInHierarchy)
+                    foreach (Collider2D c in go.GetComponents<Collider2D>())
+                        if (c.enabled) list.Add(c);
+            return list;
+        }
+
+        public static void Step(float dt)
+        {
+            foreach (GameObject go in Engine.AllGameObjects)
+                if (go.activeInHierarchy)
+                    foreach (Rigidbody2D rb in go.GetComponents<Rigidbody2D>()) rb.Step(dt);
+
+            List<Collider2D> cols = LiveColliders();
+            Rigidbody2D[] bodies = cols.ConvertAll(c => c.attachedRigidbody).ToArray();
+            var now = new Dictionary<(Collider2D, Collider2D), bool>(new PairComparer());
+            for (int i = 0; i < cols.Count; i++)
+            {
+                Rigidbody2D ra = bodies[i];
+                if (ra == null) continue;
+                for (int j = 0; j < cols.Count; j++)
+                {
+                    Rigidbody2D rb = bodies[j];
+                    if (rb != null && j <= i || ReferenceEquals(ra, rb)) continue;
+                    Collider2D a = cols[i], b = cols[j];
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    bool da = !ra.isKinematic, db = rb != null && !rb.isKinematic;
+                    if (!trigger && !da && !db) continue;
+                    Vector2 n; float depth;
+                    Contact(a, b, out n, out depth);
+                    if (depth <= (trigger ? 0f : -Skin)) continue;
+                    if (!trigger)
+                    {
+                        float wa = da ? (db ? 0.5f : 1f) : 0f, wb = db ? 1f - wa : 0f;
+                        if (da && depth > 0f) PushOut(ra, -n, depth * wa);
+                        if (db && depth > 0f) PushOut(rb, n, depth * wb);
+                    }
+                    now[(a, b)] = trigger;
+                }
+            }
+
+            foreach (var p in now)
+                Send(p.Key.Item1, p.Key.Item2, p.Value, touching.ContainsKey(p.Key) ? "Stay" : "Enter");
+            foreach (var p in touching)
+                if (!now.ContainsKey(p.Key)) Send(p.Key.Item1, p.Key.Item2, p.Value, "Exit");
+            touching = now;
+        }
+
+        static void PushOut(Rigidbody2D body, Vector2 n, float depth)
+        {
+            body.position += n * depth;
+            float v = Vector2.Dot(body.velocity, n);
+            if (v < 0f) body.velocity -= n * v;
+        }
+
+        static void Send(Collider2D a, Collider2D b, bool trigger, string phase)
+        {
+            if (trigger)
+            {
+                Deliver(a, "OnTrigger" + phase + "2D", b);
+                Deliver(b, "OnTrigger" + phase + "2D", a);
+                return;
+            }
+            Deliver(a, "OnCollision" + phase + "2D", new Collision2D { collider = b });
+            Deliver(b, "OnCollision" + phase + "2D", new Collision2D { collider = a });
+        }
+
+        static void Deliver(Collider2D c, string message, object arg)
+        {
+            if (c == null) return;
+            GameObject go = c.gameObject;
+            go.SendMessage(message, arg);
+            Rigidbody2D rb = c.attachedRigidbody;
+            if (rb != null && rb.gameObject != go) rb.gameObject.SendMessage(message, arg);
+        }
+
+        // n points from a to b; depth is the penetration along n (negative: the gap).
+        static void Contact(Collider2D a, Collider2D b, out Vector2 n, out float depth)
+        {
+            Vector2 ca = a.worldCenter, cb = b.worldCenter, d = cb - ca;
+            CircleCollider2D qa = a as CircleCollider2D, qb = b as CircleCollider2D;
+            if (qa != null && qb != null)
+            {
+                float r = qa.worldRadius + qb.worldRadius, m = d.magnitude;
+                n = m > 1e-6f ? d / m : Vector2.up;
+                depth = r - m;
+                return;
+            }
+            if (qa != null || qb != null)
+            {
+                bool flip = qa != null;
+                CircleCollider2D circle = flip ? qa : qb;
+                Collider2D box = flip ? b : a;
+                CircleBox(circle.worldCenter, circle.worldRadius, box.worldCenter, box.extents, out n, out depth);
+                if (flip) n = -n;
+                return;
+            }
+            Vector2 e = a.extents + b.extents;
+            float ox = e.x - Math.Abs(d.x), oy = e.y - Math.Abs(d.y);
+            if (ox < oy) { n = new Vector2(d.x < 0f ? -1f : 1f, 0f); depth = ox; }
+            else { n = new Vector2(0f, d.y < 0f ? -1f : 1f); depth = oy; }
+        }
+
+        // n points from the box to the circle.
+        static void CircleBox(Vector2 c, float r, Vector2 bc, Vector2 be, out Vector2 n, out float depth)
+        {
+            Vector2 d = c - bc;
+            Vector2 q = new Vector2(Mathf.Clamp(d.x, -be.x, be.x), Mathf.Clamp(d.y, -be.y, be.y));
+            if (q != d)
+            {
+                Vector2 off = d - q;
+                float m = off.magnitude;
+                n = off / m;
+                depth = r - m;
+                return;
+            }
+            float ox = be.x - Math.Abs(d.x), oy = be.y - Math.Abs(d.y);
+            if (ox < oy) { n = new Vector2(d.x < 0f ? -1f : 1f, 0f); depth = ox + r; }
+            else { n = new Vector2(0f, d.y < 0f ? -1f : 1f); depth = oy + r; }
+        }
+
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            Vector2 dir = direction.normalized;
+            List<RaycastHit2D> hits = new List<RaycastHit2D>();
+            foreach (Collider2D c in LiveColliders())
+            {
+                float t;
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && RayHit(c, origin, dir, out t) && t <= distance)
+                    hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t, distance = t });
+            }
+            hits.Sort((x, y) => x.distance.CompareTo(y.distance));
+            return hits.ToArray();
+        }
+
+        // Distance along the ray to where it enters the collider (0 when it starts inside).
+        static bool RayHit(Collider2D c, Vector2 o, Vector2 dir, out float t)
+        {
+            Vector2 center = c.worldCenter;
+            CircleCollider2D circle = c as CircleCollider2D;
+            if (circle != null)
+            {
+                Vector2 m = o - center;
+                float b = Vector2.Dot(m, dir), q = m.sqrMagnitude - circle.worldRadius * circle.worldRadius, disc = b * b - q;
+                t = q <= 0f ? 0f : -b - (float)Math.Sqrt(Math.Max(disc, 0f));
+                return q <= 0f || b < 0f && disc >= 0f;
+            }
+            Vector2 e = c.extents;
+            float[] os = { o.x, o.y }, ds = { dir.x, dir.y }, lo = { center.x - e.x, center.y - e.y }, hi = { center.x + e.x, center.y + e.y };
+            float t1 = float.PositiveInfinity;
+            t = 0f;
+            for (int i = 0; i < 2; i++)
+            {
+                if (ds[i] == 0f) { if (os[i] < lo[i] || os[i] > hi[i]) return false; continue; }
+                float a = (lo[i] - os[i]) / ds[i], f = (hi[i] - os[i]) / ds[i];
+                t = Math.Max(t, Math.Min(a, f));
+                t1 = Math.Min(t1, Math.Max(a, f));
+            }
+            return t <= t1;
+        }
+    }
+}
