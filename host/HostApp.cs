@@ -120,7 +120,7 @@ public static class HostApp
             output.WriteLine("[" + panel.GetType().Name + "] " + pathOf(panel.transform));
             foreach (UILabel label in panel.GetComponentsInChildren<UILabel>(false)) {
                 if (label.enabled && !string.IsNullOrEmpty(label.text) && label.GetComponentInParent_panel() == panel) {
-                    output.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | "));
+                    output.WriteLine("  " + pathOf(label.transform).Substring(pathOf(panel.transform).Length + 1) + ": " + label.text.Replace("\n", " | "));
                 }
             }
         }

@@ -9,6 +9,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -25,10 +26,22 @@ public static partial class Scenes
         "WaitingPanel", "WarningUI"
     };
 
+    static readonly string[] awakePanels = { "BlackMask", "MenuUI", "WarningUI" };
+
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
         { "UIManager.cursorDataArr", 4 },
+    };
+
+    // The string keys that the scene's button labels hold ("Class.field", one per array element).
+    static readonly Dictionary<string, string[]> labelKeys = new Dictionary<string, string[]> {
+        { "MenuUI.mainButtons", new[] { "str_menu_play", "str_menu_multi", "str_menu_hero", "str_menu_collect", "str_menu_option", "str_menu_quit" } },
+        { "MenuUI.collectButtonArr", new[] { "str_collect_item", "str_collect_scroll", "str_collect_medal" } },
+        { "MenuUI.optionButtonArr", new[] { "str_option_hotkey", "str_option_keySet", "str_option_system" } },
+        { "MenuUI.returnButton", new[] { "str_menu_return" } }, { "MenuUI.friendsButton", new[] { "str_menu_friends" } },
+        { "SceneModeUI.tutorBtn", new[] { "str_sceneMode_tutor" } }, { "SceneModeUI.singleModeBtn", new[] { "str_sceneMode_single" } },
+        { "SceneModeUI.multiMatchBtn", new[] { "str_sceneMode_quickMatch" } }, { "SceneModeUI.multiRoomBtn", new[] { "str_sceneMode_roomList" } },
     };
 
     public static string dataDir
@@ -74,7 +87,9 @@ public static partial class Scenes
 
         new GameObject("MyApp").AddComponent<MyAppBehaviour>().net = net;
         fillScene();
-        Engine.FinishLoading(typeof(Database), typeof(MyAppBehaviour));
+        Engine.early = new[] { typeof(Database), typeof(MyAppBehaviour), typeof(ModuleBase) };
+        Engine.late = new[] { typeof(UIManager) };
+        Engine.FinishLoading();
     }
 
     static void addPanel(GameObject ui, string type, string name)
@@ -82,12 +97,22 @@ public static partial class Scenes
         GameObject go = new GameObject(name);
         go.transform.SetParent(ui.transform);
         go.AddComponent<UIPanel>();
-        go.AddComponent(game.GetType(type));
+        // A hidden panel waits inactive, its isShow off, until the code first shows it; those that the code calls
+        // before showing them are awake from the start.
+        ((UIBase)go.AddComponent(game.GetType(type))).isShow = name == "BlackMask";
+        go.SetActive(Array.IndexOf(awakePanels, name) >= 0);
     }
 
     public static void buildLobby()
     {
         fillScene();
+    }
+
+    static GameObject child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
     }
 
     static GameObject prefab(string name, params Type[] types)
@@ -129,29 +154,41 @@ public static partial class Scenes
                 && (value == null || ((Array)value).Length == 0)) {
                 Array arr = Array.CreateInstance(ft.GetElementType(), size);
                 for (int i = 0; i < size; i++) {
-                    arr.SetValue(placeholder(comp, ft.GetElementType(), f.Name + i, depth), i);
+                    arr.SetValue(placeholder(comp, ft.GetElementType(), f.Name + i, depth, labelKey(key, i)), i);
                 }
                 f.SetValue(comp, arr);
             } else if (isPlaceable(ft) && (value == null || (value is UnityEngine.Object o && !o))) {
-                f.SetValue(comp, placeholder(comp, ft, f.Name, depth));
-            } else if (ft.IsArray && ft.GetElementType().IsSerializable && !ft.GetElementType().IsPrimitive
-                       && ft.GetElementType() != typeof(string) && value == null && arraySizes.TryGetValue(key, out size)) {
-                Array arr = Array.CreateInstance(ft.GetElementType(), size);
-                for (int i = 0; i < size; i++) {
-                    arr.SetValue(Activator.CreateInstance(ft.GetElementType()), i);
+                f.SetValue(comp, placeholder(comp, ft, f.Name, depth, labelKey(key, 0)));
+            } else if (value == null) {
+                // Unity never leaves a serialized string, array, list or [Serializable] class null.
+                if (ft == typeof(string)) {
+                    f.SetValue(comp, "");
+                } else if (ft.IsArray) {
+                    arraySizes.TryGetValue(key, out size);
+                    Array arr = Array.CreateInstance(ft.GetElementType(), size);
+                    for (int i = 0; i < size && ft.GetElementType().IsClass; i++) {
+                        arr.SetValue(Activator.CreateInstance(ft.GetElementType()), i);
+                    }
+                    f.SetValue(comp, arr);
+                } else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
+                           || ft.IsClass && ft.IsSerializable && ft.Assembly == game && ft.GetConstructor(Type.EmptyTypes) != null) {
+                    f.SetValue(comp, Activator.CreateInstance(ft));
                 }
-                f.SetValue(comp, arr);
             }
         }
     }
 
     static bool isPlaceable(Type t)
     {
-        return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform)
-            && t != typeof(Component) && t != typeof(MonoBehaviour) && t != typeof(Behaviour));
+        return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Component) && t != typeof(MonoBehaviour) && t != typeof(Behaviour));
     }
 
-    static object placeholder(Component owner, Type type, string name, int depth)
+    static string labelKey(string key, int i)
+    {
+        return labelKeys.TryGetValue(key, out string[] keys) && i < keys.Length ? keys[i] : "";
+    }
+
+    static object placeholder(Component owner, Type type, string name, int depth, string text)
     {
         if (type != typeof(GameObject)) {
             foreach (GameObject live in Engine.AllGameObjects) {
@@ -165,13 +202,21 @@ public static partial class Scenes
         if (typeof(NetworkBehaviour).IsAssignableFrom(type) || typeof(ModuleBase).IsAssignableFrom(type)) {
             return null;
         }
-        bool isPrefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+        bool isPrefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || owner is Database;
         GameObject go = isPrefab ? Engine.NewPrefab(name) : new GameObject(name);
         if (!isPrefab) {
             go.transform.SetParent(owner.transform);
         }
-        if (type == typeof(GameObject)) {
-            return go;
+        if (name.IndexOf("button", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("btn", StringComparison.OrdinalIgnoreCase) >= 0) {
+            go.AddComponent<BoxCollider>();
+            child(go, "Background").AddComponent<UISprite>();
+            child(go, "Label").AddComponent<UILabel>().text = text;
+        }
+        if (type == typeof(GameObject) || type == typeof(Transform)) {
+            return type == typeof(Transform) ? go.transform : go;
+        }
+        if (type == typeof(InputField)) {
+            go.AddComponent<UnityEngine.UI.Image>();
         }
         Component c = go.AddComponent(type);
         fill(c, depth + 1);

@@ -16,7 +16,7 @@ public abstract class UITweener : MonoBehaviour
 
     void Update()
     {
-        time += Time.deltaTime;
+        time += Time.unscaledDeltaTime; // NGUI tweens ignore timeScale by default
         if (time < delay) return;
         float x = duration > 0f ? (time - delay) / duration : 1f;
         if (style == Style.Once && x >= 1f)

@@ -43,13 +43,6 @@ public class UILabel : UIWidget
             return new Vector2(w, h);
         }
     }
-
-    public Vector2 getLabelSize()
-    {
-        Vector2 r = relativeSize;
-        Vector3 s = transform.localScale;
-        return new Vector2(r.x * s.x, r.y * s.y);
-    }
 }
 
 public class UISprite : UIWidget

@@ -20,13 +20,23 @@ namespace UnityEngine
         // While a scene loads its objects are live but not awoken; FinishLoading wakes them in the script execution order.
         public static bool loading;
 
-        public static void FinishLoading(params Type[] order)
+        public static void FinishLoading()
         {
             loading = false;
             var list = new List<Component>(pending);
             pending.Clear();
-            int rank(Component c) { int i = Array.FindIndex(order, t => t.IsInstanceOfType(c)); return i < 0 ? order.Length : i; }
             foreach (var c in System.Linq.Enumerable.OrderBy(list, rank)) sync(c);
+        }
+
+        // The project's script execution order: behaviours of the late types run last, and those of the early types
+        // first, in that order, in every pass.
+        public static Type[] early = new Type[0], late = new Type[0];
+
+        static int rank(Component c)
+        {
+            if (Array.Exists(late, t => t.IsInstanceOfType(c))) return early.Length + 1;
+            int i = Array.FindIndex(early, t => t.IsInstanceOfType(c));
+            return i >= 0 ? i : early.Length;
         }
 
         internal sealed class Invocation { internal MonoBehaviour target; internal string method; internal float due, repeat; }
@@ -55,6 +65,11 @@ namespace UnityEngine
         // Objects and components made during a pass are appended, so walking by index up to the count at the start is safe.
         static void each(string message)
         {
+            for (int pass = 0; pass <= early.Length + 1; pass++) each(message, pass);
+        }
+
+        static void each(string message, int pass)
+        {
             for (int i = 0, n = all.Count; i < n; i++)
             {
                 var go = all[i];
@@ -62,7 +77,7 @@ namespace UnityEngine
                 for (int j = 0, m = go.comps.Count; j < m && j < go.comps.Count; j++)
                 {
                     var c = go.comps[j];
-                    if (c.destroyed || !c.onEnabled) continue;
+                    if (c.destroyed || !c.onEnabled || rank(c) != pass) continue;
                     if (!c.started) { c.started = true; send(c, "Start"); }
                     if (message != null && c.onEnabled) send(c, message);
                 }
