@@ -99,6 +99,7 @@ public class MenuUI : MyPanel
 
         getEvent(returnButton).onClick = onReturnBtnClick;
         getEvent(friendsButton).onClick = onFriendsBtnClick;
+        getEvent(changeNameButton).onClick = onChangeNameClick;
 
         setupUsername();
 
