@@ -90,6 +90,19 @@ public static class HostApp
             output.WriteLine("no object at " + path);
             return;
         }
+        if (go.GetComponent<UIPopupList>() || go.GetComponent<UISlider>()) {
+            // A popup list picks the item TEXT from its list, a slider moves to the value TEXT.
+            UIPopupList list = go.GetComponent<UIPopupList>();
+            if (list && !list.items.Contains(text)) {
+                output.WriteLine("no item " + text + " at " + path);
+            } else if (list) {
+                list.selection = text;
+            } else {
+                go.GetComponent<UISlider>().sliderValue = float.Parse(text, CultureInfo.InvariantCulture);
+            }
+            Frames(1);
+            return;
+        }
         InputField field = go.GetComponent<InputField>();
         Input.SetKey(KeyCode.Return, true);
         if (field) {
@@ -118,15 +131,16 @@ public static class HostApp
                 continue;
             }
             output.WriteLine("[" + panel.GetType().Name + "] " + pathOf(panel.transform));
-            foreach (UILabel label in panel.GetComponentsInChildren<UILabel>(false)) {
-                if (label.enabled && !string.IsNullOrEmpty(label.text) && label.GetComponentInParent_panel() == panel) {
-                    output.WriteLine("  " + pathOf(label.transform).Substring(pathOf(panel.transform).Length + 1) + ": " + label.text.Replace("\n", " | "));
+            foreach (Component label in panel.GetComponentsInChildren<Component>(false).Where(c => c is UILabel || c is Text)) {
+                string text = label is UILabel l ? l.text : ((Text)label).text;
+                if (((Behaviour)label).enabled && !string.IsNullOrEmpty(text) && label.GetComponentInParent_panel() == panel) {
+                    output.WriteLine("  " + pathOf(label.transform).Substring(pathOf(panel.transform).Length + 1) + ": " + text.Replace("\n", " | "));
                 }
             }
         }
     }
 
-    static UIBase GetComponentInParent_panel(this UILabel label)
+    static UIBase GetComponentInParent_panel(this Component label)
     {
         for (Transform t = label.transform; t; t = t.parent) {
             UIBase b = t.GetComponent<UIBase>();

@@ -26,12 +26,19 @@ public static partial class Scenes
         "WaitingPanel", "WarningUI"
     };
 
-    static readonly string[] awakePanels = { "BlackMask", "MenuUI", "WarningUI" };
+    static readonly string[] awakePanels = { "BlackMask", "MenuUI", "WarningUI", "SceneModeUI", "RoomListUI", "MultiCharUI", "RoomCharUI", "HeroUI",
+        "ItemCollectUI", "HeroPickUI", "KeySetUI", "EmotionSetUI", "OptionUI", "SingleCharUI", "MedalCollectUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
-        { "UIManager.cursorDataArr", 4 },
+        { "UIManager.cursorDataArr", 4 }, { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
+        { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length },
+    };
+
+    // The items that the scene lays out under a container field ("Class.field" -> their component and count).
+    static readonly Dictionary<string, (Type type, int count)> containerItems = new Dictionary<string, (Type, int)> {
+        { "KeySetUI.basicKeyGrid", (typeof(OCKeySet), 10) }, { "KeySetUI.bagKeyGrid", (typeof(OCKeySet), 6) }, { "KeySetUI.emoKeyGrid", (typeof(OCKeySet), 6) },
     };
 
     // The string keys that the scene's button labels hold ("Class.field", one per array element).
@@ -42,6 +49,7 @@ public static partial class Scenes
         { "MenuUI.returnButton", new[] { "str_menu_return" } }, { "MenuUI.friendsButton", new[] { "str_menu_friends" } },
         { "SceneModeUI.tutorBtn", new[] { "str_sceneMode_tutor" } }, { "SceneModeUI.singleModeBtn", new[] { "str_sceneMode_single" } },
         { "SceneModeUI.multiMatchBtn", new[] { "str_sceneMode_quickMatch" } }, { "SceneModeUI.multiRoomBtn", new[] { "str_sceneMode_roomList" } },
+        { "KeySetUI.continuBtn", new[] { "str_keySet_continue" } }, { "KeySetUI.resetBtn", new[] { "str_keySet_reset" } },
     };
 
     public static string dataDir
@@ -158,7 +166,11 @@ public static partial class Scenes
                 }
                 f.SetValue(comp, arr);
             } else if (isPlaceable(ft) && (value == null || (value is UnityEngine.Object o && !o))) {
-                f.SetValue(comp, placeholder(comp, ft, f.Name, depth, labelKey(key, 0)));
+                object p = placeholder(comp, ft, f.Name, depth, labelKey(key, 0));
+                f.SetValue(comp, p);
+                for (int i = 0; containerItems.TryGetValue(key, out var items) && i < items.count; i++) {
+                    fill(child(((Component)p).gameObject, items.type.Name + i).AddComponent(items.type), depth + 1);
+                }
             } else if (value == null) {
                 // Unity never leaves a serialized string, array, list or [Serializable] class null.
                 if (ft == typeof(string)) {
@@ -167,7 +179,7 @@ public static partial class Scenes
                     arraySizes.TryGetValue(key, out size);
                     Array arr = Array.CreateInstance(ft.GetElementType(), size);
                     for (int i = 0; i < size && ft.GetElementType().IsClass; i++) {
-                        arr.SetValue(Activator.CreateInstance(ft.GetElementType()), i);
+                        arr.SetValue(ft.GetElementType() == typeof(string) ? "" : Activator.CreateInstance(ft.GetElementType()), i);
                     }
                     f.SetValue(comp, arr);
                 } else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
@@ -207,7 +219,8 @@ public static partial class Scenes
         if (!isPrefab) {
             go.transform.SetParent(owner.transform);
         }
-        if (name.IndexOf("button", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("btn", StringComparison.OrdinalIgnoreCase) >= 0) {
+        if (name.IndexOf("button", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("btn", StringComparison.OrdinalIgnoreCase) >= 0
+            || type == typeof(UIPopupList)) {
             go.AddComponent<BoxCollider>();
             child(go, "Background").AddComponent<UISprite>();
             child(go, "Label").AddComponent<UILabel>().text = text;
@@ -219,6 +232,9 @@ public static partial class Scenes
             go.AddComponent<UnityEngine.UI.Image>();
         }
         Component c = go.AddComponent(type);
+        if (c is UIPopupList list) {
+            list.textLabel = go.GetComponentInChildren<UILabel>();
+        }
         fill(c, depth + 1);
         return c;
     }

@@ -62,12 +62,19 @@ public class UIPopupList : MonoBehaviour
 
     public List<string> items = new List<string>();
     public OnSelectionChange onSelectionChange;
+    public UILabel textLabel;
     string sel;
 
     public string selection
     {
         get { return sel; }
-        set { if (sel != value) { sel = value; if (onSelectionChange != null) onSelectionChange(value); } }
+        set
+        {
+            if (sel == value) return;
+            sel = value;
+            if (textLabel != null) textLabel.text = value;
+            if (onSelectionChange != null) onSelectionChange(value);
+        }
     }
 }
 

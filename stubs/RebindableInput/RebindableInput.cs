@@ -16,7 +16,7 @@ public class RebindableAxis
     public KeyCode axisNeg;
 }
 
-// On the "Rebindable Manager" object.
+// On the "Rebindable Manager" object, which keeps itself across scenes.
 public class RebindableData : MonoBehaviour
 {
     internal static RebindableData current;
@@ -34,6 +34,7 @@ public class RebindableData : MonoBehaviour
     void Awake()
     {
         current = this;
+        DontDestroyOnLoad(gameObject);
         ActivateDefaultKeys();
         ActivateDefaultAxes();
         foreach (RebindableKey k in keys) k.input = (KeyCode)PlayerPrefs.GetInt("rebind_" + k.inputName, (int)k.input);

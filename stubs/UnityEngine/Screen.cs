@@ -9,14 +9,24 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; set; }
+        // The player keeps the screen settings in PlayerPrefs and starts with them.
+        public static int width => PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280);
+        public static int height => PlayerPrefs.GetInt("Screenmanager Resolution Height", 720);
+        public static bool fullScreen
+        {
+            get => PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 0) == 1;
+            set => PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", value ? 1 : 0);
+        }
         public static Resolution[] resolutions => new[] {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
             new Resolution { width = 1600, height = 900, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full)
+        {
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
+            fullScreen = full;
+        }
     }
 
     public enum CursorMode { Auto, ForceSoftware }
