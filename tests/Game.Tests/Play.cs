@@ -13,6 +13,12 @@ public static class Play
         string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(home);
         Environment.SetEnvironmentVariable("HOME", home);
+        return Restart(lines);
+    }
+
+    // Starts the program again in the same home folder.
+    public static string Restart(params string[] lines)
+    {
         // A new program start: nothing that an earlier boot in this process left to invoke may run.
         ((System.Collections.IList)typeof(InvokeManager).GetField("entryList", System.Reflection.BindingFlags.NonPublic
             | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
