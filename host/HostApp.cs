@@ -58,15 +58,20 @@ public static class HostApp
         return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
     }
 
+    // A part "name#N" is the N-th (from 0) of the children with that name, e.g. the copies that a list instantiates.
     public static GameObject find(string path)
     {
-        string[] names = path.Split('/');
-        foreach (GameObject go in Engine.AllGameObjects.ToList()) {
-            if (go && go.transform.parent == null && go.name == names[0]) {
-                Transform t = names.Length > 1 ? go.transform.Find(string.Join("/", names.Skip(1))) : go.transform;
-                if (t) {
-                    return t.gameObject;
-                }
+        Transform t = find(Engine.AllGameObjects.Where(g => g.transform.parent == null).Select(g => g.transform).ToList(), path.Split('/'), 0);
+        return t ? t.gameObject : null;
+    }
+
+    static Transform find(System.Collections.Generic.List<Transform> level, string[] parts, int i)
+    {
+        string[] p = parts[i].Split('#');
+        foreach (Transform t in level.Where(c => c && c.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) : 0).Take(p.Length > 1 ? 1 : int.MaxValue)) {
+            Transform found = i == parts.Length - 1 ? t : find(Enumerable.Range(0, t.childCount).Select(t.GetChild).ToList(), parts, i + 1);
+            if (found) {
+                return found;
             }
         }
         return null;

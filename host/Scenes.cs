@@ -26,12 +26,23 @@ public static partial class Scenes
         "WaitingPanel", "WarningUI"
     };
 
-    static readonly string[] awakePanels = { "BlackMask", "MenuUI", "WarningUI" };
+    static readonly string[] awakePanels = { "BlackMask", "MenuUI", "WarningUI", "HeroPickUI", "RoomCharUI", "SingleCharUI", "StartCountDownUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
-        { "UIManager.cursorDataArr", 4 },
+        { "UIManager.cursorDataArr", 4 }, { "RoomCharUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 },
+    };
+
+    // Inspector values of the placeholders that fields hold ("Class.field" -> field name, value, ...).
+    static readonly Dictionary<string, object[]> fieldValues = new Dictionary<string, object[]> {
+        { "CreateRoomUI.memberArrowField", new object[] { "minValue", 2, "maxValue", 6 } },
+        { "CreateRoomUI.roundArrowField", new object[] { "minValue", 1, "maxValue", 5 } },
+    };
+
+    // UnityEvents wired in the inspector: the InputField at "Class.field" ends its edit into the owner's method.
+    static readonly Dictionary<string, string> endEditCalls = new Dictionary<string, string> {
+        { "RoomCharUI.inputField", "onEndEdit" }, { "InGameChatUI.inputField", "onEndEdit" },
     };
 
     // The string keys that the scene's button labels hold ("Class.field", one per array element).
@@ -42,6 +53,11 @@ public static partial class Scenes
         { "MenuUI.returnButton", new[] { "str_menu_return" } }, { "MenuUI.friendsButton", new[] { "str_menu_friends" } },
         { "SceneModeUI.tutorBtn", new[] { "str_sceneMode_tutor" } }, { "SceneModeUI.singleModeBtn", new[] { "str_sceneMode_single" } },
         { "SceneModeUI.multiMatchBtn", new[] { "str_sceneMode_quickMatch" } }, { "SceneModeUI.multiRoomBtn", new[] { "str_sceneMode_roomList" } },
+        { "RoomListUI.refreshBtn", new[] { "str_roomList_refresh" } }, { "RoomListUI.createRoomBtn", new[] { "str_roomList_create" } },
+        { "RoomListUI.joinBtn", new[] { "str_roomList_join" } }, { "CreateRoomUI.confirmButton", new[] { "str_createRoom_confirm" } },
+        { "RoomCharUI.confirmButton", new[] { "str_room_ready" } }, { "RoomCharUI.forceStartBtn", new[] { "str_room_start" } },
+        { "RoomCharUI.addRobotBtn", new[] { "str_room_addRobot" } }, { "SingleCharUI.startBtn", new[] { "str_single_start" } },
+        { "SingleCharUI.aiLevelBtn0", new[] { "str_single_aiEasy" } }, { "SingleCharUI.aiLevelBtn1", new[] { "str_single_aiHard" } },
     };
 
     public static string dataDir
@@ -159,6 +175,14 @@ public static partial class Scenes
                 f.SetValue(comp, arr);
             } else if (isPlaceable(ft) && (value == null || (value is UnityEngine.Object o && !o))) {
                 f.SetValue(comp, placeholder(comp, ft, f.Name, depth, labelKey(key, 0)));
+                if (endEditCalls.TryGetValue(key, out string method)) {
+                    ((InputField)f.GetValue(comp)).onEndEdit.AddListener((UnityEngine.Events.UnityAction<string>)Delegate.CreateDelegate(
+                        typeof(UnityEngine.Events.UnityAction<string>), comp, method));
+                }
+                for (int i = 0; fieldValues.TryGetValue(key, out object[] vals) && i < vals.Length; i += 2) {
+                    object target = f.GetValue(comp);
+                    target.GetType().GetField((string)vals[i]).SetValue(target, vals[i + 1]);
+                }
             } else if (value == null) {
                 // Unity never leaves a serialized string, array, list or [Serializable] class null.
                 if (ft == typeof(string)) {
@@ -217,6 +241,8 @@ public static partial class Scenes
         }
         if (type == typeof(InputField)) {
             go.AddComponent<UnityEngine.UI.Image>();
+        } else if (type == typeof(UITextList)) {
+            go.AddComponent<UILabel>();
         }
         Component c = go.AddComponent(type);
         fill(c, depth + 1);

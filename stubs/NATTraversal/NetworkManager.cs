@@ -9,8 +9,9 @@ namespace NATTraversal
     public class NATHelper
     {
         public ulong guid = (ulong)new Random().NextInt64(1, long.MaxValue);
+        internal bool punching;
         public void stopPortForwarding() { }
-        public void StopPunchingThrough() { }
+        public void StopPunchingThrough() { punching = false; }
     }
 
     public class NetworkManager : UnityEngine.Networking.NetworkManager
@@ -27,12 +28,27 @@ namespace NATTraversal
             if (callback != null) callback(new CreateMatchResponse { success = ok, address = hostExternalIP, port = networkPort });
         }
 
-        // There is no real host to reach: the joining client is "connected" in this process only (NetworkClient.active,
-        // OnClientConnect, so the lobby shows its room page); no player or room state comes from the host.
+        // There is no real host to reach: after a second of "punching through" the joining client is connected in this
+        // process only (NetworkClient.active, OnClientConnect, so the lobby shows its room page); no player or room state
+        // comes from the host. If NAT_PUNCH names a RakNet error (e.g. ID_NAT_PUNCHTHROUGH_FAILED), the punch fails with it.
         public void StartClientAll(string publicIP, string internalIP, ulong guid)
         {
             networkAddress = publicIP;
-            NetworkConnection conn = new NetworkConnection { connectionId = 1, address = publicIP };
+            natHelper.punching = true;
+            Invoke("punched", 1f);
+        }
+
+        void punched()
+        {
+            if (!natHelper.punching) return;
+            natHelper.punching = false;
+            string error = Environment.GetEnvironmentVariable("NAT_PUNCH");
+            if (!string.IsNullOrEmpty(error))
+            {
+                UnityEngine.Debug.LogError("NAT punch-through to " + networkAddress + " failed: " + error);
+                return;
+            }
+            NetworkConnection conn = new NetworkConnection { connectionId = 1, address = networkAddress };
             client = new NetworkClient { connection = conn };
             NetworkClient.active = isNetworkActive = true;
             OnStartClient(client);

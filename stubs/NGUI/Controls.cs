@@ -96,11 +96,19 @@ public class UIScrollBar : MonoBehaviour
 
 public class UITextList : MonoBehaviour
 {
+    public UILabel textLabel;
     public List<string> lines = new List<string>();
 
-    public void Add(string text) { lines.Add(text); }
+    public void Add(string text) { lines.Add(text); show(); }
 
-    public void Clear() { lines.Clear(); }
+    public void Clear() { lines.Clear(); show(); }
+
+    // As NGUI's does, the list writes its lines into its label (its own or a child's when none is set).
+    void show()
+    {
+        if (textLabel == null) textLabel = GetComponentInChildren<UILabel>();
+        if (textLabel != null) textLabel.text = string.Join("\n", lines);
+    }
 }
 
 public class UISpriteAnimation : MonoBehaviour

@@ -30,7 +30,8 @@ namespace Steamworks
         static CSteamID makeID()
         {
             uint h = 2166136261;
-            foreach (char c in Environment.UserName) h = (h ^ c) * 16777619;
+            // One account per process, so that two processes of one OS user are two lobby members.
+            foreach (char c in Environment.UserName + Environment.ProcessId) h = (h ^ c) * 16777619;
             return new CSteamID(76561197960265728UL + h);
         }
 
