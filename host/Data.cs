@@ -1,6 +1,7 @@
 // Stands in for the Database object's inspector values: the data/ tables as TextAssets, the data containers and the
 // prefabs that the editor assigned (blank placeholders).
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -21,12 +22,15 @@ public static partial class Scenes
 
         db.dataInsTemp = ScriptableObject.CreateInstance<DataInsTemp>();
         db.entityDataContainer = ScriptableObject.CreateInstance<EntityDataContainer>();
-        db.entityDataContainer.prefabList = entityPrefabs();
+        setupPlayPrefabs(db);
         db.heroDataContainer = ScriptableObject.CreateInstance<HeroDataContainer>();
-        Array heroes = Enum.GetValues(typeof(Hero));
+        // The heroes that the hero table holds (the first ones of the enum).
+        Hero[] heroes = Enum.GetValues(typeof(Hero)).Cast<Hero>().Where(h => Array.IndexOf(db.heroDataTable.text.Split('\n'), "hero\t" + h) >= 0).ToArray();
         db.heroDataContainer.dataArr = new HeroData[heroes.Length];
         foreach (Hero hero in heroes) {
-            db.heroDataContainer.dataArr[(int)hero] = new HeroData { hero = hero, prefab = heroModel(hero.ToString()) };
+            db.heroDataContainer.dataArr[(int)hero] = new HeroData {
+                hero = hero, prefab = heroModel(hero.ToString()), headImg = new Sprite { name = "head_" + hero }
+            };
         }
         db.soundDataList = ScriptableObject.CreateInstance<SoundDataList>();
         db.soundDataList.clipList = new AudioClip[0];

@@ -114,7 +114,8 @@ public static class HostApp
             return;
         }
         foreach (UIBase panel in ui.GetComponentsInChildren<UIBase>(false)) {
-            if (!(panel is MyPanel) && !(panel.transform.parent == ui.transform)) {
+            UIPanel uiPanel = panel.GetComponent<UIPanel>();
+            if (!(panel is MyPanel) && !(panel.transform.parent == ui.transform) || uiPanel && uiPanel.alpha == 0) {
                 continue;
             }
             output.WriteLine("[" + panel.GetType().Name + "] " + pathOf(panel.transform));

@@ -1,21 +1,132 @@
 // Stands in for PlayScene and the entity and hero prefabs that the editor assigned (blank placeholders).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Networking;
 
 public static partial class Scenes
 {
-    static List<EntityData> entityPrefabs()
+    // The modules on the MyGameBehaviour object, which MyGame.awake gathers.
+    static readonly Type[] gameModules = {
+        typeof(RuleModule), typeof(BuffModule), typeof(MapModule), typeof(MapLevel), typeof(BattleModule), typeof(MyWorld),
+        typeof(EntityFactory), typeof(StoreModule), typeof(MedalModule), typeof(PathFindingModule), typeof(EntityBornModule),
+        typeof(PrepareModule), typeof(FootprintModule), typeof(CastTargetSelector), typeof(TutorLevel), typeof(SelectModule),
+        typeof(IconDragModule), typeof(ItemModule), typeof(ItemUsageModule), typeof(ViewModule), typeof(CompassModule),
+        typeof(ShadowMaskModule)
+    };
+
+    // Every entity kind the data names, with the entity and view components the code gets from its prefab.
+    static readonly (string kinds, Type[] types)[] entityKinds = {
+        ("player", new[] { typeof(Robot), typeof(PlayerView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("bullet", new[] { typeof(Bullet), typeof(BulletView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("storageBox", new[] { typeof(StorageBox), typeof(NormalObjectView), typeof(BoxCollider2D) }),
+        ("jellyFish mouse mouseGold", new[] { typeof(Jellyfish), typeof(JellyfishView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("stageDoor", new[] { typeof(Door), typeof(DoorView), typeof(BoxCollider2D) }),
+        ("teleport_forest teleport_ice teleport_rock teleport_last", new[] { typeof(TeleportBackShop) }),
+        ("dummyTip_ReadLineR", new[] { typeof(DummyTip) }),
+        ("lifts", new[] { typeof(Lifts), typeof(LiftsView) }),
+    };
+
+    // The Database's entity list and the prefabs it hands to the in-game code.
+    static void setupPlayPrefabs(Database db)
     {
-        return new List<EntityData>();
+        List<EntityData> list = new List<EntityData>();
+        foreach (var (kinds, types) in entityKinds) {
+            foreach (string kind in kinds.Split(' ')) {
+                list.Add(new EntityData { kindID = kind, prefab = entityPrefab(kind, types) });
+            }
+        }
+        db.entityDataContainer.prefabList = list;
+        db.stuffIconPrefab = entityPrefab("stuffIcon", new[] { typeof(StuffItem), typeof(StuffItemView) });
+        GameObject area = prefab("attackArea", typeof(AttackArea));
+        area.AddComponent<CircleCollider2D>().isTrigger = true;
+        db.attackArea = area.GetComponent<AttackArea>();
+        db.damageText = textPrefab("damageText");
+        db.awardText = textPrefab("awardText");
+        db.heroEffect = Engine.NewPrefab("heroEffect");
+        child(db.heroEffect, "IceFreeze");
+        fill(child(db.heroEffect, "headHint").AddComponent<HeadHintControl>(), 0);
+        fill(child(db.heroEffect, "speedBlur").AddComponent<MyBlurEffect>(), 0);
+        fill(child(db.heroEffect, "bigBlur").AddComponent<MyBlurEffect>(), 0);
+        db.heroEffect.GetComponentInChildren<MyBlurEffect>(true).isAddSpeedBlurMode = true;
     }
 
+    static GameObject entityPrefab(string kind, Type[] types)
+    {
+        GameObject go = prefab(kind, new[] { typeof(NetworkIdentity) }.Concat(types).ToArray());
+        foreach (ColliderListener coll in go.GetComponentsInChildren<ColliderListener>(true)) {
+            coll.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+        }
+        return go;
+    }
+
+    static DamageText textPrefab(string name)
+    {
+        GameObject go = Engine.NewPrefab(name);
+        child(go, "text").AddComponent<TextMesh>();
+        return go.AddComponent<DamageText>();
+    }
+
+    // A hero model: the animator and one sprite per direction (down, right, up).
     static GameObject heroModel(string name)
     {
-        return Engine.NewPrefab(name);
+        GameObject go = Engine.NewPrefab(name);
+        go.AddComponent<Animator>();
+        go.AddComponent<CharacterAnimAdapter>().sprites = new[] { "down", "right", "up" }.Select(d => child(go, d).AddComponent<SpriteRenderer>()).ToArray();
+        return go;
     }
 
     public static void buildPlay()
     {
-        fillScene();
+        GameObject game = new GameObject("MyGame");
+        game.AddComponent<NetworkIdentity>();
+        game.AddComponent<MyGameBehaviour>();
+        foreach (Type t in gameModules) {
+            game.AddComponent(t);
+        }
+
+        GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        cam.AddComponent<CamController>();
+        cam.AddComponent<CameraFollow>();
+
+        List<GameObject> roots = new List<GameObject> { game, cam, new GameObject("MyWorld") };
+        new GameObject("Rebindable Manager").AddComponent<RebindableData>();
+        foreach (var (name, reference) in new[] { ("Wall", Map.WALL), ("Ground", Map.ICE | Map.GRASS | Map.ROCK | Map.WOOD | Map.TILE) }) {
+            WallTile tile = new GameObject(name).AddComponent<WallTile>();
+            tile.referenceIndex = reference;
+            tile.wallTex = new[] { new Texture2D(72, 68), new Texture2D(72, 68), new Texture2D(72, 68) };
+            roots.Add(tile.gameObject);
+        }
+        LavaPlane top = meshPlane<LavaPlane>(null, "LavaTop", Map.LAVA);
+        top.isTop = true;
+        game.GetComponent<MapModule>().lavaTop = top;
+        roots.Add(top.gameObject);
+        GameObject floor = new GameObject("FloorLayer");
+        roots.Add(floor);
+        foreach (var (name, reference) in new[] { ("Lava", Map.LAVA), ("Ice", Map.ICE), ("Grass", Map.GRASS), ("Rock", Map.ROCK), ("Wood", Map.WOOD), ("Tile", Map.TILE) }) {
+            if (reference == Map.LAVA) {
+                meshPlane<LavaPlane>(floor, name, reference);
+            } else {
+                meshPlane<FloorPlane>(floor, name, reference);
+            }
+        }
+        foreach (GameObject root in roots) {
+            foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true)) {
+                fill(mb, 0);
+            }
+        }
+    }
+
+    static T meshPlane<T>(GameObject parent, string name, int reference) where T : FloorPlane
+    {
+        GameObject go = parent ? child(parent, name) : new GameObject(name);
+        go.AddComponent<MeshFilter>();
+        go.AddComponent<MeshRenderer>();
+        T plane = go.AddComponent<T>();
+        plane.referenceIndex = (byte)reference;
+        plane.texture = new Texture2D(80, 80);
+        return plane;
     }
 }

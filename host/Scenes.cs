@@ -26,13 +26,25 @@ public static partial class Scenes
         "WaitingPanel", "WarningUI"
     };
 
-    static readonly string[] awakePanels = { "BlackMask", "MenuUI", "WarningUI" };
+    // Those that the code calls before it first shows them: the menu's, and the in-game ones that get onGameStart/onGameEnd.
+    static readonly string[] awakePanels = {
+        "BlackMask", "MenuUI", "WarningUI", "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI",
+        "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "RoomCharUI", "StoreUI"
+    };
+
+    // Those that the scene holds shown but see-through (panel alpha 0) until the code first uses them.
+    static readonly string[] shownPanels = { "RoundResultUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
-        { "UIManager.cursorDataArr", 4 },
+        { "UIManager.cursorDataArr", 4 }, { "WallView.srArr", 4 }, { "FinalResultUI.heroSlots0", 4 }, { "FinalResultUI.heroSlots1", 4 },
+        { "RankSlot.rankColor", 4 }, { "EntityStateBar.skillSpot", 4 }, { "EntityStateBar.skillStateColor", 3 },
+        { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
     };
+
+    // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs.
+    static readonly string[] unsetFields = { "Entity.myRigidbody2D", "Creature.atkArea" };
 
     // The string keys that the scene's button labels hold ("Class.field", one per array element).
     static readonly Dictionary<string, string[]> labelKeys = new Dictionary<string, string[]> {
@@ -87,7 +99,7 @@ public static partial class Scenes
 
         new GameObject("MyApp").AddComponent<MyAppBehaviour>().net = net;
         fillScene();
-        Engine.early = new[] { typeof(Database), typeof(MyAppBehaviour), typeof(ModuleBase) };
+        Engine.early = new[] { typeof(Database), typeof(MyAppBehaviour), typeof(ModuleBase), typeof(MyGameBehaviour) };
         Engine.late = new[] { typeof(UIManager) };
         Engine.FinishLoading();
     }
@@ -96,11 +108,12 @@ public static partial class Scenes
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(ui.transform);
-        go.AddComponent<UIPanel>();
+        bool shown = Array.IndexOf(shownPanels, name) >= 0;
+        go.AddComponent<UIPanel>().alpha = shown ? 0 : 1;
         // A hidden panel waits inactive, its isShow off, until the code first shows it; those that the code calls
         // before showing them are awake from the start.
-        ((UIBase)go.AddComponent(game.GetType(type))).isShow = name == "BlackMask";
-        go.SetActive(Array.IndexOf(awakePanels, name) >= 0);
+        ((UIBase)go.AddComponent(game.GetType(type))).isShow = name == "BlackMask" || shown;
+        go.SetActive(shown || Array.IndexOf(awakePanels, name) >= 0);
     }
 
     public static void buildLobby()
@@ -150,6 +163,9 @@ public static partial class Scenes
             Type ft = f.FieldType;
             object value = f.GetValue(comp);
             string key = f.DeclaringType.Name + "." + f.Name;
+            if (Array.IndexOf(unsetFields, key) >= 0) {
+                continue;
+            }
             if (ft.IsArray && isPlaceable(ft.GetElementType()) && arraySizes.TryGetValue(key, out int size)
                 && (value == null || ((Array)value).Length == 0)) {
                 Array arr = Array.CreateInstance(ft.GetElementType(), size);
@@ -163,7 +179,7 @@ public static partial class Scenes
                 // Unity never leaves a serialized string, array, list or [Serializable] class null.
                 if (ft == typeof(string)) {
                     f.SetValue(comp, "");
-                } else if (ft.IsArray) {
+                } else if (ft.IsArray && ft.GetArrayRank() == 1) {
                     arraySizes.TryGetValue(key, out size);
                     Array arr = Array.CreateInstance(ft.GetElementType(), size);
                     for (int i = 0; i < size && ft.GetElementType().IsClass; i++) {
