@@ -44,6 +44,25 @@ public class LobbyTests
         return lobby.roomInfoList.Find(r => r.name == name).lobbyInfo.steamPlayerCount;
     }
 
+    static readonly string[] startSingle = { "frames 120", "click UI/WarningUI/cancelButton", "click UI/MenuUI/mainButtons0",
+        "click UI/SceneModeUI/singleModeBtn", "frames 2", "click UI/SingleCharUI/aiLevelBtn1", "click UI/SingleCharUI/playerCount6",
+        "click UI/SingleCharUI/startBtn", "frames 60" };
+
+    [Fact]
+    public void SinglePlayerLoadsPlaySceneWithOneHumanAndRobots()
+    {
+        string output = Play.Boot(startSingle.Append("screen").ToArray());
+        Assert.DoesNotContain("[error]", output);
+        Assert.Equal("PlayScene", SceneManager.GetActiveScene().name);
+        Assert.True(NetworkServer.active && NetworkServer.dontListen);
+        Assert.Contains("[InGameChatUI] UI/InGameChatUI", output);
+        PlayerInfo[] players = MyApp.instance.myGame.playerInfos;
+        Assert.Equal(lobby.singlePlayerCount, players.Length);
+        Assert.Equal(6, players.Length);
+        Assert.Equal(new[] { me }, players.Where(p => !p.isRobot).Select(p => p.userName));
+        Assert.Equal(1, lobby.singleAILevel);
+    }
+
     [Fact]
     public void CreateRoomShowsTheHostFirstAndOffersTheSettingsAgain()
     {
@@ -163,6 +182,15 @@ public class LobbyTests
         Assert.Contains("chatContent: " + me + " : hello there\n", output.Replace("\r", ""));
         Assert.Equal(new[] { me + " : hello there" }, MyApp.instance.ui.getUI<InGameChatUI>().textList.lines);
         Assert.Equal("", field.text);
+    }
+
+    [Fact]
+    public void MatchChatTakesEnterAndShowsTheLine()
+    {
+        Play.Boot(startSingle);
+        Play.Input("key Return");
+        Assert.Same(MyApp.instance.ui.getUI<InGameChatUI>().inputField.gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.Contains("textList: " + me + " : gl hf", Play.Input("type UI/InGameChatUI/inputField gl hf", "screen"));
     }
 
     [Fact]
