@@ -169,6 +169,7 @@ public class LobbyTests
         Assert.Contains("label: Starting in 2", output);
         Play.Input("frames 190");
         Assert.Equal("PlayScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(new[] { false, true }, MyApp.instance.myGame.playerInfos.Select(p => p.isRobot));
     }
 
     [Fact]
