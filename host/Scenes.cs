@@ -26,13 +26,25 @@ public static partial class Scenes
         "WaitingPanel", "WarningUI"
     };
 
-    static readonly string[] awakePanels = { "BlackMask", "MenuUI", "WarningUI", "SceneModeUI", "RoomListUI", "MultiCharUI", "RoomCharUI", "HeroUI",
-        "ItemCollectUI", "HeroPickUI", "KeySetUI", "EmotionSetUI", "OptionUI", "SingleCharUI", "MedalCollectUI" };
+    // Those that the code calls before it first shows them: the menu's pages, and the in-game ones that get
+    // onGameStart/onGameEnd.
+    static readonly string[] awakePanels = {
+        "BlackMask", "MenuUI", "WarningUI", "SceneModeUI", "RoomListUI", "MultiCharUI", "RoomCharUI", "HeroUI", "ItemCollectUI",
+        "HeroPickUI", "KeySetUI", "EmotionSetUI", "OptionUI", "SingleCharUI", "MedalCollectUI", "StartCountDownUI",
+        "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI", "FinalResultUI", "FragmentTipUI", "TutorUI",
+        "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "StoreUI"
+    };
+
+    // Those that the scene holds shown but see-through (panel alpha 0) until the code first uses them.
+    static readonly string[] shownPanels = { "RoundResultUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
-        { "UIManager.cursorDataArr", 4 }, { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
+        { "UIManager.cursorDataArr", 4 }, { "WallView.srArr", 4 }, { "FinalResultUI.heroSlots0", 4 }, { "FinalResultUI.heroSlots1", 4 },
+        { "RankSlot.rankColor", 4 }, { "EntityStateBar.skillSpot", 4 }, { "EntityStateBar.skillStateColor", 3 },
+        { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
+        { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
         { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length },
     };
 
@@ -40,6 +52,20 @@ public static partial class Scenes
     static readonly Dictionary<string, (Type type, int count)> containerItems = new Dictionary<string, (Type, int)> {
         { "KeySetUI.basicKeyGrid", (typeof(OCKeySet), 10) }, { "KeySetUI.bagKeyGrid", (typeof(OCKeySet), 6) }, { "KeySetUI.emoKeyGrid", (typeof(OCKeySet), 6) },
     };
+
+    // Inspector values of the placeholders that fields hold ("Class.field" -> field name, value, ...).
+    static readonly Dictionary<string, object[]> fieldValues = new Dictionary<string, object[]> {
+        { "CreateRoomUI.memberArrowField", new object[] { "minValue", 2, "maxValue", 6 } },
+        { "CreateRoomUI.roundArrowField", new object[] { "minValue", 1, "maxValue", 5 } },
+    };
+
+    // UnityEvents wired in the inspector: the InputField at "Class.field" ends its edit into the owner's method.
+    static readonly Dictionary<string, string> endEditCalls = new Dictionary<string, string> {
+        { "RoomCharUI.inputField", "onEndEdit" }, { "InGameChatUI.inputField", "onEndEdit" },
+    };
+
+    // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs.
+    static readonly string[] unsetFields = { "Entity.myRigidbody2D", "Creature.atkArea" };
 
     // The string keys that the scene's button labels hold ("Class.field", one per array element).
     static readonly Dictionary<string, string[]> labelKeys = new Dictionary<string, string[]> {
@@ -50,6 +76,11 @@ public static partial class Scenes
         { "SceneModeUI.tutorBtn", new[] { "str_sceneMode_tutor" } }, { "SceneModeUI.singleModeBtn", new[] { "str_sceneMode_single" } },
         { "SceneModeUI.multiMatchBtn", new[] { "str_sceneMode_quickMatch" } }, { "SceneModeUI.multiRoomBtn", new[] { "str_sceneMode_roomList" } },
         { "KeySetUI.continuBtn", new[] { "str_keySet_continue" } }, { "KeySetUI.resetBtn", new[] { "str_keySet_reset" } },
+        { "RoomListUI.refreshBtn", new[] { "str_roomList_refresh" } }, { "RoomListUI.createRoomBtn", new[] { "str_roomList_create" } },
+        { "RoomListUI.joinBtn", new[] { "str_roomList_join" } }, { "CreateRoomUI.confirmButton", new[] { "str_createRoom_confirm" } },
+        { "RoomCharUI.confirmButton", new[] { "str_room_ready" } }, { "RoomCharUI.forceStartBtn", new[] { "str_room_start" } },
+        { "RoomCharUI.addRobotBtn", new[] { "str_room_addRobot" } }, { "SingleCharUI.startBtn", new[] { "str_single_start" } },
+        { "SingleCharUI.aiLevelBtn0", new[] { "str_single_aiEasy" } }, { "SingleCharUI.aiLevelBtn1", new[] { "str_single_aiHard" } },
     };
 
     public static string dataDir
@@ -95,7 +126,7 @@ public static partial class Scenes
 
         new GameObject("MyApp").AddComponent<MyAppBehaviour>().net = net;
         fillScene();
-        Engine.early = new[] { typeof(Database), typeof(MyAppBehaviour), typeof(ModuleBase) };
+        Engine.early = new[] { typeof(Database), typeof(MyAppBehaviour), typeof(ModuleBase), typeof(MyGameBehaviour) };
         Engine.late = new[] { typeof(UIManager) };
         Engine.FinishLoading();
     }
@@ -104,11 +135,12 @@ public static partial class Scenes
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(ui.transform);
-        go.AddComponent<UIPanel>();
+        bool shown = Array.IndexOf(shownPanels, name) >= 0;
+        go.AddComponent<UIPanel>().alpha = shown ? 0 : 1;
         // A hidden panel waits inactive, its isShow off, until the code first shows it; those that the code calls
         // before showing them are awake from the start.
-        ((UIBase)go.AddComponent(game.GetType(type))).isShow = name == "BlackMask";
-        go.SetActive(Array.IndexOf(awakePanels, name) >= 0);
+        ((UIBase)go.AddComponent(game.GetType(type))).isShow = name == "BlackMask" || shown;
+        go.SetActive(shown || Array.IndexOf(awakePanels, name) >= 0);
     }
 
     public static void buildLobby()
@@ -158,6 +190,9 @@ public static partial class Scenes
             Type ft = f.FieldType;
             object value = f.GetValue(comp);
             string key = f.DeclaringType.Name + "." + f.Name;
+            if (Array.IndexOf(unsetFields, key) >= 0) {
+                continue;
+            }
             if (ft.IsArray && isPlaceable(ft.GetElementType()) && arraySizes.TryGetValue(key, out int size)
                 && (value == null || ((Array)value).Length == 0)) {
                 Array arr = Array.CreateInstance(ft.GetElementType(), size);
@@ -171,11 +206,18 @@ public static partial class Scenes
                 for (int i = 0; containerItems.TryGetValue(key, out var items) && i < items.count; i++) {
                     fill(child(((Component)p).gameObject, items.type.Name + i).AddComponent(items.type), depth + 1);
                 }
+                if (endEditCalls.TryGetValue(key, out string method)) {
+                    ((InputField)p).onEndEdit.AddListener((UnityEngine.Events.UnityAction<string>)Delegate.CreateDelegate(
+                        typeof(UnityEngine.Events.UnityAction<string>), comp, method));
+                }
+                for (int i = 0; fieldValues.TryGetValue(key, out object[] vals) && i < vals.Length; i += 2) {
+                    p.GetType().GetField((string)vals[i]).SetValue(p, vals[i + 1]);
+                }
             } else if (value == null) {
                 // Unity never leaves a serialized string, array, list or [Serializable] class null.
                 if (ft == typeof(string)) {
                     f.SetValue(comp, "");
-                } else if (ft.IsArray) {
+                } else if (ft.IsArray && ft.GetArrayRank() == 1) {
                     arraySizes.TryGetValue(key, out size);
                     Array arr = Array.CreateInstance(ft.GetElementType(), size);
                     for (int i = 0; i < size && ft.GetElementType().IsClass; i++) {
@@ -230,6 +272,8 @@ public static partial class Scenes
         }
         if (type == typeof(InputField)) {
             go.AddComponent<UnityEngine.UI.Image>();
+        } else if (type == typeof(UITextList)) {
+            go.AddComponent<UILabel>();
         }
         Component c = go.AddComponent(type);
         if (c is UIPopupList list) {
