@@ -10,7 +10,6 @@ namespace UnityEngine
         public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
         public void Encapsulate(Vector3 p)
         {
             Vector3 lo = min, hi = max;
@@ -33,7 +32,6 @@ namespace UnityEngine
             }
             return true;
         }
-        public override string ToString() => "Center: " + center + ", Extents: " + extents;
     }
 
     public struct Ray

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int b) => down.Contains(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => up.Contains(KeyCode.Mouse0 + b);
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
 
         // Engine-facing: the host sets device state, the engine ends each frame.
         public static void SetKey(KeyCode k, bool isDown)
