@@ -25,8 +25,18 @@ public static partial class Scenes
         ("stageDoor", new[] { typeof(Door), typeof(DoorView), typeof(BoxCollider2D) }),
         ("teleport_forest teleport_ice teleport_rock teleport_last", new[] { typeof(TeleportBackShop) }),
         ("dummyTip_ReadLineR", new[] { typeof(DummyTip) }),
-        ("lifts", new[] { typeof(Lifts), typeof(LiftsView) }),
+        ("teleportDoorPos", new[] { typeof(Lifts), typeof(LiftsView) }),
+        ("altar", new[] { typeof(Altar), typeof(AltarView) }),
     };
+
+    // Effects the data names (hit effects): plain objects placed in the world.
+    const string effectKinds = "hit_normal hit_water";
+
+    // Creatures whose view finds its animated model among the prefab's children.
+    static readonly Type[] modelViews = { typeof(JellyfishView) };
+
+    // Trigger radii of the prefabs' listening areas (the lift takes the whole party).
+    static readonly Dictionary<string, float> triggerRadius = new Dictionary<string, float> { { "teleportDoorPos", 2.5f }, { "altar", 1f } };
 
     // The Database's entity list and the prefabs it hands to the in-game code.
     static void setupPlayPrefabs(Database db)
@@ -36,6 +46,9 @@ public static partial class Scenes
             foreach (string kind in kinds.Split(' ')) {
                 list.Add(new EntityData { kindID = kind, prefab = entityPrefab(kind, types) });
             }
+        }
+        foreach (string kind in effectKinds.Split(' ')) {
+            list.Add(new EntityData { kindID = kind, prefab = Engine.NewPrefab(kind) });
         }
         db.entityDataContainer.prefabList = list;
         db.stuffIconPrefab = entityPrefab("stuffIcon", new[] { typeof(StuffItem), typeof(StuffItemView) });
@@ -56,7 +69,17 @@ public static partial class Scenes
     {
         GameObject go = prefab(kind, new[] { typeof(NetworkIdentity) }.Concat(types).ToArray());
         foreach (ColliderListener coll in go.GetComponentsInChildren<ColliderListener>(true)) {
-            coll.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+            coll.name = coll.name == "coll" ? "Coll" : coll.name;
+            CircleCollider2D area = coll.gameObject.AddComponent<CircleCollider2D>();
+            area.isTrigger = true;
+            area.radius = triggerRadius.TryGetValue(kind, out float r) ? r : area.radius;
+        }
+        if (types.Intersect(modelViews).Any()) {
+            model(child(go, "model"));
+        }
+        TeleportBackShop shop = go.GetComponent<TeleportBackShop>();
+        if (shop && Enum.TryParse(kind.Substring("teleport_".Length), out LevelElement element)) {
+            shop.levelElement = element;
         }
         return go;
     }
@@ -71,7 +94,11 @@ public static partial class Scenes
     // A hero model: the animator and one sprite per direction (down, right, up).
     static GameObject heroModel(string name)
     {
-        GameObject go = Engine.NewPrefab(name);
+        return model(Engine.NewPrefab(name));
+    }
+
+    static GameObject model(GameObject go)
+    {
         go.AddComponent<Animator>();
         go.AddComponent<CharacterAnimAdapter>().sprites = new[] { "down", "right", "up" }.Select(d => child(go, d).AddComponent<SpriteRenderer>()).ToArray();
         return go;
@@ -97,6 +124,12 @@ public static partial class Scenes
             WallTile tile = new GameObject(name).AddComponent<WallTile>();
             tile.referenceIndex = reference;
             tile.wallTex = new[] { new Texture2D(72, 68), new Texture2D(72, 68), new Texture2D(72, 68) };
+            // A wall piece blocks: a solid tile-sized box on the Wall layer.
+            tile.wallPrefab = prefab(name + "View", typeof(WallView)).GetComponent<WallView>();
+            if (reference == Map.WALL) {
+                tile.wallPrefab.gameObject.AddComponent<BoxCollider2D>();
+                tile.wallPrefab.gameObject.layer = LayerMask.NameToLayer("Wall");
+            }
             roots.Add(tile.gameObject);
         }
         LavaPlane top = meshPlane<LavaPlane>(null, "LavaTop", Map.LAVA);

@@ -29,7 +29,7 @@ public static partial class Scenes
     // Those that the code calls before it first shows them: the menu's, and the in-game ones that get onGameStart/onGameEnd.
     static readonly string[] awakePanels = {
         "BlackMask", "MenuUI", "WarningUI", "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI",
-        "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "RoomCharUI", "StoreUI"
+        "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "RoomCharUI", "StoreUI", "TutorBobTipUI"
     };
 
     // Those that the scene holds shown but see-through (panel alpha 0) until the code first uses them.

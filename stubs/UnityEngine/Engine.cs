@@ -32,11 +32,17 @@ namespace UnityEngine
         // first, in that order, in every pass.
         public static Type[] early = new Type[0], late = new Type[0];
 
+        static readonly Dictionary<Type, int> ranks = new Dictionary<Type, int>();
+
         static int rank(Component c)
         {
-            if (Array.Exists(late, t => t.IsInstanceOfType(c))) return early.Length + 1;
-            int i = Array.FindIndex(early, t => t.IsInstanceOfType(c));
-            return i >= 0 ? i : early.Length;
+            Type type = c.GetType();
+            if (!ranks.TryGetValue(type, out int r))
+            {
+                int i = Array.FindIndex(early, t => t.IsAssignableFrom(type));
+                ranks[type] = r = Array.Exists(late, t => t.IsAssignableFrom(type)) ? early.Length + 1 : i >= 0 ? i : early.Length;
+            }
+            return r;
         }
 
         internal sealed class Invocation { internal MonoBehaviour target; internal string method; internal float due, repeat; }
@@ -62,7 +68,13 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        // Objects and components made during a pass are appended, so walking by index up to the count at the start is safe.
+        // The live components of each pass, in object order, rebuilt when components come or go (or the order
+        // changes); those made during a pass join from the next pass on.
+        internal static int version;
+        static int builtVersion = -1;
+        static Type[] builtEarly, builtLate;
+        static List<Component>[] passes = new List<Component>[0];
+
         static void each(string message)
         {
             for (int pass = 0; pass <= early.Length + 1; pass++) each(message, pass);
@@ -70,18 +82,27 @@ namespace UnityEngine
 
         static void each(string message, int pass)
         {
-            for (int i = 0, n = all.Count; i < n; i++)
+            if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
+            var list = passes[pass];
+            for (int i = 0; i < list.Count; i++)
             {
-                var go = all[i];
-                if (go.destroyed) continue;
-                for (int j = 0, m = go.comps.Count; j < m && j < go.comps.Count; j++)
-                {
-                    var c = go.comps[j];
-                    if (c.destroyed || !c.onEnabled || rank(c) != pass) continue;
-                    if (!c.started) { c.started = true; send(c, "Start"); }
-                    if (message != null && c.onEnabled) send(c, message);
-                }
+                var c = list[i];
+                if (c.destroyed || !c.onEnabled) continue;
+                if (!c.started) { c.started = true; send(c, "Start"); }
+                if (message != null && c.onEnabled) send(c, message);
             }
+        }
+
+        static void rebuild()
+        {
+            if (builtEarly != early || builtLate != late) ranks.Clear();
+            builtVersion = version; builtEarly = early; builtLate = late;
+            passes = new List<Component>[early.Length + 2];
+            for (int p = 0; p < passes.Length; p++) passes[p] = new List<Component>();
+            foreach (var go in all)
+                if (!go.destroyed && !go.isAsset)
+                    foreach (var c in go.comps)
+                        if (!(c is Transform)) passes[rank(c)].Add(c);
         }
 
         static void runInvokes()
@@ -109,6 +130,7 @@ namespace UnityEngine
         internal static void destroyNow(Object o)
         {
             if (o.destroyed || o is Transform) return;
+            version++;
             if (o is GameObject go)
             {
                 var tree = new List<Component>();
@@ -138,6 +160,7 @@ namespace UnityEngine
         {
             var prev = constructing;
             constructing = go;
+            version++;
             try { var c = (Component)Activator.CreateInstance(type, true); c._go = go; return c; }
             finally { constructing = prev; }
         }

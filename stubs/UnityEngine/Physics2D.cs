@@ -44,15 +44,37 @@ namespace UnityEngine
             return list;
         }
 
+        // A fast body moves in sub-steps of at most this much, so it meets a wall rather than passing it (as Box2D's
+        // continuous collision against static bodies does).
+        const float MaxMove = 0.25f;
+
         public static void Step(float dt)
         {
+            List<Rigidbody2D> rbs = new List<Rigidbody2D>();
             foreach (GameObject go in Engine.AllGameObjects)
-                if (go.activeInHierarchy)
-                    foreach (Rigidbody2D rb in go.GetComponents<Rigidbody2D>()) rb.Step(dt);
+                if (go.activeInHierarchy) rbs.AddRange(go.GetComponents<Rigidbody2D>());
+            float move = 0f;
+            foreach (Rigidbody2D rb in rbs) move = Math.Max(move, rb.Integrate(dt).magnitude * dt);
+            int steps = Math.Max(1, (int)Math.Ceiling(move / MaxMove));
 
             List<Collider2D> cols = LiveColliders();
             Rigidbody2D[] bodies = cols.ConvertAll(c => c.attachedRigidbody).ToArray();
             var now = new Dictionary<(Collider2D, Collider2D), bool>(new PairComparer());
+            for (int step = 0; step < steps; step++)
+            {
+                foreach (Rigidbody2D rb in rbs) rb.Move(dt / steps);
+                Resolve(cols, bodies, now);
+            }
+
+            foreach (var p in now)
+                Send(p.Key.Item1, p.Key.Item2, p.Value, touching.ContainsKey(p.Key) ? "Stay" : "Enter");
+            foreach (var p in touching)
+                if (!now.ContainsKey(p.Key)) Send(p.Key.Item1, p.Key.Item2, p.Value, "Exit");
+            touching = now;
+        }
+
+        static void Resolve(List<Collider2D> cols, Rigidbody2D[] bodies, Dictionary<(Collider2D, Collider2D), bool> now)
+        {
             for (int i = 0; i < cols.Count; i++)
             {
                 Rigidbody2D ra = bodies[i];
@@ -77,12 +99,6 @@ namespace UnityEngine
                     now[(a, b)] = trigger;
                 }
             }
-
-            foreach (var p in now)
-                Send(p.Key.Item1, p.Key.Item2, p.Value, touching.ContainsKey(p.Key) ? "Stay" : "Enter");
-            foreach (var p in touching)
-                if (!now.ContainsKey(p.Key)) Send(p.Key.Item1, p.Key.Item2, p.Value, "Exit");
-            touching = now;
         }
 
         static void PushOut(Rigidbody2D body, Vector2 n, float depth)

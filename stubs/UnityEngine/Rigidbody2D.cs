@@ -16,12 +16,18 @@ namespace UnityEngine
 
         public void AddForce(Vector2 f) { force += f; }
 
-        internal void Step(float dt)
+        // The physics step: forces and drag change the velocity, then the body moves (in one or more sub-steps).
+        internal Vector2 Integrate(float dt)
         {
-            if (isKinematic) { force = Vector2.zero; return; }
+            if (isKinematic) { force = Vector2.zero; return Vector2.zero; }
             velocity = (velocity + force * dt) * (1f / (1f + dt * drag));
             force = Vector2.zero;
-            if (velocity != Vector2.zero) position += velocity * dt;
+            return velocity;
+        }
+
+        internal void Move(float dt)
+        {
+            if (!isKinematic && velocity != Vector2.zero) position += velocity * dt;
         }
     }
 }
