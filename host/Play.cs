@@ -22,7 +22,7 @@ public static partial class Scenes
         ("bullet", new[] { typeof(Bullet), typeof(BulletView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
         ("storageBox", new[] { typeof(StorageBox), typeof(NormalObjectView), typeof(BoxCollider2D) }),
         ("jellyFish mouse mouseGold", new[] { typeof(Jellyfish), typeof(JellyfishView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
-        ("stageDoor", new[] { typeof(Door), typeof(DoorView), typeof(BoxCollider2D) }),
+        ("stageDoor", new[] { typeof(Door), typeof(DoorView) }),
         ("teleport_forest teleport_ice teleport_rock teleport_last", new[] { typeof(TeleportBackShop) }),
         ("dummyTip_ReadLineR", new[] { typeof(DummyTip) }),
         ("teleportDoorPos", new[] { typeof(Lifts), typeof(LiftsView) }),
@@ -35,8 +35,11 @@ public static partial class Scenes
     // Creatures whose view finds its animated model among the prefab's children.
     static readonly Type[] modelViews = { typeof(JellyfishView) };
 
-    // Trigger radii of the prefabs' listening areas (the lift takes the whole party).
-    static readonly Dictionary<string, float> triggerRadius = new Dictionary<string, float> { { "teleportDoorPos", 2.5f }, { "altar", 1f } };
+    // Trigger radii of the prefabs' listening areas ("Entity.field"; the lift takes the whole party, a door opens as one
+    // comes near).
+    static readonly Dictionary<string, float> triggerRadius = new Dictionary<string, float> {
+        { "Lifts.coll", 2.5f }, { "Altar.coll", 1f }, { "Door.coll", 1.5f }
+    };
 
     // The Database's entity list and the prefabs it hands to the in-game code.
     static void setupPlayPrefabs(Database db)
@@ -69,10 +72,15 @@ public static partial class Scenes
     {
         GameObject go = prefab(kind, new[] { typeof(NetworkIdentity) }.Concat(types).ToArray());
         foreach (ColliderListener coll in go.GetComponentsInChildren<ColliderListener>(true)) {
-            coll.name = coll.name == "coll" ? "Coll" : coll.name;
             CircleCollider2D area = coll.gameObject.AddComponent<CircleCollider2D>();
             area.isTrigger = true;
-            area.radius = triggerRadius.TryGetValue(kind, out float r) ? r : area.radius;
+            area.radius = triggerRadius.TryGetValue(types[0].Name + "." + coll.name, out float r) ? r : area.radius;
+            coll.name = coll.name == "coll" ? "Coll" : coll.name;
+        }
+        Door door = go.GetComponent<Door>();
+        if (door) {
+            door.block.AddComponent<BoxCollider2D>();
+            door.buffName = "route_key";
         }
         if (types.Intersect(modelViews).Any()) {
             model(child(go, "model"));

@@ -29,7 +29,7 @@ public static partial class Scenes
     // Those that the code calls before it first shows them: the menu's, and the in-game ones that get onGameStart/onGameEnd.
     static readonly string[] awakePanels = {
         "BlackMask", "MenuUI", "WarningUI", "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI",
-        "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "RoomCharUI", "StoreUI", "TutorBobTipUI"
+        "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "RoomCharUI", "StoreUI", "TutorBobTipUI", "EndingCheck"
     };
 
     // Those that the scene holds shown but see-through (panel alpha 0) until the code first uses them.
@@ -40,7 +40,8 @@ public static partial class Scenes
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
         { "UIManager.cursorDataArr", 4 }, { "WallView.srArr", 4 }, { "FinalResultUI.heroSlots0", 4 }, { "FinalResultUI.heroSlots1", 4 },
         { "RankSlot.rankColor", 4 }, { "EntityStateBar.skillSpot", 4 }, { "EntityStateBar.skillStateColor", 3 },
-        { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
+        { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 },
+        { "DoorView.animObject", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
     };
 
     // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs.

@@ -93,6 +93,15 @@ namespace UnityEngine
             }
         }
 
+        // Every component of the live objects but their transforms, in pass order.
+        internal static IEnumerable<Component> Live()
+        {
+            if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
+            foreach (var list in passes)
+                for (int i = 0; i < list.Count; i++)
+                    if (!list[i].destroyed) yield return list[i];
+        }
+
         static void rebuild()
         {
             if (builtEarly != early || builtLate != late) ranks.Clear();

@@ -37,10 +37,8 @@ namespace UnityEngine
         static List<Collider2D> LiveColliders()
         {
             List<Collider2D> list = new List<Collider2D>();
-            foreach (GameObject go in Engine.AllGameObjects)
-                if (go.activeInHierarchy)
-                    foreach (Collider2D c in go.GetComponents<Collider2D>())
-                        if (c.enabled) list.Add(c);
+            foreach (Component c in Engine.Live())
+                if (c is Collider2D col && c.onEnabled) list.Add(col);
             return list;
         }
 
@@ -48,23 +46,44 @@ namespace UnityEngine
         // continuous collision against static bodies does).
         const float MaxMove = 0.25f;
 
+        // A collider's shape for one step: its centre relative to its body (or the world), half size, radius (< 0: a box).
+        struct Shape { public Collider2D c; public int body; public Vector2 rel, ext; public float r; }
+
         public static void Step(float dt)
         {
             List<Rigidbody2D> rbs = new List<Rigidbody2D>();
-            foreach (GameObject go in Engine.AllGameObjects)
-                if (go.activeInHierarchy) rbs.AddRange(go.GetComponents<Rigidbody2D>());
+            foreach (Component c in Engine.Live())
+                if (c is Rigidbody2D rb && c.onEnabled) rbs.Add(rb);
             float move = 0f;
-            foreach (Rigidbody2D rb in rbs) move = Math.Max(move, rb.Integrate(dt).magnitude * dt);
+            Vector2[] pos = new Vector2[rbs.Count];
+            var index = new Dictionary<Rigidbody2D, int>(ReferenceEqualityComparer.Instance);
+            for (int k = 0; k < rbs.Count; k++)
+            {
+                move = Math.Max(move, rbs[k].Integrate(dt).magnitude * dt);
+                pos[k] = rbs[k].position;
+                index[rbs[k]] = k;
+            }
             int steps = Math.Max(1, (int)Math.Ceiling(move / MaxMove));
 
             List<Collider2D> cols = LiveColliders();
-            Rigidbody2D[] bodies = cols.ConvertAll(c => c.attachedRigidbody).ToArray();
+            Shape[] shapes = new Shape[cols.Count];
+            for (int i = 0; i < cols.Count; i++)
+            {
+                Collider2D c = cols[i];
+                Rigidbody2D rb = c.attachedRigidbody;
+                int body = rb != null && index.TryGetValue(rb, out int k) ? k : -1;
+                CircleCollider2D circle = c as CircleCollider2D;
+                shapes[i] = new Shape { c = c, body = body, rel = c.worldCenter - (body >= 0 ? pos[body] : Vector2.zero), ext = c.extents, r = circle != null ? circle.worldRadius : -1f };
+            }
             var now = new Dictionary<(Collider2D, Collider2D), bool>(new PairComparer());
             for (int step = 0; step < steps; step++)
             {
-                foreach (Rigidbody2D rb in rbs) rb.Move(dt / steps);
-                Resolve(cols, bodies, now);
+                for (int k = 0; k < rbs.Count; k++)
+                    if (!rbs[k].isKinematic) pos[k] += rbs[k].velocity * (dt / steps);
+                Resolve(shapes, rbs, pos, now);
             }
+            for (int k = 0; k < rbs.Count; k++)
+                if (pos[k] != rbs[k].position) rbs[k].position = pos[k];
 
             foreach (var p in now)
                 Send(p.Key.Item1, p.Key.Item2, p.Value, touching.ContainsKey(p.Key) ? "Stay" : "Enter");
@@ -73,37 +92,40 @@ namespace UnityEngine
             touching = now;
         }
 
-        static void Resolve(List<Collider2D> cols, Rigidbody2D[] bodies, Dictionary<(Collider2D, Collider2D), bool> now)
+        static void Resolve(Shape[] shapes, List<Rigidbody2D> rbs, Vector2[] pos, Dictionary<(Collider2D, Collider2D), bool> now)
         {
-            for (int i = 0; i < cols.Count; i++)
+            for (int i = 0; i < shapes.Length; i++)
             {
-                Rigidbody2D ra = bodies[i];
-                if (ra == null) continue;
-                for (int j = 0; j < cols.Count; j++)
+                Shape a = shapes[i];
+                if (a.body < 0) continue;
+                Rigidbody2D ra = rbs[a.body];
+                for (int j = 0; j < shapes.Length; j++)
                 {
-                    Rigidbody2D rb = bodies[j];
-                    if (rb != null && j <= i || ReferenceEquals(ra, rb)) continue;
-                    Collider2D a = cols[i], b = cols[j];
-                    bool trigger = a.isTrigger || b.isTrigger;
+                    Shape b = shapes[j];
+                    if (b.body >= 0 && j <= i || a.body == b.body) continue;
+                    Rigidbody2D rb = b.body >= 0 ? rbs[b.body] : null;
+                    bool trigger = a.c.isTrigger || b.c.isTrigger;
                     bool da = !ra.isKinematic, db = rb != null && !rb.isKinematic;
                     if (!trigger && !da && !db) continue;
+                    Vector2 ca = pos[a.body] + a.rel, cb = (b.body >= 0 ? pos[b.body] : Vector2.zero) + b.rel, d = cb - ca;
+                    if (Math.Abs(d.x) > a.ext.x + b.ext.x + Skin || Math.Abs(d.y) > a.ext.y + b.ext.y + Skin) continue;
                     Vector2 n; float depth;
-                    Contact(a, b, out n, out depth);
+                    Contact(ca, a.ext, a.r, cb, b.ext, b.r, out n, out depth);
                     if (depth <= (trigger ? 0f : -Skin)) continue;
                     if (!trigger)
                     {
                         float wa = da ? (db ? 0.5f : 1f) : 0f, wb = db ? 1f - wa : 0f;
-                        if (da && depth > 0f) PushOut(ra, -n, depth * wa);
-                        if (db && depth > 0f) PushOut(rb, n, depth * wb);
+                        if (da && depth > 0f) PushOut(ra, ref pos[a.body], -n, depth * wa);
+                        if (db && depth > 0f) PushOut(rb, ref pos[b.body], n, depth * wb);
                     }
-                    now[(a, b)] = trigger;
+                    now[(a.c, b.c)] = trigger;
                 }
             }
         }
 
-        static void PushOut(Rigidbody2D body, Vector2 n, float depth)
+        static void PushOut(Rigidbody2D body, ref Vector2 position, Vector2 n, float depth)
         {
-            body.position += n * depth;
+            position += n * depth;
             float v = Vector2.Dot(body.velocity, n);
             if (v < 0f) body.velocity -= n * v;
         }
@@ -129,28 +151,26 @@ namespace UnityEngine
             if (rb != null && rb.gameObject != go) rb.gameObject.SendMessage(message, arg);
         }
 
-        // n points from a to b; depth is the penetration along n (negative: the gap).
-        static void Contact(Collider2D a, Collider2D b, out Vector2 n, out float depth)
+        // n points from a to b; depth is the penetration along n (negative: the gap). A radius below 0 marks a box.
+        static void Contact(Vector2 ca, Vector2 ea, float ra, Vector2 cb, Vector2 eb, float rb, out Vector2 n, out float depth)
         {
-            Vector2 ca = a.worldCenter, cb = b.worldCenter, d = cb - ca;
-            CircleCollider2D qa = a as CircleCollider2D, qb = b as CircleCollider2D;
-            if (qa != null && qb != null)
+            Vector2 d = cb - ca;
+            if (ra >= 0f && rb >= 0f)
             {
-                float r = qa.worldRadius + qb.worldRadius, m = d.magnitude;
+                float r = ra + rb, m = d.magnitude;
                 n = m > 1e-6f ? d / m : Vector2.up;
                 depth = r - m;
                 return;
             }
-            if (qa != null || qb != null)
+            if (ra >= 0f || rb >= 0f)
             {
-                bool flip = qa != null;
-                CircleCollider2D circle = flip ? qa : qb;
-                Collider2D box = flip ? b : a;
-                CircleBox(circle.worldCenter, circle.worldRadius, box.worldCenter, box.extents, out n, out depth);
+                bool flip = ra >= 0f;
+                if (flip) CircleBox(ca, ra, cb, eb, out n, out depth);
+                else CircleBox(cb, rb, ca, ea, out n, out depth);
                 if (flip) n = -n;
                 return;
             }
-            Vector2 e = a.extents + b.extents;
+            Vector2 e = ea + eb;
             float ox = e.x - Math.Abs(d.x), oy = e.y - Math.Abs(d.y);
             if (ox < oy) { n = new Vector2(d.x < 0f ? -1f : 1f, 0f); depth = ox; }
             else { n = new Vector2(0f, d.y < 0f ? -1f : 1f); depth = oy; }

@@ -16,18 +16,13 @@ namespace UnityEngine
 
         public void AddForce(Vector2 f) { force += f; }
 
-        // The physics step: forces and drag change the velocity, then the body moves (in one or more sub-steps).
+        // The physics step: forces and drag change the velocity; Physics2D then moves the body (in one or more sub-steps).
         internal Vector2 Integrate(float dt)
         {
             if (isKinematic) { force = Vector2.zero; return Vector2.zero; }
             velocity = (velocity + force * dt) * (1f / (1f + dt * drag));
             force = Vector2.zero;
             return velocity;
-        }
-
-        internal void Move(float dt)
-        {
-            if (!isKinematic && velocity != Vector2.zero) position += velocity * dt;
         }
     }
 }
