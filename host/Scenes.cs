@@ -28,8 +28,10 @@ public static partial class Scenes
 
     // Those that the code calls before it first shows them: the menu's, and the in-game ones that get onGameStart/onGameEnd.
     static readonly string[] awakePanels = {
-        "BlackMask", "MenuUI", "WarningUI", "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI",
-        "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "RoomCharUI", "StoreUI", "TutorBobTipUI", "EndingCheck"
+        "BlackMask", "MenuUI", "WarningUI", "SingleCharUI", "HeroPickUI", "RoomCharUI", "BagUI", "EmotionKeyUI",
+        "ControlSupportMain", "EmotionUI", "EntityStateUI", "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI",
+        "StatusInfoUI", "KillMsgUI", "StoreUI", "TutorBobTipUI", "EndingCheck", "MoneyPerformUI", "CompassUI", "HurtScreenHint",
+        "TimeOutWarning", "AltarUI", "BossUI"
     };
 
     // Those that the scene holds shown but see-through (panel alpha 0) until the code first uses them.
@@ -41,7 +43,13 @@ public static partial class Scenes
         { "UIManager.cursorDataArr", 4 }, { "WallView.srArr", 4 }, { "FinalResultUI.heroSlots0", 4 }, { "FinalResultUI.heroSlots1", 4 },
         { "RankSlot.rankColor", 4 }, { "EntityStateBar.skillSpot", 4 }, { "EntityStateBar.skillStateColor", 3 },
         { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 },
-        { "DoorView.animObject", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
+        { "DoorView.animObject", 3 }, { "SingleCharUI.skinButtons", 2 }, { "StatusInfoUI.equipSlotArr", 2 },
+    };
+
+    // Objects that the scene places elsewhere (a uGUI group under "Canvas"), with the children the code gathers from them
+    // ("Class.field" -> parent, component, count).
+    static readonly Dictionary<string, (string parent, Type type, int count)> childComponents = new Dictionary<string, (string, Type, int)> {
+        { "FinalResultUI.medalOwnerTextObj", ("Canvas", typeof(Text), 4) },
     };
 
     // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs.
@@ -119,6 +127,7 @@ public static partial class Scenes
 
     public static void buildLobby()
     {
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         fillScene();
     }
 
@@ -175,7 +184,14 @@ public static partial class Scenes
                 }
                 f.SetValue(comp, arr);
             } else if (isPlaceable(ft) && (value == null || (value is UnityEngine.Object o && !o))) {
-                f.SetValue(comp, placeholder(comp, ft, f.Name, depth, labelKey(key, 0)));
+                object made = placeholder(comp, ft, f.Name, depth, labelKey(key, 0));
+                f.SetValue(comp, made);
+                if (childComponents.TryGetValue(key, out var kids) && made is GameObject holder) {
+                    holder.transform.SetParent(GameObject.Find(kids.parent).transform);
+                    for (int i = 0; i < kids.count; i++) {
+                        child(holder, kids.type.Name + i).AddComponent(kids.type);
+                    }
+                }
             } else if (value == null) {
                 // Unity never leaves a serialized string, array, list or [Serializable] class null.
                 if (ft == typeof(string)) {
