@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// A single-player match in PlayScene: the start, the levels and the rounds (issue 5).
+public class MatchTests
+{
+    static MyGame game { get { return MyApp.instance.myGame; } }
+
+    // From the menu as the player starts it: Play, then the single-player start button.
+    static string startMatch()
+    {
+        return Play.Boot("frames 60", "click UI/SceneModeUI/singleModeBtn", "frames 10", "click UI/SingleCharUI/startBtn", "frames 60");
+    }
+
+    // Runs frames until the condition holds, at most limit frames; returns what was printed.
+    static string until(Func<bool> done, int limit)
+    {
+        StringBuilder output = new StringBuilder();
+        for (int i = 0; i < limit && !done(); i += 30) {
+            output.Append(Play.Input("frames 30"));
+        }
+        Assert.True(done(), "timed out");
+        return output.ToString();
+    }
+
+    static bool inScene(string name)
+    {
+        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
+    }
+
+    [Fact]
+    public void SinglePlayerStartSpawnsTheHeroesAndShowsTheInGamePage()
+    {
+        string output = startMatch() + Play.Input("screen");
+        Assert.DoesNotContain("[error]", output);
+        Assert.True(inScene("PlayScene") && game);
+        Assert.Equal(4, game.playerInfos.Length);
+        Assert.Equal(1, game.humanPlayerCount);
+        Assert.Same(game.playerInfos[0].ent, game.player);
+        Assert.False(game.player.isRobot);
+        Assert.All(game.playerInfos.Skip(1), info => Assert.True(info.ent.isRobot));
+        Assert.Equal(4, game.playerInfos.Select(info => info.heroIndex).Distinct().Count());
+        Assert.Equal(RuleModule.START_MONEY, game.player.money);
+        Assert.Equal(RuleModule.ROUND_STATE_MARKET, game.ruleModule.roundState);
+        Assert.Contains("[StatusInfoUI] UI/StatusInfoUI", output);
+        Assert.Contains("[TimeOutUI] UI/TimeOutUI", output);
+        Assert.DoesNotContain("[MenuUI]", output.Substring(output.LastIndexOf("[LoginBGUI]") + 1));
+    }
+
+    [Fact]
+    public void TheMarketLiftLeadsToABattleLevelWithThePlayersOnItsFloor()
+    {
+        string output = startMatch();
+        Lifts lift = game.world.getEntity("teleportDoorPos") as Lifts;
+        Assert.NotNull(lift);
+        output += until(() => game.ruleModule.roundState == RuleModule.ROUND_STATE_BATTLE, 1800);
+        Assert.DoesNotContain("[error]", output);
+        Assert.Contains(game.ruleModule.levelData.name, MapLevel.levelName);
+        Assert.Equal(RuleModule.ROUND_TIME_LMITE, game.ruleModule.roundTime);
+        foreach (PlayerInfo info in game.playerInfos) {
+            ushort tile = game.mapModule.getTile(info.ent.pos);
+            Assert.False(Map.isWall(tile) || Map.isLava(tile), info.ent.pos + " is on tile " + tile);
+        }
+        Assert.True(GameObject.Find("Wall").transform.childCount > 0);
+        Assert.Empty(game.world.getEntitys("teleportDoorPos"));
+    }
+
+    [Fact]
+    public void AWholeMatchOfRobotsPlaysThreeRoundsAndEndsAtTheMenu()
+    {
+        string output = startMatch();
+        MyApp.instance.lobbyModule.myClientPlayer.setTimeScale(4);
+        RuleModule rule = game.ruleModule;
+        output += until(() => rule.roundIndex == 1 && rule.roundState == RuleModule.ROUND_STATE_MARKET, 6000) + Play.Input("frames 120", "screen");
+        Assert.Contains("bigTitle: ", output);
+        Assert.Contains("slotContainer/slotPrefab(Clone)/rankLabel: #4", output);
+        output += until(() => inScene("LobbyScene"), 12000);
+        Assert.Equal(3, rule.roundCount);
+        Assert.Equal(3, rule.allRankList.Count);
+        Assert.Equal("lastRound", rule.levelDataList[2].rankType.ToString());
+        Assert.False(game);
+        output += Play.Input("frames 60", "screen");
+        Assert.Contains("[EndingCheck] UI/EndingCheck", output);
+        Assert.DoesNotContain("[StatusInfoUI]", output.Substring(output.LastIndexOf("[EndingCheck]")));
+        output += Play.Input("click UI/EndingCheck/closeButton", "frames 400", "click UI/FinalResultUI/exitButton", "frames 60", "screen");
+        Assert.DoesNotContain("[error]", output);
+        Assert.Contains("[MenuUI] UI/MenuUI", output.Substring(output.LastIndexOf("[LoginBGUI]")));
+        Time.timeScale = 1;
+    }
+
+    [Fact]
+    public void TheLiftWaitsForTheHumanAndATimedOutRoundHandsTheVictorTheRouteKey()
+    {
+        string output = startMatch();
+        Lifts lift = game.world.getEntity("teleportDoorPos") as Lifts;
+        game.player.flyTo(lift.pos + new Vector2(0, -6));
+        output += Play.Input("frames 900");
+        Assert.Equal(RuleModule.ROUND_STATE_MARKET, game.ruleModule.roundState);
+        Assert.Equal(0, lift.inRangePlayerSum);
+
+        game.player.flyTo(lift.pos);
+        output += until(() => game.ruleModule.roundState == RuleModule.ROUND_STATE_BATTLE, 1800);
+        game.ruleModule.timeCount = 0.01f;
+        output += Play.Input("frames 2");
+        Assert.Equal(RuleModule.ROUND_STATE_ROUTE, game.ruleModule.roundState);
+        Player victor = game.ruleModule.tempVictory;
+        Assert.Same(game.ruleModule.rankList[0].ent, victor);
+        Assert.All(game.playerInfos, info => Assert.Equal(info.ent == victor, info.ent.hasBuff("route_key")));
+        Assert.All(game.playerInfos, info => Assert.Equal(info.ent != victor, info.ent.isLockControl));
+        output += Play.Input("frames 400");
+        Assert.Equal(3, game.world.getEntitys<Door>().Count);
+        Assert.Equal(3, game.world.getEntitys<TeleportBackShop>().Count);
+        Assert.DoesNotContain("[error]", output);
+    }
+}
