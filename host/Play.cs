@@ -27,6 +27,12 @@ public static partial class Scenes
         ("dummyTip_ReadLineR", new[] { typeof(DummyTip) }),
         ("teleportDoorPos", new[] { typeof(Lifts), typeof(LiftsView) }),
         ("altar", new[] { typeof(Altar), typeof(AltarView) }),
+        ("waterWell", new[] { typeof(WaterWell), typeof(NormalObjectView), typeof(BoxCollider2D) }),
+        ("storeMan soilWell wall", new[] { typeof(AssetsPoint), typeof(NormalObjectView), typeof(BoxCollider2D) }),
+        ("dramaHero", new[] { typeof(DramaHero), typeof(DramaHeroView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("dramaDragon dramaIceDragon dramaWindDragon", new[] { typeof(Creature), typeof(CreatureView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("footprint_grass footprint_snow footprint_rock smokeBomb", new[] { typeof(Minion), typeof(MinionView), typeof(CircleCollider2D) }),
+        ("startPoint", new[] { typeof(Entity) }),
     };
 
     // Effects the data names (hit effects): plain objects placed in the world.
@@ -126,15 +132,16 @@ public static partial class Scenes
         cam.AddComponent<CamController>();
         cam.AddComponent<CameraFollow>();
 
+        // MyWorld holds the entities; Wall draws (and blocks with) the wall tiles, Ground the floor's edges over the lava.
         List<GameObject> roots = new List<GameObject> { game, cam, new GameObject("MyWorld") };
         new GameObject("Rebindable Manager").AddComponent<RebindableData>();
         foreach (var (name, reference) in new[] { ("Wall", Map.WALL), ("Ground", Map.ICE | Map.GRASS | Map.ROCK | Map.WOOD | Map.TILE) }) {
             WallTile tile = new GameObject(name).AddComponent<WallTile>();
             tile.referenceIndex = reference;
             tile.wallTex = new[] { new Texture2D(72, 68), new Texture2D(72, 68), new Texture2D(72, 68) };
-            // A wall piece blocks: a solid tile-sized box on the Wall layer.
             tile.wallPrefab = prefab(name + "View", typeof(WallView)).GetComponent<WallView>();
             if (reference == Map.WALL) {
+                // A wall piece blocks: a solid tile-sized box on the Wall layer.
                 tile.wallPrefab.gameObject.AddComponent<BoxCollider2D>();
                 tile.wallPrefab.gameObject.layer = LayerMask.NameToLayer("Wall");
             }

@@ -26,7 +26,8 @@ public static partial class Scenes
         "WaitingPanel", "WarningUI"
     };
 
-    // Those that the code calls before it first shows them: the menu's, and the in-game ones that get onGameStart/onGameEnd.
+    // Those that the code calls before it first shows them: the menu's and the single-player start's, and the in-game
+    // ones (onGameStart/onGameEnd, HUD calls).
     static readonly string[] awakePanels = {
         "BlackMask", "MenuUI", "WarningUI", "SingleCharUI", "HeroPickUI", "RoomCharUI", "BagUI", "EmotionKeyUI",
         "ControlSupportMain", "EmotionUI", "EntityStateUI", "FinalResultUI", "FragmentTipUI", "TutorUI", "RankUI", "QuestTipUI",
@@ -34,16 +35,16 @@ public static partial class Scenes
         "TimeOutWarning", "AltarUI", "BossUI"
     };
 
-    // Those that the scene holds shown but see-through (panel alpha 0) until the code first uses them.
+    // Those that the scene holds shown but see-through (panel alpha 0, which the panel keeps) until the code uses them.
     static readonly string[] shownPanels = { "RoundResultUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
-        { "UIManager.cursorDataArr", 4 }, { "WallView.srArr", 4 }, { "FinalResultUI.heroSlots0", 4 }, { "FinalResultUI.heroSlots1", 4 },
-        { "RankSlot.rankColor", 4 }, { "EntityStateBar.skillSpot", 4 }, { "EntityStateBar.skillStateColor", 3 },
-        { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 },
-        { "DoorView.animObject", 3 }, { "SingleCharUI.skinButtons", 2 }, { "StatusInfoUI.equipSlotArr", 2 },
+        { "UIManager.cursorDataArr", 4 }, { "SingleCharUI.skinButtons", 2 }, { "FinalResultUI.heroSlots0", 4 },
+        { "FinalResultUI.heroSlots1", 4 }, { "StatusInfoUI.scrollSlotArr", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
+        { "PageTabGroup.tabs", 3 }, { "RankSlot.rankColor", 4 }, { "EntityStateBar.skillSpot", 4 },
+        { "EntityStateBar.skillStateColor", 3 }, { "WallView.srArr", 4 }, { "DoorView.animObject", 3 },
     };
 
     // Objects that the scene places elsewhere (a uGUI group under "Canvas"), with the children the code gathers from them
