@@ -22,10 +22,29 @@ public static partial class Scenes
         ("bullet", new[] { typeof(Bullet), typeof(BulletView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
         ("storageBox", new[] { typeof(StorageBox), typeof(NormalObjectView), typeof(BoxCollider2D) }),
         ("jellyFish mouse mouseGold", new[] { typeof(Jellyfish), typeof(JellyfishView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
-        ("stageDoor", new[] { typeof(Door), typeof(DoorView), typeof(BoxCollider2D) }),
+        ("stageDoor", new[] { typeof(Door), typeof(DoorView) }),
         ("teleport_forest teleport_ice teleport_rock teleport_last", new[] { typeof(TeleportBackShop) }),
         ("dummyTip_ReadLineR", new[] { typeof(DummyTip) }),
-        ("lifts", new[] { typeof(Lifts), typeof(LiftsView) }),
+        ("teleportDoorPos", new[] { typeof(Lifts), typeof(LiftsView) }),
+        ("altar", new[] { typeof(Altar), typeof(AltarView) }),
+        ("waterWell", new[] { typeof(WaterWell), typeof(NormalObjectView), typeof(BoxCollider2D) }),
+        ("storeMan soilWell wall", new[] { typeof(AssetsPoint), typeof(NormalObjectView), typeof(BoxCollider2D) }),
+        ("dramaHero", new[] { typeof(DramaHero), typeof(DramaHeroView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("dramaDragon dramaIceDragon dramaWindDragon", new[] { typeof(Creature), typeof(CreatureView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("footprint_grass footprint_snow footprint_rock smokeBomb", new[] { typeof(Minion), typeof(MinionView), typeof(CircleCollider2D) }),
+        ("startPoint", new[] { typeof(Entity) }),
+    };
+
+    // Effects the data names (hit effects): plain objects placed in the world.
+    const string effectKinds = "hit_normal hit_water";
+
+    // Creatures whose view finds its animated model among the prefab's children.
+    static readonly Type[] modelViews = { typeof(JellyfishView) };
+
+    // Trigger radii of the prefabs' listening areas ("Entity.field"; the lift takes the whole party, a door opens as one
+    // comes near).
+    static readonly Dictionary<string, float> triggerRadius = new Dictionary<string, float> {
+        { "Lifts.coll", 2.5f }, { "Altar.coll", 1f }, { "Door.coll", 1.5f }
     };
 
     // The Database's entity list and the prefabs it hands to the in-game code.
@@ -36,6 +55,9 @@ public static partial class Scenes
             foreach (string kind in kinds.Split(' ')) {
                 list.Add(new EntityData { kindID = kind, prefab = entityPrefab(kind, types) });
             }
+        }
+        foreach (string kind in effectKinds.Split(' ')) {
+            list.Add(new EntityData { kindID = kind, prefab = Engine.NewPrefab(kind) });
         }
         db.entityDataContainer.prefabList = list;
         db.stuffIconPrefab = entityPrefab("stuffIcon", new[] { typeof(StuffItem), typeof(StuffItemView) });
@@ -56,7 +78,22 @@ public static partial class Scenes
     {
         GameObject go = prefab(kind, new[] { typeof(NetworkIdentity) }.Concat(types).ToArray());
         foreach (ColliderListener coll in go.GetComponentsInChildren<ColliderListener>(true)) {
-            coll.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+            CircleCollider2D area = coll.gameObject.AddComponent<CircleCollider2D>();
+            area.isTrigger = true;
+            area.radius = triggerRadius.TryGetValue(types[0].Name + "." + coll.name, out float r) ? r : area.radius;
+            coll.name = coll.name == "coll" ? "Coll" : coll.name;
+        }
+        Door door = go.GetComponent<Door>();
+        if (door) {
+            door.block.AddComponent<BoxCollider2D>();
+            door.buffName = "route_key";
+        }
+        if (types.Intersect(modelViews).Any()) {
+            model(child(go, "model"));
+        }
+        TeleportBackShop shop = go.GetComponent<TeleportBackShop>();
+        if (shop && Enum.TryParse(kind.Substring("teleport_".Length), out LevelElement element)) {
+            shop.levelElement = element;
         }
         return go;
     }
@@ -71,7 +108,11 @@ public static partial class Scenes
     // A hero model: the animator and one sprite per direction (down, right, up).
     static GameObject heroModel(string name)
     {
-        GameObject go = Engine.NewPrefab(name);
+        return model(Engine.NewPrefab(name));
+    }
+
+    static GameObject model(GameObject go)
+    {
         go.AddComponent<Animator>();
         go.AddComponent<CharacterAnimAdapter>().sprites = new[] { "down", "right", "up" }.Select(d => child(go, d).AddComponent<SpriteRenderer>()).ToArray();
         return go;
@@ -91,12 +132,19 @@ public static partial class Scenes
         cam.AddComponent<CamController>();
         cam.AddComponent<CameraFollow>();
 
+        // MyWorld holds the entities; Wall draws (and blocks with) the wall tiles, Ground the floor's edges over the lava.
         List<GameObject> roots = new List<GameObject> { game, cam, new GameObject("MyWorld") };
         new GameObject("Rebindable Manager").AddComponent<RebindableData>();
         foreach (var (name, reference) in new[] { ("Wall", Map.WALL), ("Ground", Map.ICE | Map.GRASS | Map.ROCK | Map.WOOD | Map.TILE) }) {
             WallTile tile = new GameObject(name).AddComponent<WallTile>();
             tile.referenceIndex = reference;
             tile.wallTex = new[] { new Texture2D(72, 68), new Texture2D(72, 68), new Texture2D(72, 68) };
+            tile.wallPrefab = prefab(name + "View", typeof(WallView)).GetComponent<WallView>();
+            if (reference == Map.WALL) {
+                // A wall piece blocks: a solid tile-sized box on the Wall layer.
+                tile.wallPrefab.gameObject.AddComponent<BoxCollider2D>();
+                tile.wallPrefab.gameObject.layer = LayerMask.NameToLayer("Wall");
+            }
             roots.Add(tile.gameObject);
         }
         LavaPlane top = meshPlane<LavaPlane>(null, "LavaTop", Map.LAVA);

@@ -26,16 +26,17 @@ public static partial class Scenes
         "WaitingPanel", "WarningUI"
     };
 
-    // Those that the code calls before it first shows them: the menu's pages, and the in-game ones that get
-    // onGameStart/onGameEnd.
+    // Those that the code calls before it first shows them: the menu's pages, and the in-game ones (onGameStart/onGameEnd,
+    // HUD calls).
     static readonly string[] awakePanels = {
         "BlackMask", "MenuUI", "WarningUI", "SceneModeUI", "RoomListUI", "MultiCharUI", "RoomCharUI", "HeroUI", "ItemCollectUI",
         "HeroPickUI", "KeySetUI", "EmotionSetUI", "OptionUI", "SingleCharUI", "MedalCollectUI", "StartCountDownUI",
         "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI", "FinalResultUI", "FragmentTipUI", "TutorUI",
-        "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "StoreUI"
+        "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "StoreUI", "TutorBobTipUI", "EndingCheck", "MoneyPerformUI",
+        "CompassUI", "HurtScreenHint", "TimeOutWarning", "AltarUI", "BossUI"
     };
 
-    // Those that the scene holds shown but see-through (panel alpha 0) until the code first uses them.
+    // Those that the scene holds shown but see-through (panel alpha 0, which the panel keeps) until the code uses them.
     static readonly string[] shownPanels = { "RoundResultUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
@@ -45,12 +46,14 @@ public static partial class Scenes
         { "RankSlot.rankColor", 4 }, { "EntityStateBar.skillSpot", 4 }, { "EntityStateBar.skillStateColor", 3 },
         { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
         { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
-        { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length },
+        { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length }, { "DoorView.animObject", 3 },
     };
 
-    // The items that the scene lays out under a container field ("Class.field" -> their component and count).
-    static readonly Dictionary<string, (Type type, int count)> containerItems = new Dictionary<string, (Type, int)> {
-        { "KeySetUI.basicKeyGrid", (typeof(OCKeySet), 10) }, { "KeySetUI.bagKeyGrid", (typeof(OCKeySet), 6) }, { "KeySetUI.emoKeyGrid", (typeof(OCKeySet), 6) },
+    // The items that the scene lays out under a container field ("Class.field" -> the parent the scene puts the
+    // container under if not its owner, the items' component and their count).
+    static readonly Dictionary<string, (string parent, Type type, int count)> containerItems = new Dictionary<string, (string, Type, int)> {
+        { "KeySetUI.basicKeyGrid", (null, typeof(OCKeySet), 10) }, { "KeySetUI.bagKeyGrid", (null, typeof(OCKeySet), 6) },
+        { "KeySetUI.emoKeyGrid", (null, typeof(OCKeySet), 6) }, { "FinalResultUI.medalOwnerTextObj", ("Canvas", typeof(Text), 4) },
     };
 
     // Inspector values of the placeholders that fields hold ("Class.field" -> field name, value, ...).
@@ -145,6 +148,7 @@ public static partial class Scenes
 
     public static void buildLobby()
     {
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         fillScene();
     }
 
@@ -203,8 +207,14 @@ public static partial class Scenes
             } else if (isPlaceable(ft) && (value == null || (value is UnityEngine.Object o && !o))) {
                 object p = placeholder(comp, ft, f.Name, depth, labelKey(key, 0));
                 f.SetValue(comp, p);
-                for (int i = 0; containerItems.TryGetValue(key, out var items) && i < items.count; i++) {
-                    fill(child(((Component)p).gameObject, items.type.Name + i).AddComponent(items.type), depth + 1);
+                if (containerItems.TryGetValue(key, out var items)) {
+                    GameObject holder = p as GameObject ?? ((Component)p).gameObject;
+                    if (items.parent != null) {
+                        holder.transform.SetParent(GameObject.Find(items.parent).transform);
+                    }
+                    for (int i = 0; i < items.count; i++) {
+                        fill(child(holder, items.type.Name + i).AddComponent(items.type), depth + 1);
+                    }
                 }
                 if (endEditCalls.TryGetValue(key, out string method)) {
                     ((InputField)p).onEndEdit.AddListener((UnityEngine.Events.UnityAction<string>)Delegate.CreateDelegate(
