@@ -33,7 +33,7 @@ namespace UnityEngine
         static void write(LogType type, string message, string stackTrace)
         {
             string line = message;
-            if (type == LogType.Exception && stackTrace != "") line += " (" + (Environment.GetEnvironmentVariable("FULLSTACK") != null ? stackTrace : stackTrace.Split('\n')[0].Trim()) + ")";
+            if (type == LogType.Exception && stackTrace != "") line += " (" + stackTrace.Split('\n')[0].Trim() + ")";
             Console.WriteLine((type == LogType.Log ? "[log] " : type == LogType.Warning ? "[warning] " : "[error] ") + line.Replace("\r", "").Replace("\n", "\\n"));
             if (raising) return;
             raising = true;
