@@ -33,9 +33,5 @@ public static partial class Scenes
             };
         }
         db.soundDataList = ScriptableObject.CreateInstance<SoundDataList>();
-        db.soundDataList.clipList = new AudioClip[0];
-        db.fontLangs = new FontLang[0];
-        db.iconAtlas = new GameObject("iconAtlas").AddComponent<UIAtlas>();
-        db.iconAtlas.transform.SetParent(db.transform);
     }
 }

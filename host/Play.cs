@@ -134,7 +134,6 @@ public static partial class Scenes
 
         // MyWorld holds the entities; Wall draws (and blocks with) the wall tiles, Ground the floor's edges over the lava.
         List<GameObject> roots = new List<GameObject> { game, cam, new GameObject("MyWorld") };
-        new GameObject("Rebindable Manager").AddComponent<RebindableData>();
         foreach (var (name, reference) in new[] { ("Wall", Map.WALL), ("Ground", Map.ICE | Map.GRASS | Map.ROCK | Map.WOOD | Map.TILE) }) {
             WallTile tile = new GameObject(name).AddComponent<WallTile>();
             tile.referenceIndex = reference;

@@ -86,16 +86,16 @@ public static partial class Scenes
         { "SingleCharUI.aiLevelBtn0", new[] { "str_single_aiEasy" } }, { "SingleCharUI.aiLevelBtn1", new[] { "str_single_aiHard" } },
     };
 
-    public static string dataDir
+    static readonly string dataDir = findDataDir();
+
+    static string findDataDir()
     {
-        get {
-            for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir)) {
-                if (File.Exists(Path.Combine(dir, "data", "versionData.txt"))) {
-                    return Path.Combine(dir, "data");
-                }
+        for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir)) {
+            if (File.Exists(Path.Combine(dir, "data", "versionData.txt"))) {
+                return Path.Combine(dir, "data");
             }
-            return Path.Combine(Directory.GetCurrentDirectory(), "data");
         }
+        return Path.Combine(Directory.GetCurrentDirectory(), "data");
     }
 
     static TextAsset text(string name)

@@ -127,9 +127,6 @@ public class UISpriteAnimation : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement;
     public int maxPerLine;
     public float cellWidth = 200f, cellHeight = 200f;
     public bool repositionNow;
@@ -141,7 +138,7 @@ public class UIGrid : MonoBehaviour
         if (repositionNow) { repositionNow = false; Reposition(); }
     }
 
-    // Lays the active children out in rows (or columns) of maxPerLine cells.
+    // Lays the active children out in rows of maxPerLine cells.
     public void Reposition()
     {
         int x = 0, y = 0;
@@ -150,8 +147,7 @@ public class UIGrid : MonoBehaviour
             Transform t = transform.GetChild(i);
             if (!t.gameObject.activeSelf) continue;
             float z = t.localPosition.z;
-            t.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(cellWidth * x, -cellHeight * y, z) : new Vector3(cellWidth * y, -cellHeight * x, z);
+            t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
             if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI 2.x UIEventListener and UICamera (written from the game's calls; Click/Hover/Drag are for the host).
+// Stand-in for NGUI 2.x UIEventListener and UICamera (written from the game's calls; Click is for the host).
 using UnityEngine;
 
 public class UIEventListener : MonoBehaviour
@@ -12,10 +12,6 @@ public class UIEventListener : MonoBehaviour
     public VectorDelegate onDrag;
 
     void OnClick() { if (onClick != null) onClick(gameObject); }
-
-    void OnHover(bool isOver) { if (onHover != null) onHover(gameObject, isOver); }
-
-    void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
 
     public static UIEventListener Get(GameObject go)
     {
@@ -45,17 +41,5 @@ public class UICamera : MonoBehaviour
         go.SendMessage("OnPress", true);
         go.SendMessage("OnPress", false);
         go.SendMessage("OnClick");
-    }
-
-    public static void Hover(GameObject go, bool isOver)
-    {
-        if (isOver) hoveredObject = go;
-        else if (hoveredObject == go) hoveredObject = null;
-        go.SendMessage("OnHover", isOver);
-    }
-
-    public static void Drag(GameObject go, Vector2 delta)
-    {
-        go.SendMessage("OnDrag", delta);
     }
 }

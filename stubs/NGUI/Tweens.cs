@@ -5,11 +5,9 @@ using UnityEngine;
 public abstract class UITweener : MonoBehaviour
 {
     public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
-    public enum Style { Once, Loop, PingPong }
     public delegate void OnFinished(UITweener tween);
 
     public Method method;
-    public Style style;
     public float duration = 1f, delay;
     public OnFinished onFinished;
     float time;
@@ -19,14 +17,14 @@ public abstract class UITweener : MonoBehaviour
         time += Time.unscaledDeltaTime; // NGUI tweens ignore timeScale by default
         if (time < delay) return;
         float x = duration > 0f ? (time - delay) / duration : 1f;
-        if (style == Style.Once && x >= 1f)
+        if (x >= 1f)
         {
             Sample(1f);
             enabled = false;
             if (onFinished != null) onFinished(this);
             return;
         }
-        Sample(style == Style.PingPong ? 1f - Math.Abs(1f - x % 2f) : x % 1f);
+        Sample(x);
     }
 
     void Sample(float f)
@@ -40,14 +38,13 @@ public abstract class UITweener : MonoBehaviour
 
     protected abstract void OnUpdate(float f);
 
-    // Adds or reuses the tween on go and restarts it (style Once, no callback), as NGUI does.
+    // Adds or reuses the tween on go and restarts it (once, no callback), as NGUI does.
     public static T Begin<T>(GameObject go, float duration) where T : UITweener
     {
         T comp = go.GetComponent<T>();
         if (comp == null) comp = go.AddComponent<T>();
         comp.time = 0f;
         comp.duration = duration;
-        comp.style = Style.Once;
         comp.onFinished = null;
         comp.enabled = true;
         return comp;

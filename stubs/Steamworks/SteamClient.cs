@@ -9,12 +9,8 @@ namespace Steamworks
 {
     public static class SteamApps
     {
-        static readonly HashSet<uint> dlc = new HashSet<uint>();
-
-        public static bool BIsDlcInstalled(AppId_t app) { return dlc.Contains(app.m_AppId); }
-
-        // Only tests call this: purchases answer unpaid otherwise.
-        public static void SetDlcInstalled(AppId_t app, bool installed) { if (installed) dlc.Add(app.m_AppId); else dlc.Remove(app.m_AppId); }
+        // Purchases answer unpaid: no DLC is installed.
+        public static bool BIsDlcInstalled(AppId_t app) { return false; }
 
         public static string GetCurrentGameLanguage()
         {

@@ -3,10 +3,8 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f, depth;
         public Color backgroundColor = Color.black;
-        public int cullingMask = -1;
 
         static Camera last;
         static bool IsMain(Camera c) => c != null && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera";

@@ -8,15 +8,12 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; private set; }
-        public static string inputString { get; private set; } = "";
         public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
-        public static bool GetMouseButton(int b) => held.Contains(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => down.Contains(KeyCode.Mouse0 + b);
-        public static bool GetMouseButtonUp(int b) => up.Contains(KeyCode.Mouse0 + b);
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
 
         // Engine-facing: the host sets device state, the engine ends each frame.
@@ -25,10 +22,8 @@ namespace UnityEngine
             if (isDown) { if (held.Add(k)) down.Add(k); }
             else if (held.Remove(k)) up.Add(k);
         }
-        public static void SetMouseButton(int b, bool isDown) => SetKey(KeyCode.Mouse0 + b, isDown);
         public static void SetMouse(Vector3 pos) => mousePosition = pos;
         public static void SetAxis(string name, float v) => axes[name] = v;
-        public static void SetInputString(string s) => inputString = s ?? "";
-        public static void EndFrame() { down.Clear(); up.Clear(); inputString = ""; }
+        public static void EndFrame() { down.Clear(); up.Clear(); }
     }
 }

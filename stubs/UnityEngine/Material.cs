@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { values[name] = value; }
         public void SetColor(string name, Color value) { values[name] = value; }
-        public float GetFloat(string name) { object v; return values.TryGetValue(name, out v) ? (float)v : 0f; }
-        public Color GetColor(string name) { object v; return values.TryGetValue(name, out v) ? (Color)v : default(Color); }
     }
 
     public class Shader : Object

@@ -8,6 +8,5 @@ namespace UnityEngine
             Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, due = Time.time + time, repeat = repeatRate });
         public void CancelInvoke() => Engine.invokes.RemoveAll(v => ReferenceEquals(v.target, this));
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(v => ReferenceEquals(v.target, this) && v.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(v => ReferenceEquals(v.target, this) && v.method == methodName);
     }
 }

@@ -55,7 +55,6 @@ namespace UnityEngine
             var root = cloneTree(src, map, pairs);
             foreach (var (s, d) in pairs) copyFields(s, d, s.GetType(), map, 0);
             root._name = src._name + "(Clone)";
-            root.transform.localScale = src.transform.localScale;
             root.transform.localRotation = place ? rot : src.transform.rotation;
             root.transform.localPosition = place ? pos : src.transform.position;
             Engine.sync(root);

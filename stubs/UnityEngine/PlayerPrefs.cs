@@ -44,7 +44,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => get(key, defaultValue);
         public static bool HasKey(string key) => prefs.ContainsKey(key);
         public static void DeleteKey(string key) { prefs.Remove(key); Save(); }
-        public static void DeleteAll() { prefs.Clear(); Save(); }
 
         internal static void reload() => d = null;
     }

@@ -4,8 +4,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        static int s;
-        public static int seed { get => s; set { s = value; rng = new System.Random(value); } }
         // int: max exclusive (a reversed range gives (max, min]); float: [min, max].
         public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min - rng.Next(min - max);
         public static float Range(float min, float max) => min + (max - min) * (float)rng.NextDouble();

@@ -10,10 +10,8 @@ namespace UnityEngine
         public static float fixedDeltaTime => deltaTime;
         public static float unscaledDeltaTime => frame;
         public static float time => (float)t;
-        public static float realtimeSinceStartup => frameCount * frame;
-        public static int frameCount { get; private set; }
 
-        internal static void advance() { frameCount++; t += deltaTime; }
-        internal static void reset() { frameCount = 0; t = 0; timeScale = 1f; }
+        internal static void advance() { t += deltaTime; }
+        internal static void reset() { t = 0; timeScale = 1f; }
     }
 }

@@ -88,7 +88,6 @@ public class MatchTests
         output += Play.Input("click UI/EndingCheck/closeButton", "frames 400", "click UI/FinalResultUI/exitButton", "frames 60", "screen");
         Assert.DoesNotContain("[error]", output);
         Assert.Contains("[MenuUI] UI/MenuUI", output.Substring(output.LastIndexOf("[LoginBGUI]")));
-        Time.timeScale = 1;
     }
 
     [Fact]

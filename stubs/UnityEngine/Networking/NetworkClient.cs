@@ -5,7 +5,6 @@ namespace UnityEngine.Networking
     {
         public static bool active { get; internal set; }
         public NetworkConnection connection;
-        public bool isConnected => connection != null && active;
 
         public static void ShutdownAll() => active = false;
     }

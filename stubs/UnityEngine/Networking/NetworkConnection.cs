@@ -23,7 +23,6 @@ namespace UnityEngine.Networking
     public class PlayerController
     {
         public short playerControllerId = -1;
-        public NetworkIdentity unetView;
         public GameObject gameObject;
     }
 }

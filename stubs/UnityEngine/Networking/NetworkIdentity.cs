@@ -5,13 +5,11 @@ namespace UnityEngine.Networking
     {
         public NetworkInstanceId(uint value) { Value = value; }
         public uint Value { get; }
-        public bool IsEmpty() => Value == 0;
         public override string ToString() => Value.ToString();
     }
 
     public sealed class NetworkIdentity : MonoBehaviour
     {
-        public bool serverOnly;
         public bool localPlayerAuthority;
         internal bool sceneObject;
 

@@ -11,7 +11,6 @@ namespace UnityEngine.Networking
 
         public bool dontDestroyOnLoad = true;
         public GameObject playerPrefab;
-        public List<GameObject> spawnPrefabs = new List<GameObject>();
         public bool autoCreatePlayer = true;
         public string networkAddress = "localhost";
         public int networkPort = 7777;

@@ -24,8 +24,7 @@ namespace UnityEngine.Networking
 
     public static class NetworkCRC
     {
-        internal static readonly Dictionary<string, int> scripts = new Dictionary<string, int>();
-        public static void RegisterBehaviour(string name, int channel) => scripts[name] = channel;
+        public static void RegisterBehaviour(string name, int channel) { }
     }
 
     public enum NetworkError { Ok, WrongHost, WrongConnection, WrongChannel, NoResources, BadMessage, Timeout, MessageToLong, WrongOperation, VersionMismatch, CRCMismatch, DNSFailure }

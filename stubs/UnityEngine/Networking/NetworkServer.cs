@@ -67,7 +67,7 @@ namespace UnityEngine.Networking
         {
             NetworkIdentity id = Identity(player);
             Spawn(player);
-            conn.playerControllers.Add(new PlayerController { gameObject = player, playerControllerId = playerControllerId, unetView = id });
+            conn.playerControllers.Add(new PlayerController { gameObject = player, playerControllerId = playerControllerId });
             id.connectionToClient = conn;
             id.playerControllerId = playerControllerId;
             if (conn == localConnection)

@@ -11,20 +11,10 @@ namespace UnityEngine.Networking
         public NetworkWriter() { w = new BinaryWriter(stream); }
 
         public byte[] ToArray() => stream.ToArray();
-        public byte[] AsArray() => stream.ToArray();
 
-        public void Write(byte value) => w.Write(value);
         public void Write(short value) => w.Write(value);
-        public void Write(ushort value) => w.Write(value);
-        public void Write(int value) => w.Write(value);
-        public void Write(uint value) => w.Write(value);
-        public void Write(long value) => w.Write(value);
-        public void Write(ulong value) => w.Write(value);
-        public void Write(float value) => w.Write(value);
         public void Write(bool value) => w.Write(value);
         public void Write(string value) => w.Write(value ?? "");
-        public void Write(Vector2 value) { w.Write(value.x); w.Write(value.y); }
-        public void Write(Vector3 value) { w.Write(value.x); w.Write(value.y); w.Write(value.z); }
         public void Write(NetworkInstanceId value) => WritePackedUInt32(value.Value);
 
         // A GameObject goes as its NetworkIdentity's netId (0 for none) and is found again by that id.
@@ -36,11 +26,5 @@ namespace UnityEngine.Networking
         }
 
         public void WritePackedUInt32(uint value) => w.Write7BitEncodedInt((int)value);
-        public void WriteBytesFull(byte[] buffer) => WriteBytesAndSize(buffer, buffer == null ? 0 : buffer.Length);
-        public void WriteBytesAndSize(byte[] buffer, int count)
-        {
-            Write((ushort)count);
-            if (count > 0) w.Write(buffer, 0, count);
-        }
     }
 }

@@ -42,15 +42,15 @@ public class ItemUsageModule : NetModuleBase
 
         if (item.recoverHp != 0)
         {
-            crt.cure(0, item.recoverHp);//hp
+            crt.cure(CureType.Hp, item.recoverHp);
         }
         if (item.recoverMp != 0)
         {
-            crt.cure(1, item.recoverMp);//mp
+            crt.cure(CureType.Scroll, item.recoverMp);
         }
         if (item.recoverSp != 0)
         {
-            crt.cure(2, item.recoverSp);//sp(飽食)
+            crt.cure(CureType.MagicNum, item.recoverSp);
         }
         if (!string.IsNullOrEmpty(item.buffName))
         {

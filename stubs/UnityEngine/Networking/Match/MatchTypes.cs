@@ -5,7 +5,6 @@ namespace UnityEngine.Networking.Match
 {
     public class MatchDesc
     {
-        public ulong networkId;
         public string name;
         public int maxSize;
         public int currentSize;
@@ -22,7 +21,6 @@ namespace UnityEngine.Networking.Match
         public bool success;
         public string address;
         public int port;
-        public ulong networkId;
         public override string ToString() => "[CreateMatchResponse]-success:" + success + "-address:" + address + "-port:" + port;
     }
 }

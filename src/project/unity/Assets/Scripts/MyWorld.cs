@@ -156,15 +156,9 @@ public class MyWorld : NetModuleBase {
         return entList.ToArray();
     }
 
-    /// <summary>
-    /// 產生物件並放進worldLayer
-    /// </summary>
     public static Object instantiate(Object prefab, Vector3 pos, Quaternion rot)
     {
-        Object obj = Instantiate(prefab, pos, rot);
-        GameObject go = obj as GameObject;
-        (go ? go.transform : ((Component)obj).transform).SetParent(worldLayer);
-        return obj;
+        return Instantiate(prefab, pos, rot);
     }
     public static void add(GameObject obj)
     {
