@@ -11,19 +11,22 @@ namespace UnityEngine
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
         // Slab test: does the ray (forward from its origin) touch the box?
-        public bool IntersectRay(Ray ray)
+        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
+
+        // distance: along the ray to where it enters the box (0 when it starts inside).
+        public bool IntersectRay(Ray ray, out float distance)
         {
-            float t0 = 0f, t1 = float.PositiveInfinity;
+            float t1 = float.PositiveInfinity;
             float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
             float[] lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
+            distance = 0f;
             for (int i = 0; i < 3; i++)
             {
                 if (d[i] == 0f) { if (o[i] < lo[i] || o[i] > hi[i]) return false; continue; }
                 float a = (lo[i] - o[i]) / d[i], b = (hi[i] - o[i]) / d[i];
-                t0 = Math.Max(t0, Math.Min(a, b)); t1 = Math.Min(t1, Math.Max(a, b));
-                if (t0 > t1) return false;
+                distance = Math.Max(distance, Math.Min(a, b)); t1 = Math.Min(t1, Math.Max(a, b));
             }
-            return true;
+            return distance <= t1;
         }
     }
 

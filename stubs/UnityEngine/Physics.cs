@@ -44,28 +44,12 @@ namespace UnityEngine
                 foreach (Collider c in go.GetComponents<Collider>())
                 {
                     float t;
-                    if (c.enabled && Enter(c.bounds, ray, out t) && t <= maxDistance)
+                    if (c.enabled && c.bounds.IntersectRay(ray, out t) && t <= maxDistance)
                         hits.Add(new RaycastHit { collider = c, point = ray.GetPoint(t), distance = t });
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
-        }
-
-        static bool Enter(Bounds b, Ray r, out float t0)
-        {
-            float t1 = float.PositiveInfinity;
-            float[] o = { r.origin.x, r.origin.y, r.origin.z }, d = { r.direction.x, r.direction.y, r.direction.z };
-            float[] lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
-            t0 = 0f;
-            for (int i = 0; i < 3; i++)
-            {
-                if (d[i] == 0f) { if (o[i] < lo[i] || o[i] > hi[i]) return false; continue; }
-                float a = (lo[i] - o[i]) / d[i], c = (hi[i] - o[i]) / d[i];
-                t0 = Math.Max(t0, Math.Min(a, c));
-                t1 = Math.Min(t1, Math.Max(a, c));
-            }
-            return t0 <= t1;
         }
     }
 }

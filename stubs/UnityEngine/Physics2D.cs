@@ -221,17 +221,7 @@ namespace UnityEngine
                 return q <= 0f || b < 0f && disc >= 0f;
             }
             Vector2 e = c.extents;
-            float[] os = { o.x, o.y }, ds = { dir.x, dir.y }, lo = { center.x - e.x, center.y - e.y }, hi = { center.x + e.x, center.y + e.y };
-            float t1 = float.PositiveInfinity;
-            t = 0f;
-            for (int i = 0; i < 2; i++)
-            {
-                if (ds[i] == 0f) { if (os[i] < lo[i] || os[i] > hi[i]) return false; continue; }
-                float a = (lo[i] - os[i]) / ds[i], f = (hi[i] - os[i]) / ds[i];
-                t = Math.Max(t, Math.Min(a, f));
-                t1 = Math.Min(t1, Math.Max(a, f));
-            }
-            return t <= t1;
+            return new Bounds(center, new Vector3(e.x * 2f, e.y * 2f, 1f)).IntersectRay(new Ray(o, dir), out t);
         }
     }
 }
