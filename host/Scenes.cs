@@ -149,7 +149,6 @@ public static partial class Scenes
     public static void buildLobby()
     {
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        fillScene();
     }
 
     static GameObject child(GameObject parent, string name)
