@@ -51,7 +51,6 @@ namespace NATTraversal
             NetworkConnection conn = new NetworkConnection { connectionId = 1, address = networkAddress };
             client = new NetworkClient { connection = conn };
             NetworkClient.active = isNetworkActive = true;
-            OnStartClient(client);
             OnClientConnect(conn);
         }
 

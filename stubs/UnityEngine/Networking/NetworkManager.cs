@@ -32,7 +32,7 @@ namespace UnityEngine.Networking
             if (dontDestroyOnLoad) DontDestroyOnLoad(gameObject);
         }
 
-        // Unity's order: OnStartHost, OnStartServer (scene objects spawn), OnServerConnect, OnStartClient; then the
+        // Unity's order: OnStartHost, the server starts (scene objects spawn), OnServerConnect; then the
         // local client connects (OnClientConnect, whose base readies it and adds its player through OnServerAddPlayer).
         public virtual NetworkClient StartHost()
         {
@@ -44,7 +44,6 @@ namespace UnityEngine.Networking
             client = new NetworkClient { connection = conn };
             NetworkClient.active = true;
             OnServerConnect(conn);
-            OnStartClient(client);
             OnClientConnect(conn);
             if (!string.IsNullOrEmpty(onlineScene) && onlineScene != networkSceneName) ServerChangeScene(onlineScene);
             return client;
@@ -58,7 +57,6 @@ namespace UnityEngine.Networking
                 return false;
             }
             NetworkServer.active = isNetworkActive = true;
-            OnStartServer();
             NetworkServer.SpawnObjects();
             return true;
         }
@@ -73,7 +71,6 @@ namespace UnityEngine.Networking
         public void StopServer()
         {
             if (!NetworkServer.active) return;
-            OnStopServer();
             NetworkServer.Shutdown();
             isNetworkActive = false;
             networkSceneName = "";
@@ -81,7 +78,6 @@ namespace UnityEngine.Networking
 
         public void StopClient()
         {
-            OnStopClient();
             client = null;
             NetworkClient.active = isNetworkActive = false;
             if (!string.IsNullOrEmpty(offlineScene)) SceneManager.LoadScene(offlineScene);
@@ -105,7 +101,6 @@ namespace UnityEngine.Networking
             {
                 if (!NetworkServer.active || networkSceneName != newSceneName) return;
                 NetworkServer.SpawnObjects();
-                OnServerSceneChanged(newSceneName);
                 if (client != null) OnClientSceneChanged(client.connection);
             });
         }
@@ -115,21 +110,15 @@ namespace UnityEngine.Networking
         {
             conn.isReady = true;
             if (conn != NetworkServer.localConnection) return;
-            OnServerReady(conn);
             if (autoCreatePlayer && (conn.playerControllers.Count == 0 || conn.playerControllers[0].gameObject == null))
                 OnServerAddPlayer(conn, 0);
         }
 
         public virtual void OnStartHost() { }
         public virtual void OnStopHost() { }
-        public virtual void OnStartServer() { }
-        public virtual void OnStopServer() { }
-        public virtual void OnStartClient(NetworkClient client) { }
-        public virtual void OnStopClient() { }
 
         public virtual void OnServerConnect(NetworkConnection conn) { }
         public virtual void OnServerDisconnect(NetworkConnection conn) => NetworkServer.DestroyPlayersForConnection(conn);
-        public virtual void OnServerReady(NetworkConnection conn) => conn.isReady = true;
 
         public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)
         {
@@ -148,7 +137,6 @@ namespace UnityEngine.Networking
         }
 
         public virtual void OnServerError(NetworkConnection conn, int errorCode) { }
-        public virtual void OnServerSceneChanged(string sceneName) { }
 
         public virtual void OnClientConnect(NetworkConnection conn)
         {
@@ -157,7 +145,6 @@ namespace UnityEngine.Networking
 
         public virtual void OnClientDisconnect(NetworkConnection conn) => StopClient();
         public virtual void OnClientError(NetworkConnection conn, int errorCode) { }
-        public virtual void OnClientNotReady(NetworkConnection conn) { }
         public virtual void OnClientSceneChanged(NetworkConnection conn) => ReadyAndAddPlayer(conn);
     }
 }

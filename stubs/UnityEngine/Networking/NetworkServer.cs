@@ -83,7 +83,6 @@ namespace UnityEngine.Networking
             foreach (NetworkConnection conn in connections)
             {
                 conn.isReady = false;
-                if (conn == localConnection && NetworkManager.singleton != null) NetworkManager.singleton.OnClientNotReady(conn);
             }
         }
 
