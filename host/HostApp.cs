@@ -47,6 +47,7 @@ public static class HostApp
             case "click": click(parts[1], output); break;
             case "type": type(parts[1], parts.Length > 2 ? parts[2] : "", output); break;
             case "screen": Screen_print(output); break;
+            case "world": World_print(output); break;
             case "export": export(); break;
             case "quit": Application.Quit(); break;
             default: output.WriteLine("unknown input: " + line); break;
@@ -143,6 +144,26 @@ public static class HostApp
                     output.WriteLine("  " + pathOf(label.transform).Substring(pathOf(panel.transform).Length + 1) + ": " + text.Replace("\n", " | "));
                 }
             }
+        }
+    }
+
+    // Each entity of MyWorld: kind, name, position; creatures' hp/max hp and buffs, players' money.
+    static void World_print(TextWriter output)
+    {
+        MyGame myGame = MyApp.instance != null ? MyApp.instance.myGame : null;
+        if (myGame == null || !myGame.world) {
+            return;
+        }
+        foreach (Entity ent in myGame.world.allEntList.Where(e => e)) {
+            string name = ent is Player pl && pl.playerInfo != null ? pl.playerInfo.userName + " " + pl.hero : ent.name;
+            string line = ent.kindID + " " + name + " (" + Mathf.RoundToInt(ent.pos.x) + ", " + Mathf.RoundToInt(ent.pos.y) + ")";
+            if (ent is Creature crt) {
+                line += " hp " + Mathf.RoundToInt(crt.hp) + "/" + crt.hpMax + " buffs [" + string.Join(", ", crt.buffSub.buffList.Select(b => b.name)) + "]";
+            }
+            if (ent is Player p) {
+                line += " money " + p.money;
+            }
+            output.WriteLine(line);
         }
     }
 
