@@ -33,6 +33,11 @@ public static partial class Scenes
         ("dramaDragon dramaIceDragon dramaWindDragon", new[] { typeof(Creature), typeof(CreatureView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
         ("footprint_grass footprint_snow footprint_rock smokeBomb", new[] { typeof(Minion), typeof(MinionView), typeof(CircleCollider2D) }),
         ("startPoint", new[] { typeof(Entity) }),
+        ("fireTotem iceTotem lightningTotem", new[] { typeof(CreatureMinion), typeof(CreatureMinionView), typeof(CircleCollider2D) }),
+        ("knightMonumentMinion", new[] { typeof(KnightMonumentMinion), typeof(MinionView), typeof(CircleCollider2D) }),
+        ("windShieldMinion", new[] { typeof(ShieldMinion), typeof(ShieldView), typeof(CircleCollider2D) }),
+        ("grass", new[] { typeof(Trap), typeof(TrapView), typeof(CircleCollider2D) }),
+        ("darkBallElf", new[] { typeof(ElfFollow) }),
     };
 
     // Effects the data names (hit effects): plain objects placed in the world.
@@ -82,6 +87,11 @@ public static partial class Scenes
             area.isTrigger = true;
             area.radius = triggerRadius.TryGetValue(types[0].Name + "." + coll.name, out float r) ? r : area.radius;
             coll.name = coll.name == "coll" ? "Coll" : coll.name;
+        }
+        Minion minion = go.GetComponent<Minion>();
+        if (minion) {
+            // Summons, footprints and smoke leave the level when they die or their time is up.
+            minion.destroyWhenDead = true;
         }
         Door door = go.GetComponent<Door>();
         if (door) {

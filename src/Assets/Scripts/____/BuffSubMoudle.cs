@@ -131,6 +131,7 @@ public class BuffSubModule : SubModule {
             registerAct(BuffType.Imprisonment, refreshImprisonment);
             registerAct(BuffType.Silence, refreshSilence);
             registerAct(BuffType.Blunt, refreshBlunt);
+            registerAct(BuffType.Stun, refreshStun);
             registerAct(BuffType.Stealth, refreshStealth);
             registerAct(BuffType.ScaleSpSpend, refreshScaleSpSpendMagni);
             registerAct(BuffType.AddValueMax, refreshAddValueMax);
