@@ -39,6 +39,9 @@ public static partial class Scenes
     // Those that the scene holds shown but see-through (panel alpha 0, which the panel keeps) until the code uses them.
     static readonly string[] shownPanels = { "RoundResultUI" };
 
+    // Those that the scene holds shown and opaque: the code never shows them, it fills them in game (kills, money, hits).
+    static readonly string[] openPanels = { "KillMsgUI", "MoneyPerformUI", "HurtScreenHint" };
+
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "MenuUI.titleImg", 2 }, { "MenuUI.mainButtons", 6 }, { "MenuUI.collectButtonArr", 3 }, { "MenuUI.optionButtonArr", 3 },
@@ -47,6 +50,7 @@ public static partial class Scenes
         { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
         { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
         { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length }, { "DoorView.animObject", 3 },
+        { "MoneyEffect.animSpriteName", 1 },
     };
 
     // The items that the scene lays out under a container field ("Class.field" -> the parent the scene puts the
@@ -60,6 +64,9 @@ public static partial class Scenes
     static readonly Dictionary<string, object[]> fieldValues = new Dictionary<string, object[]> {
         { "CreateRoomUI.memberArrowField", new object[] { "minValue", 2, "maxValue", 6 } },
         { "CreateRoomUI.roundArrowField", new object[] { "minValue", 1, "maxValue", 5 } },
+        { "MoneyPerformUI.moneyPrefabSmall", new object[] { "animRate", 0.1f } },
+        { "MoneyPerformUI.moneyPrefabMiddle", new object[] { "animRate", 0.1f } },
+        { "MoneyPerformUI.moneyPrefabBig", new object[] { "animRate", 0.1f } },
     };
 
     // UnityEvents wired in the inspector: the InputField at "Class.field" ends its edit into the owner's method.
@@ -142,8 +149,9 @@ public static partial class Scenes
         go.AddComponent<UIPanel>().alpha = shown ? 0 : 1;
         // A hidden panel waits inactive, its isShow off, until the code first shows it; those that the code calls
         // before showing them are awake from the start.
-        ((UIBase)go.AddComponent(game.GetType(type))).isShow = name == "BlackMask" || shown;
-        go.SetActive(shown || Array.IndexOf(awakePanels, name) >= 0);
+        bool open = Array.IndexOf(openPanels, name) >= 0;
+        ((UIBase)go.AddComponent(game.GetType(type))).isShow = name == "BlackMask" || shown || open;
+        go.SetActive(shown || open || Array.IndexOf(awakePanels, name) >= 0);
     }
 
     public static void buildLobby()
