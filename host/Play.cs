@@ -88,6 +88,10 @@ public static partial class Scenes
             area.radius = triggerRadius.TryGetValue(types[0].Name + "." + coll.name, out float r) ? r : area.radius;
             coll.name = coll.name == "coll" ? "Coll" : coll.name;
         }
+        if (go.GetComponent<Bullet>()) {
+            // A bullet passes through what it hits: its collider only reports the touch.
+            go.GetComponent<Collider2D>().isTrigger = true;
+        }
         Minion minion = go.GetComponent<Minion>();
         if (minion) {
             // Summons, footprints and smoke leave the level when they die or their time is up.

@@ -149,27 +149,12 @@ public class MenuTests
     [Fact]
     public void FreeHeroesComeFromTheListAtFreeHeroUrlOrStayTheDefault()
     {
-        int port;
-        using (var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0)) {
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-        }
-        using HttpListener server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        server.Start();
+        using HttpListener server = Play.Listen(out string url);
         string[] answers = { "2", "x,y" };
         foreach (string answer in answers) {
-            ManualResetEvent served = new ManualResetEvent(false);
-            server.BeginGetContext(r => {
-                HttpListenerContext c = server.EndGetContext(r);
-                byte[] body = System.Text.Encoding.UTF8.GetBytes(answer);
-                c.Response.OutputStream.Write(body, 0, body.Length);
-                c.Response.Close();
-                served.Set();
-            }, null);
+            ManualResetEvent served = Play.Answer(server, answer);
             Play.Boot();
-            Database.instance.versionData = new TextAsset(Database.instance.versionData.text.Replace("http://127.0.0.1/freeHero.txt", "http://127.0.0.1:" + port + "/"));
+            Play.FreeHeroUrl(url);
             Play.Input(start, noTutor);
             Assert.True(served.WaitOne(5000));
             for (int i = 0; i < 20; i++) {
@@ -177,8 +162,7 @@ public class MenuTests
                 Play.Input("frames 1");
             }
             Play.Input("click UI/MenuUI/mainButtons2", "frames 2");
-            // The first four heroes are those that data/heroDataTable holds.
-            HeroSlot[] slots = ui<HeroPickUI>().GetComponentsInChildren<HeroSlot>().Take(4).ToArray();
+            HeroSlot[] slots = ui<HeroPickUI>().GetComponentsInChildren<HeroSlot>();
             int[] shown = slots.Where(s => s.freeIcon.activeSelf).Select(s => s.heroData.index).ToArray();
             Assert.Equal(answer == "2" ? new[] { 2 } : new[] { 0, 1, 2, 3 }, shown);
             Assert.Equal("1.0.0", MyApp.instance.gameVersion);

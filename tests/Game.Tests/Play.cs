@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -46,5 +48,41 @@ public static class Play
             Console.SetOut(console);
         }
         return output.ToString();
+    }
+
+    // A web server on this machine standing in for the one at versionData's free-hero URL.
+    public static HttpListener Listen(out string url)
+    {
+        int port;
+        using (var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0)) {
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+        url = "http://127.0.0.1:" + port + "/";
+        HttpListener server = new HttpListener();
+        server.Prefixes.Add(url);
+        server.Start();
+        return server;
+    }
+
+    // Answers the server's next request with the body; the event is set once it is served.
+    public static ManualResetEvent Answer(HttpListener server, string body)
+    {
+        ManualResetEvent served = new ManualResetEvent(false);
+        server.BeginGetContext(r => {
+            HttpListenerContext c = server.EndGetContext(r);
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+            c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            c.Response.Close();
+            served.Set();
+        }, null);
+        return served;
+    }
+
+    // Points the free-hero URL of the booted game at url.
+    public static void FreeHeroUrl(string url)
+    {
+        Database.instance.versionData = new TextAsset(Database.instance.versionData.text.Replace("http://127.0.0.1/freeHero.txt", url));
     }
 }

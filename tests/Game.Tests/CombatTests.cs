@@ -1,0 +1,183 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Fighting in a single-player match from the player's input: move, attack and cast, damage, death and revival, buffs (issue 8).
+public class CombatTests
+{
+    static MyGame game { get { return MyApp.instance.myGame; } }
+
+    static Player robot { get { return game.playerInfos.Select(p => p.ent).First(p => p.isRobot && !p.isDead); } }
+
+    // Picks the hero on the single-player page as the player does and starts; the free heroes come from the free-hero URL.
+    static string startMatch(Hero hero, string freeHeroes = null)
+    {
+        string output;
+        if (freeHeroes == null) {
+            output = Play.Boot("frames 60", "click UI/WarningUI/cancelButton");
+        } else {
+            using HttpListener server = Play.Listen(out string url);
+            ManualResetEvent served = Play.Answer(server, freeHeroes);
+            Play.Boot();
+            Play.FreeHeroUrl(url);
+            output = Play.Input("frames 60", "click UI/WarningUI/cancelButton");
+            Assert.True(served.WaitOne(5000));
+            for (int i = 0; i < 100 && !MyApp.instance.versionCheck.isFreeHero[(int)hero]; i++) {
+                Thread.Sleep(10);
+                output += Play.Input("frames 1");
+            }
+        }
+        output += Play.Input("click UI/SceneModeUI/singleModeBtn", "frames 10",
+            "click UI/HeroPickUI/heroSlotContainer/heroSlotPrefab(Clone)#" + ((int)hero + 1) + "/btn", "click UI/SingleCharUI/startBtn", "frames 60");
+        Assert.Equal(hero, game.player.hero);
+        for (int i = 0; i < 200 && game.ruleModule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
+            output += Play.Input("frames 30");
+        }
+        return output + Play.Input("frames 60");
+    }
+
+    // Brings the robot beside the hero, aims at its body (drawn 0.4 above its feet) and presses the key.
+    static string cast(Player target, string key, int frames = 40)
+    {
+        target.transform.position = game.player.transform.position + new Vector3(1.2f, 0, 0);
+        Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position + new Vector3(0, 0.4f, 0));
+        return Play.Input("mouse " + screen.x + " " + screen.y, "key " + key, "frames " + frames);
+    }
+
+    public static TheoryData<Hero> heroes = new TheoryData<Hero>(Enum.GetValues(typeof(Hero)).Cast<Hero>());
+
+    [Theory]
+    [MemberData(nameof(heroes))]
+    public void EveryHeroPickedOnTheMenuHitsARobotAndCastsItsSpecialAndScroll(Hero hero)
+    {
+        string output = startMatch(hero, string.Join(",", Enumerable.Range(0, 12)));
+        Player target = robot;
+        System.Collections.Generic.List<string> used = new System.Collections.Generic.List<string>();
+        game.player.onUseSkill += request => used.Add(request.skill.skillName);
+        // A robot may dodge: the hero attacks again.
+        for (int i = 0; i < 10 && target.hp == target.hpMax; i++) {
+            output += cast(target, "Mouse0");
+        }
+        Assert.True(target.hp < target.hpMax, hero + " never hurt " + target.hero);
+        // A cast while the hero reels from a hit is dropped: the player presses again.
+        for (int i = 0; i < 5 && !used.Contains(game.player.spSkill.skillName); i++) {
+            output += cast(target, "Mouse1");
+        }
+        Assert.Contains(game.player.mainSkill.skillName, used);
+        Assert.Contains(game.player.spSkill.skillName, used);
+        output += cast(target, "Q") + Play.Input("frames 120", "world");
+        Assert.DoesNotContain("[error]", output);
+        Assert.Contains("player root " + hero + " (", output);
+        Assert.Contains("player " + target.playerInfo.userName + " " + target.hero + " (", output);
+    }
+
+    [Fact]
+    public void TheHeroWalksOnTheMoveKeysAndStandsWhileControlIsLocked()
+    {
+        Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn");
+        // The market's lift takes the players on and locks their control until the round starts.
+        for (int i = 0; i < 200 && !game.isLockControl; i++) {
+            Play.Input("frames 10");
+        }
+        Assert.True(game.isLockControl);
+        // The others crowding the lift may push the hero a little; walking would take it a whole step.
+        Player p = game.player;
+        Vector2 start = p.pos;
+        Play.Input("hold A", "frames 30", "release A");
+        Assert.True(start.x - p.pos.x < 0.3f, start + " -> " + p.pos);
+        for (int i = 0; i < 200 && game.ruleModule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
+            Play.Input("frames 30");
+        }
+        Assert.False(game.isLockControl);
+        // A robot may stand in the way or knock the hero back: the player walks again.
+        for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {
+            start = p.pos;
+            Play.Input("hold D", "frames 30", "release D");
+        }
+        Assert.True(p.pos.x > start.x + 0.6f, start + " -> " + p.pos);
+        for (int i = 0; i < 3 && !(p.pos.x < start.x - 0.6f); i++) {
+            start = p.pos;
+            Play.Input("hold A", "frames 30", "release A");
+        }
+        Assert.True(p.pos.x < start.x - 0.6f, start + " -> " + p.pos);
+    }
+
+    [Fact]
+    public void ASpecialIsRefusedInItsCooldownAndCostsSpOnce()
+    {
+        startMatch(Hero.Orc);
+        Player p = game.player, target = robot;
+        int casts = 0;
+        p.onUseSkill += request => casts += request.skill == p.spSkill ? 1 : 0;
+        float sp = p.sp;
+        // A cast while the hero reels from a hit is dropped: the player presses again.
+        for (int i = 0; i < 5 && casts == 0; i++) {
+            sp = p.sp;
+            cast(target, "Mouse1", 30);
+        }
+        Assert.Equal(1, casts);
+        Assert.Equal(p.spSkill.costs.Single().value, sp - p.sp, 0);
+        Assert.True(p.cdModule.isInCDTime(p.spSkill));
+        sp = p.sp;
+        cast(target, "Mouse1", 2);
+        Assert.Equal(1, casts);
+        Assert.True(sp - p.sp < 1, "spent " + (sp - p.sp));
+    }
+
+    [Fact]
+    public void ARobotKilledByTheHeroIsAnnouncedAndRevivesProtectedForAWhile()
+    {
+        startMatch(Hero.Orc);
+        Player p = game.player, target = robot;
+        // Another robot may take the kill: the hero waits for the target to come back and fights it again.
+        for (int round = 0; round < 3 && !(target.isDead && target.lastAttacker == p); round++) {
+            for (int i = 0; i < 60 && target.isDead; i++) {
+                Play.Input("frames 30");
+            }
+            for (int i = 0; i < 200 && !target.isDead; i++) {
+                cast(target, "Mouse0", 20);
+            }
+        }
+        Assert.True(target.isDead);
+        Assert.Same(p, target.lastAttacker);
+        Assert.Equal(0, target.hp);
+        Assert.True(p.playerResults.killCount >= 1);
+        Assert.True(p.hasBuff(Database.instance.defaultAttctkSoul));
+        Assert.True(p.playerResults.damageMoney > 0);
+        Assert.Contains("valueText: root defeated " + target.playerInfo.userName, Play.Input("screen"));
+        for (int i = 0; i < 60 && target.isDead; i++) {
+            Play.Input("frames 30");
+        }
+        Assert.False(target.isDead);
+        Assert.Equal(target.hpMax, target.hp);
+        Assert.True(target.hasBuff("common_revivalTitanium"));
+        Play.Input("frames 150");
+        Assert.False(target.hasBuff("common_revivalTitanium"));
+    }
+
+    [Fact]
+    public void AStunHoldsTheHeroUntilItExpires()
+    {
+        startMatch(Hero.Prisoner);
+        Player p = game.player;
+        p.addBuff(game.buffModule.createBuff("common_stun"));
+        Assert.True(p.buffSub.isStun);
+        // A robot's hit may push the hero a little; walking would take it a whole step.
+        Vector2 start = p.pos;
+        Play.Input("hold D", "frames 30");
+        Assert.True(p.pos.x - start.x < 0.3f, start + " -> " + p.pos);
+        Play.Input("frames 40");
+        Assert.False(p.hasBuff("common_stun"));
+        Assert.False(p.buffSub.isStun);
+        for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {
+            start = p.pos;
+            Play.Input("frames 30");
+        }
+        Play.Input("release D");
+        Assert.True(p.pos.x > start.x + 0.6f, start + " -> " + p.pos);
+    }
+}
