@@ -40,6 +40,14 @@ public class CombatTests
         return output + Play.Input("frames 60");
     }
 
+    // The robots stand still, as the rules hold them in a drama, so that they neither dodge nor strike the hero down.
+    static void holdRobots()
+    {
+        foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
+            info.ent.isLockControl = true;
+        }
+    }
+
     // Brings the robot beside the hero, aims at its body (drawn 0.4 above its feet) and presses the key.
     static string cast(Player target, string key, int frames = 40)
     {
@@ -55,15 +63,15 @@ public class CombatTests
     public void EveryHeroPickedOnTheMenuHitsARobotAndCastsItsSpecialAndScroll(Hero hero)
     {
         string output = startMatch(hero, string.Join(",", Enumerable.Range(0, 12)));
+        holdRobots();
         Player target = robot;
         System.Collections.Generic.List<string> used = new System.Collections.Generic.List<string>();
         game.player.onUseSkill += request => used.Add(request.skill.skillName);
-        // A robot may dodge: the hero attacks again.
-        for (int i = 0; i < 10 && target.hp == target.hpMax; i++) {
+        // A cast while the hero reels from a hit is dropped: the player presses again.
+        for (int i = 0; i < 5 && target.hp == target.hpMax; i++) {
             output += cast(target, "Mouse0");
         }
-        Assert.True(target.hp < target.hpMax, hero + " never hurt " + target.hero);
-        // A cast while the hero reels from a hit is dropped: the player presses again.
+        Assert.True(target.hp < target.hpMax, hero + " did not hurt " + target.hero);
         for (int i = 0; i < 5 && !used.Contains(game.player.spSkill.skillName); i++) {
             output += cast(target, "Mouse1");
         }
@@ -73,6 +81,28 @@ public class CombatTests
         Assert.DoesNotContain("[error]", output);
         Assert.Contains("player root " + hero + " (", output);
         Assert.Contains("player " + target.playerInfo.userName + " " + target.hero + " (", output);
+    }
+
+    [Fact]
+    public void EveryScrollInTheFirstScrollSlotIsCastWithItsKey()
+    {
+        string output = startMatch(Hero.Orc);
+        Player p = game.player;
+        holdRobots();
+        System.Collections.Generic.List<string> used = new System.Collections.Generic.List<string>();
+        p.onUseSkill += request => used.Add(request.skill.skillName);
+        SkillDataGroup[] scrolls = Database.instance.skillDataContainer.list.Where(g => g.attackType == SkillAttackType.ScrollSkill).ToArray();
+        Assert.Contains(scrolls, g => g.kindID == "common_iceLance");
+        foreach (SkillDataGroup scroll in scrolls) {
+            // Worn as the heroes' own scrolls are (HeroSubModule.setup).
+            p.wear(game.itemModule.create(Database.instance.defaultScrollID, (short)scroll.dataArr[0].index), 0);
+            // A cast while the hero reels from a hit is dropped: the player presses again.
+            for (int i = 0; i < 10 && !used.Contains(scroll.kindID); i++) {
+                output += cast(robot, "Q", 30);
+            }
+            Assert.Contains(scroll.kindID, used);
+        }
+        Assert.DoesNotContain("[error]", output);
     }
 
     [Fact]
@@ -110,15 +140,12 @@ public class CombatTests
     public void ASpecialIsRefusedInItsCooldownAndCostsSpOnce()
     {
         startMatch(Hero.Orc);
+        holdRobots();
         Player p = game.player, target = robot;
         int casts = 0;
         p.onUseSkill += request => casts += request.skill == p.spSkill ? 1 : 0;
         float sp = p.sp;
-        // A cast while the hero reels from a hit is dropped: the player presses again.
-        for (int i = 0; i < 5 && casts == 0; i++) {
-            sp = p.sp;
-            cast(target, "Mouse1", 30);
-        }
+        cast(target, "Mouse1", 30);
         Assert.Equal(1, casts);
         Assert.Equal(p.spSkill.costs.Single().value, sp - p.sp, 0);
         Assert.True(p.cdModule.isInCDTime(p.spSkill));
@@ -132,15 +159,10 @@ public class CombatTests
     public void ARobotKilledByTheHeroIsAnnouncedAndRevivesProtectedForAWhile()
     {
         startMatch(Hero.Orc);
+        holdRobots();
         Player p = game.player, target = robot;
-        // Another robot may take the kill: the hero waits for the target to come back and fights it again.
-        for (int round = 0; round < 3 && !(target.isDead && target.lastAttacker == p); round++) {
-            for (int i = 0; i < 60 && target.isDead; i++) {
-                Play.Input("frames 30");
-            }
-            for (int i = 0; i < 200 && !target.isDead; i++) {
-                cast(target, "Mouse0", 20);
-            }
+        for (int i = 0; i < 100 && !target.isDead; i++) {
+            cast(target, "Mouse0", 20);
         }
         Assert.True(target.isDead);
         Assert.Same(p, target.lastAttacker);
@@ -163,21 +185,18 @@ public class CombatTests
     public void AStunHoldsTheHeroUntilItExpires()
     {
         startMatch(Hero.Prisoner);
+        holdRobots();
         Player p = game.player;
         p.addBuff(game.buffModule.createBuff("common_stun"));
         Assert.True(p.buffSub.isStun);
-        // A robot's hit may push the hero a little; walking would take it a whole step.
         Vector2 start = p.pos;
         Play.Input("hold D", "frames 30");
-        Assert.True(p.pos.x - start.x < 0.3f, start + " -> " + p.pos);
+        Assert.True(p.pos.x - start.x < 0.1f, start + " -> " + p.pos);
         Play.Input("frames 40");
         Assert.False(p.hasBuff("common_stun"));
         Assert.False(p.buffSub.isStun);
-        for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {
-            start = p.pos;
-            Play.Input("frames 30");
-        }
-        Play.Input("release D");
+        start = p.pos;
+        Play.Input("frames 30", "release D");
         Assert.True(p.pos.x > start.x + 0.6f, start + " -> " + p.pos);
     }
 }
