@@ -199,4 +199,20 @@ public class CombatTests
         Play.Input("frames 30", "release D");
         Assert.True(p.pos.x > start.x + 0.6f, start + " -> " + p.pos);
     }
+
+    [Fact]
+    public void AFreezeStopsTheHerosAnimationUntilItMelts()
+    {
+        startMatch(Hero.Prisoner);
+        holdRobots();
+        Player p = game.player;
+        Animator anim = p.GetComponentInChildren<CharacterAnimAdapter>().GetComponentInChildren<Animator>();
+        p.addBuff(game.buffModule.createBuff("common_freeze"));
+        Play.Input("frames 2");
+        Assert.True(p.buffSub.isFreeze);
+        Assert.Equal(0, anim.speed);
+        Play.Input("frames 100");
+        Assert.False(p.hasBuff("common_freeze"));
+        Assert.Equal(1, anim.speed);
+    }
 }

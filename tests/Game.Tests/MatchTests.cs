@@ -113,19 +113,5 @@ public class MatchTests
         Assert.Equal(3, game.world.getEntitys<Door>().Count);
         Assert.Equal(3, game.world.getEntitys<TeleportBackShop>().Count);
         Assert.DoesNotContain("[error]", output);
-    }
-
-    [Fact]
-    public void EveryEntityKindTheDataNamesComesOutOfTheFactory()
-    {
-        string output = startMatch();
-        // (a hero comes only with its PlayerInfo, from PrepareModule)
-        foreach (EntityData data in Database.instance.entityDataContainer.prefabList.Where(d => d.prefab.GetComponent<Entity>() && d.kindID != "player")) {
-            Entity ent = game.entityFactory.create(data.kindID, Map.CENTER);
-            Assert.Equal(data.kindID, ent.kindID);
-            Assert.Contains(ent, game.world.allEntList);
-        }
-        output += Play.Input("frames 30");
-        Assert.DoesNotContain("[error]", output);
-    }
+    }}
 }

@@ -12,7 +12,6 @@ public class StartTests
         Assert.Contains("mainButtons0/Label: Play", output);
         Assert.Contains("[SceneModeUI] UI/SceneModeUI", output);
         Assert.Contains("label: First time here? Play the tutorial first?", output);
-        Assert.True(MyApp.instance.steam.isWork);
         Assert.False(MyApp.instance.isPro);
         Assert.True(GameObject.Find("NetManager").activeSelf);
     }

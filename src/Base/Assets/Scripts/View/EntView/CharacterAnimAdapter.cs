@@ -59,6 +59,7 @@ public class CharacterAnimAdapter : MonoBehaviour
     public void setSpeed(float speed)
     {
         this.speed = speed;
+        anim.speed = speed;
     }
 
     public void setActTimer(ActTimer actTimer)
@@ -78,6 +79,7 @@ public class CharacterAnimAdapter : MonoBehaviour
         {
             actTime /= actTimer.speed;
         }
+        anim.SetFloat("actTime", actTime);
     }
 
     public void setDir(Vector2 v)
