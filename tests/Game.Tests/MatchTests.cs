@@ -113,5 +113,5 @@ public class MatchTests
         Assert.Equal(3, game.world.getEntitys<Door>().Count);
         Assert.Equal(3, game.world.getEntitys<TeleportBackShop>().Count);
         Assert.DoesNotContain("[error]", output);
-    }}
+    }
 }
