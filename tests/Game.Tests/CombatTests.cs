@@ -68,10 +68,13 @@ public class CombatTests
         System.Collections.Generic.List<string> used = new System.Collections.Generic.List<string>();
         game.player.onUseSkill += request => used.Add(request.skill.skillName);
         // A cast while the hero reels from a hit is dropped: the player presses again.
-        for (int i = 0; i < 5 && target.hp == target.hpMax; i++) {
+        bool hurt = false;
+        for (int i = 0; i < 5 && !hurt; i++) {
+            float hp = target.hp;
             output += cast(target, "Mouse0");
+            hurt = target.hp < hp;
         }
-        Assert.True(target.hp < target.hpMax, hero + " did not hurt " + target.hero);
+        Assert.True(hurt, hero + " did not hurt " + target.hero);
         for (int i = 0; i < 5 && !used.Contains(game.player.spSkill.skillName); i++) {
             output += cast(target, "Mouse1");
         }
