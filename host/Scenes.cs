@@ -32,7 +32,7 @@ public static partial class Scenes
         "BlackMask", "MenuUI", "WarningUI", "SceneModeUI", "RoomListUI", "MultiCharUI", "RoomCharUI", "HeroUI", "ItemCollectUI",
         "HeroPickUI", "KeySetUI", "EmotionSetUI", "OptionUI", "SingleCharUI", "MedalCollectUI", "StartCountDownUI",
         "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI", "FinalResultUI", "FragmentTipUI", "TutorUI",
-        "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "StoreUI", "TutorBobTipUI", "EndingCheck", "MoneyPerformUI",
+        "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "StoreUI", "TutorBobTipUI", "EndingCheck", "MoneyPerformUI", "TipUI",
         "CompassUI", "HurtScreenHint", "TimeOutWarning", "AltarUI", "BossUI"
     };
 
@@ -40,7 +40,7 @@ public static partial class Scenes
     static readonly string[] shownPanels = { "RoundResultUI" };
 
     // Those that the scene holds shown and opaque: the code never shows them, it fills them in game (kills, money, hits).
-    static readonly string[] openPanels = { "KillMsgUI", "MoneyPerformUI", "HurtScreenHint" };
+    static readonly string[] openPanels = { "KillMsgUI", "MoneyPerformUI", "HurtScreenHint", "EmotionUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
@@ -50,7 +50,7 @@ public static partial class Scenes
         { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
         { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
         { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length }, { "DoorView.animObject", 3 },
-        { "MoneyEffect.animSpriteName", 1 },
+        { "MoneyEffect.animSpriteName", 1 }, { "EmotionSetUI.setSlotArr", 6 },
     };
 
     // The items that the scene lays out under a container field ("Class.field" -> the parent the scene puts the
@@ -72,6 +72,12 @@ public static partial class Scenes
     // UnityEvents wired in the inspector: the InputField at "Class.field" ends its edit into the owner's method.
     static readonly Dictionary<string, string> endEditCalls = new Dictionary<string, string> {
         { "RoomCharUI.inputField", "onEndEdit" }, { "InGameChatUI.inputField", "onEndEdit" },
+    };
+
+    // Colliders that a prefab holds on the object that takes the clicks ("Class.field" -> the field naming that object,
+    // "" for the owner's own), so that disabling them refuses the click.
+    static readonly Dictionary<string, string> collidersOn = new Dictionary<string, string> {
+        { "HeroSlot.box", "btn" }, { "SkinButton.box", "" }, { "EmotionTableSlot.box", "" },
     };
 
     // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs.
@@ -202,6 +208,16 @@ public static partial class Scenes
             object value = f.GetValue(comp);
             string key = f.DeclaringType.Name + "." + f.Name;
             if (Array.IndexOf(unsetFields, key) >= 0) {
+                continue;
+            }
+            if (collidersOn.TryGetValue(key, out string on) && (value == null || (value is UnityEngine.Object v && !v))) {
+                FieldInfo of = on == "" ? null : comp.GetType().GetField(on);
+                if (of != null && of.GetValue(comp) == null) {
+                    of.SetValue(comp, placeholder(comp, of.FieldType, on, depth, labelKey(f.DeclaringType.Name + "." + on, 0)));
+                }
+                object target = of == null ? comp : of.GetValue(comp);
+                GameObject holder = target as GameObject ?? ((Component)target).gameObject;
+                f.SetValue(comp, holder.GetComponent(ft) ?? holder.AddComponent(ft));
                 continue;
             }
             if (ft.IsArray && isPlaceable(ft.GetElementType()) && arraySizes.TryGetValue(key, out int size)

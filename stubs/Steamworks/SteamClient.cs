@@ -9,8 +9,10 @@ namespace Steamworks
 {
     public static class SteamApps
     {
-        // Purchases answer unpaid: no DLC is installed.
-        public static bool BIsDlcInstalled(AppId_t app) { return false; }
+        // Purchases answer unpaid: no DLC is installed, unless a test's own call sets this; nothing else does.
+        public static bool dlcInstalledByTest;
+
+        public static bool BIsDlcInstalled(AppId_t app) { return dlcInstalledByTest; }
 
         public static string GetCurrentGameLanguage()
         {
