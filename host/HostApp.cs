@@ -39,7 +39,7 @@ public static class HostApp
         }
         switch (parts[0]) {
             case "frames": Frames(int.Parse(parts[1])); break;
-            case "key": Input.SetKey(key(parts[1]), true); Frames(1); Input.SetKey(key(parts[1]), false); Frames(1); break;
+            case "key": Input.SetKey(key(parts[1]), true); Event.current = guiEvent(key(parts[1])); Frames(1); Input.SetKey(key(parts[1]), false); Frames(1); break;
             case "hold": Input.SetKey(key(parts[1]), true); Frames(1); break;
             case "release": Input.SetKey(key(parts[1]), false); Frames(1); break;
             case "axis": Input.SetAxis(parts[1], float.Parse(parts[2], CultureInfo.InvariantCulture)); break;
@@ -52,6 +52,12 @@ public static class HostApp
             case "quit": Application.Quit(); break;
             default: output.WriteLine("unknown input: " + line); break;
         }
+    }
+
+    // The immediate-mode GUI's key event for a key, as Unity raises it in OnGUI.
+    static Event guiEvent(KeyCode k)
+    {
+        return Event.KeyboardEvent(k == KeyCode.Return ? "return" : k == KeyCode.UpArrow ? "up" : k == KeyCode.DownArrow ? "down" : null);
     }
 
     static KeyCode key(string name)
@@ -80,6 +86,12 @@ public static class HostApp
 
     static void click(string path, TextWriter output)
     {
+        if (path.StartsWith("GUI/")) {
+            // A button of the immediate-mode GUI, by its text.
+            GUI.clicked = path.Substring(4);
+            Frames(1);
+            return;
+        }
         GameObject go = find(path);
         if (!go) {
             output.WriteLine("no object at " + path);
@@ -91,6 +103,14 @@ public static class HostApp
 
     static void type(string path, string text, TextWriter output)
     {
+        if (path == "GUI") {
+            // Into the immediate-mode GUI's focused text field, then Return.
+            GUI.typed = text;
+            Frames(1);
+            Event.current = Event.KeyboardEvent("return");
+            Frames(1);
+            return;
+        }
         GameObject go = find(path);
         if (!go) {
             output.WriteLine("no object at " + path);
@@ -128,6 +148,10 @@ public static class HostApp
 
     static void Screen_print(TextWriter output)
     {
+        if (GUI.drawn.Count > 0) {
+            // What OnGUI drew last: labels, windows, <buttons> and [text fields].
+            output.WriteLine("[GUI] " + string.Join(" | ", GUI.drawn.Where(t => !string.IsNullOrEmpty(t)).Select(t => t.Replace("\n", " / "))));
+        }
         GameObject ui = GameObject.Find("UI");
         if (!ui) {
             return;
@@ -180,6 +204,8 @@ public static class HostApp
 
     static void export()
     {
+        // The Unity project's folder that the exporter writes into, under the working folder.
+        Directory.CreateDirectory("Assets/Resource");
         DataExporter exporter = new DataExporter();
         exporter.exportBuff();
         exporter.exportSkill();

@@ -382,7 +382,7 @@ public class DataExporter
         string path = "Assets/Resource/EquipDataTable.txt";
         StreamWriter sw = new StreamWriter(path, false, UnicodeEncoding.Unicode);
 
-        List<EquipData> list = null;
+        List<EquipData> list = Database.instance.entityDataContainer.equipDataList;
         for (int i = 0; i < list.Count; i++)
         {
             EquipData data = list[i];
@@ -408,7 +408,7 @@ public class DataExporter
         string path = "Assets/Resource/ItemDataTable.txt";
         StreamWriter sw = new StreamWriter(path, false, UnicodeEncoding.Unicode);
 
-        List<ItemData> list = null;
+        List<ItemData> list = Database.instance.entityDataContainer.itemDataList;
         for (int i = 0; i < list.Count; i++)
         {
             ItemData data = list[i];

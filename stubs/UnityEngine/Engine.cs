@@ -61,7 +61,9 @@ namespace UnityEngine
             each("Update");
             runInvokes();
             each("LateUpdate");
+            GUI.BeginPass();
             each("OnGUI");
+            GUI.EndPass();
             runDestroys();
             inFrame = false;
             while (frameEnd.Count > 0) { var a = frameEnd[0]; frameEnd.RemoveAt(0); a(); }

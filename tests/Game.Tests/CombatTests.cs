@@ -41,7 +41,7 @@ public class CombatTests
     }
 
     // The robots stand still, as the rules hold them in a drama, so that they neither dodge nor strike the hero down.
-    static void holdRobots()
+    internal static void holdRobots()
     {
         foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
             info.ent.isLockControl = true;

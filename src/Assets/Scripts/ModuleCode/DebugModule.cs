@@ -1155,6 +1155,7 @@ public class DebugModule : ModuleBase
                 StoreGood good = new StoreGood();
                 good.goodType = StoreGoodType.item;
                 good.id = itemDataList[i].kindID;
+                data.storeGoodContainer.addGood(good);
                 myGame.player.buy(good,false);
             }
             if (i > 0 && (i + 1) % itemListRow == 0)
@@ -1187,6 +1188,7 @@ public class DebugModule : ModuleBase
                 StoreGood good = new StoreGood();
                 good.goodType = StoreGoodType.equip;
                 good.id = equipDataList[i].kindID;
+                data.storeGoodContainer.addGood(good);
 
                 if (myGame.player.equipBody.getEquip(good.id) != null)
                 {
@@ -1225,6 +1227,7 @@ public class DebugModule : ModuleBase
                 StoreGood good = new StoreGood();
                 good.goodType = StoreGoodType.scroll;
                 good.id = skillList[i].kindID;
+                data.storeGoodContainer.addGood(good);
                 if (myGame.player.equipBody.getScroll(good.id) != null)
                 {
                     myGame.player.upgrade(good, true);

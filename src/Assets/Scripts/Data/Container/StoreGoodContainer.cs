@@ -292,6 +292,13 @@ public class StoreGoodContainer : DataContainer
         return allList[index];
     }
 
+    // A good made outside the stores (the debug panel's items) takes the next index, so that a buy request can name it.
+    public void addGood(StoreGood good)
+    {
+        good.index = (ushort)allList.Count;
+        allList.Add(good);
+    }
+
     public void onLanguageChange()
     {
         var stringTable = MyApp.instance.stringTable;
