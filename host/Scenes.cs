@@ -39,8 +39,9 @@ public static partial class Scenes
     // Those that the scene holds shown but see-through (panel alpha 0, which the panel keeps) until the code uses them.
     static readonly string[] shownPanels = { "RoundResultUI" };
 
-    // Those that the scene holds shown and opaque: the code never shows them, it fills them in game (kills, money, hits).
-    static readonly string[] openPanels = { "KillMsgUI", "MoneyPerformUI", "HurtScreenHint", "EmotionUI" };
+    // Those that the scene holds shown and opaque: the code never shows them, it fills them in game (kills, money, hits,
+    // emotion bubbles, the bars over the creatures, fragment tips).
+    static readonly string[] openPanels = { "KillMsgUI", "MoneyPerformUI", "HurtScreenHint", "EmotionUI", "EntityStateUI", "ControlSupportMain", "FragmentTipUI" };
 
     // Array lengths that the scene gives the inspector arrays the code indexes ("Class.field").
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {

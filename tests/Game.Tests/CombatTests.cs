@@ -173,7 +173,9 @@ public class CombatTests
         Assert.True(p.playerResults.killCount >= 1);
         Assert.True(p.hasBuff(Database.instance.defaultAttctkSoul));
         Assert.True(p.playerResults.damageMoney > 0);
-        Assert.Contains("valueText: root defeated " + target.playerInfo.userName, Play.Input("screen"));
+        string screen = Play.Input("screen");
+        Assert.Contains("valueText: root defeated " + target.playerInfo.userName, screen);
+        Assert.Contains("barPrefab(Clone)/hpBar/label: " + Mathf.RoundToInt(p.hp) + "/" + p.hpMax, screen);
         for (int i = 0; i < 60 && target.isDead; i++) {
             Play.Input("frames 30");
         }
