@@ -23,7 +23,7 @@ public class CombatTests
             using HttpListener server = Play.Listen(out string url);
             ManualResetEvent served = Play.Answer(server, freeHeroes);
             Play.Boot();
-            Play.FreeHeroUrl(url);
+            Play.PointUrl("http://127.0.0.1/freeHero.txt", url);
             output = Play.Input("frames 60", "click UI/WarningUI/cancelButton");
             Assert.True(served.WaitOne(5000));
             for (int i = 0; i < 100 && !MyApp.instance.versionCheck.isFreeHero[(int)hero]; i++) {

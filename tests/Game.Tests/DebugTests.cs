@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -86,5 +88,20 @@ public class DebugTests
         Assert.Equal(Enum.GetNames(typeof(Hero)), heroes.Split('\n').Where(l => l.StartsWith("hero\t")).Select(l => l.Split('\t')[1].Trim()));
         string items = File.ReadAllText(Path.Combine(dir, "Assets", "Resource", "ItemDataTable.txt"), System.Text.Encoding.Unicode);
         Assert.Equal(Database.instance.entityDataContainer.itemDataList.Select(d => d.kindID), items.Split('\n').Where(l => l.StartsWith("item\t")).Select(l => l.Split('\t')[2]));
+    }
+
+    [Fact]
+    public void AnErrorInTheLogIsReportedOnceToTheErrorUrl()
+    {
+        using HttpListener server = Play.Listen(out string url);
+        ManualResetEvent served = Play.Answer(server, "");
+        Play.Boot();
+        Play.PointUrl("http://127.0.0.1/error", url);
+        Play.Input("frames 60", "click UI/WarningUI/cancelButton", console, f1, noControl, "type GUI setMoney x");
+        Assert.True(served.WaitOne(5000));
+        Assert.Contains("root^s_C^n指令setMoney參數x無法轉成int", Uri.UnescapeDataString(Play.requested));
+        served = Play.Answer(server, "");
+        Play.Input(console, f1, noControl, "type GUI setMoney x");
+        Assert.False(served.WaitOne(1000));
     }
 }

@@ -71,7 +71,11 @@ public class MatchTests
     [Fact]
     public void AWholeMatchOfRobotsPlaysThreeRoundsAndEndsAtTheMenu()
     {
+        using System.Net.HttpListener server = Play.Listen(out string url);
+        System.Threading.ManualResetEvent recorded = Play.Answer(server, "");
         string output = startMatch();
+        // The match record goes to versionData's analysis URL, here a listener on this machine.
+        MyApp.instance.versionCheck.analysisURL = url;
         MyApp.instance.lobbyModule.myClientPlayer.setTimeScale(4);
         RuleModule rule = game.ruleModule;
         output += until(() => rule.roundIndex == 1 && rule.roundState == RuleModule.ROUND_STATE_MARKET, 6000) + Play.Input("frames 120", "screen");
@@ -88,6 +92,16 @@ public class MatchTests
         output += Play.Input("click UI/EndingCheck/closeButton", "frames 400", "click UI/FinalResultUI/exitButton", "frames 60", "screen");
         Assert.DoesNotContain("[error]", output);
         Assert.Contains("[MenuUI] UI/MenuUI", output.Substring(output.LastIndexOf("[LoginBGUI]")));
+        Assert.True(recorded.WaitOne(5000));
+        Assert.StartsWith("/4^root^", Uri.UnescapeDataString(Play.requested));
+        // The match's experience and medals are saved: the menu shows them after a restart.
+        PlayerAccountModule account = MyApp.instance.playerAccount;
+        int exp = account.playerExp, medals = account.medalCount.Sum();
+        Assert.True(exp > 0 && medals > 0, exp + " exp, " + medals + " medals");
+        Assert.Contains("playerExpBar/label: " + account.playerCurrExp + "/", output.Substring(output.LastIndexOf("[LoginBGUI]")));
+        Play.Restart("frames 60");
+        Assert.Equal(exp, MyApp.instance.playerAccount.playerExp);
+        Assert.Equal(medals, MyApp.instance.playerAccount.medalCount.Sum());
     }
 
     [Fact]

@@ -154,7 +154,7 @@ public class MenuTests
         foreach (string answer in answers) {
             ManualResetEvent served = Play.Answer(server, answer);
             Play.Boot();
-            Play.FreeHeroUrl(url);
+            Play.PointUrl("http://127.0.0.1/freeHero.txt", url);
             Play.Input(start, noTutor);
             Assert.True(served.WaitOne(5000));
             for (int i = 0; i < 20; i++) {

@@ -66,12 +66,16 @@ public static class Play
         return server;
     }
 
+    // The URL of the last request that Answer served.
+    public static string requested;
+
     // Answers the server's next request with the body; the event is set once it is served.
     public static ManualResetEvent Answer(HttpListener server, string body)
     {
         ManualResetEvent served = new ManualResetEvent(false);
         server.BeginGetContext(r => {
             HttpListenerContext c = server.EndGetContext(r);
+            requested = c.Request.RawUrl;
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
             c.Response.OutputStream.Write(bytes, 0, bytes.Length);
             c.Response.Close();
@@ -80,9 +84,9 @@ public static class Play
         return served;
     }
 
-    // Points the free-hero URL of the booted game at url.
-    public static void FreeHeroUrl(string url)
+    // Points a URL of the booted game's versionData (e.g. "http://127.0.0.1/freeHero.txt") at url.
+    public static void PointUrl(string name, string url)
     {
-        Database.instance.versionData = new TextAsset(Database.instance.versionData.text.Replace("http://127.0.0.1/freeHero.txt", url));
+        Database.instance.versionData = new TextAsset(Database.instance.versionData.text.Replace(name, url));
     }
 }
