@@ -129,6 +129,8 @@ public static partial class Scenes
         netObj.SetActive(false);
         NetManager net = netObj.AddComponent<NetManager>();
         net.playerPrefab = prefab("ClientPlayer", typeof(NetworkIdentity), typeof(ClientPlayer));
+        // Stopping the host or client returns to the menu's scene.
+        net.offlineScene = "LobbyScene";
 
         Database db = new GameObject("Database").AddComponent<Database>();
         setupDatabase(db);

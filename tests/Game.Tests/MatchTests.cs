@@ -128,4 +128,19 @@ public class MatchTests
         Assert.Equal(3, game.world.getEntitys<TeleportBackShop>().Count);
         Assert.DoesNotContain("[error]", output);
     }
+
+    [Fact]
+    public void LeavingMidMatchFromTheOptionsReturnsToTheMenuAndASecondMatchStarts()
+    {
+        string output = startMatch() + until(() => game.ruleModule.roundState == RuleModule.ROUND_STATE_BATTLE, 1800);
+        output += Play.Input("click UI/InGameOptionUI/openButton", "click UI/InGameOptionUI/exitButton", "screen");
+        Assert.Contains("label: Leave this match?", output);
+        output += Play.Input("click UI/WarningUI/confirmButton", "frames 60", "screen");
+        Assert.True(inScene("LobbyScene"));
+        Assert.Contains("[SceneModeUI] UI/SceneModeUI", output.Substring(output.LastIndexOf("[LoginBGUI]")));
+        output += Play.Input("click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
+        Assert.True(inScene("PlayScene") && game);
+        Assert.Equal(4, game.world.getEntitys<Player>().Count);
+        Assert.DoesNotContain("[error]", output);
+    }
 }
