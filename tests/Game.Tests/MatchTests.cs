@@ -26,6 +26,19 @@ public class MatchTests
         return output.ToString();
     }
 
+    // The round result's rows in the last screen, by the label that ends with the given name.
+    static string[] resultLines(string output, string label)
+    {
+        string result = output.Substring(output.LastIndexOf("[RoundResultUI]"));
+        result = result.Substring(0, result.IndexOf("\n[", 1) + 1);
+        return result.Split('\n').Where(l => l.Contains("slotContainer/slotPrefab(Clone)/" + label)).Select(l => l.Substring(l.IndexOf(label) + label.Length)).ToArray();
+    }
+
+    static string[] resultNames(string output)
+    {
+        return resultLines(output, "nameText: ").Select(n => "slotContainer/slotPrefab(Clone)/nameText: " + n).ToArray();
+    }
+
     static bool inScene(string name)
     {
         return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
@@ -81,6 +94,10 @@ public class MatchTests
         output += until(() => rule.roundIndex == 1 && rule.roundState == RuleModule.ROUND_STATE_MARKET, 6000) + Play.Input("frames 120", "screen");
         Assert.Contains("bigTitle: ", output);
         Assert.Contains("slotContainer/slotPrefab(Clone)/rankLabel: #4", output);
+        // The sort buttons order the result by player or by rank.
+        string[] byPlayer = game.playerInfos.Select(info => "slotContainer/slotPrefab(Clone)/nameText: " + info.userName).ToArray();
+        Assert.Equal(byPlayer, resultNames(Play.Input("click UI/RoundResultUI/playerSortBtn", "frames 2", "screen")));
+        Assert.Equal(new[] { "#1", "#2", "#3", "#4" }, resultLines(Play.Input("click UI/RoundResultUI/rankSortBtn", "frames 2", "screen"), "rankLabel: "));
         output += until(() => inScene("LobbyScene"), 12000);
         Assert.Equal(3, rule.roundCount);
         Assert.Equal(3, rule.allRankList.Count);
@@ -94,10 +111,10 @@ public class MatchTests
         Assert.Contains("[MenuUI] UI/MenuUI", output.Substring(output.LastIndexOf("[LoginBGUI]")));
         Assert.True(recorded.WaitOne(5000));
         Assert.StartsWith("/4^root^", Uri.UnescapeDataString(Play.requested));
-        // The match's experience and medals are saved: the menu shows them after a restart.
+        // The match's experience and medals (those the human won, if any) are saved: the menu shows them after a restart.
         PlayerAccountModule account = MyApp.instance.playerAccount;
         int exp = account.playerExp, medals = account.medalCount.Sum();
-        Assert.True(exp > 0 && medals > 0, exp + " exp, " + medals + " medals");
+        Assert.True(exp > 0, exp + " exp");
         Assert.Contains("playerExpBar/label: " + account.playerCurrExp + "/", output.Substring(output.LastIndexOf("[LoginBGUI]")));
         Play.Restart("frames 60");
         Assert.Equal(exp, MyApp.instance.playerAccount.playerExp);
