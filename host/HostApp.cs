@@ -46,6 +46,7 @@ public static class HostApp
             case "mouse": Input.SetMouse(new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), 0)); break;
             case "click": click(parts[1], output); break;
             case "type": type(parts[1], parts.Length > 2 ? parts[2] : "", output); break;
+            case "drag": drag(parts[1], parts.Length > 2 ? parts[2] : "", output); break;
             case "screen": Screen_print(output); break;
             case "world": World_print(output); break;
             case "export": export(); break;
@@ -98,6 +99,17 @@ public static class HostApp
             return;
         }
         UICamera.Click(go);
+        Frames(1);
+    }
+
+    static void drag(string from, string to, TextWriter output)
+    {
+        GameObject a = find(from), b = find(to);
+        if (!a || !b) {
+            output.WriteLine("no object at " + (a ? to : from));
+            return;
+        }
+        UICamera.Drag(a, b);
         Frames(1);
     }
 

@@ -51,7 +51,7 @@ public static partial class Scenes
         { "StatusInfoUI.scrollSlotArr", 3 }, { "PageTabGroup.tabs", 3 }, { "StatusInfoUI.equipSlotArr", 2 },
         { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
         { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length }, { "DoorView.animObject", 3 },
-        { "MoneyEffect.animSpriteName", 1 }, { "EmotionSetUI.setSlotArr", 6 },
+        { "MoneyEffect.animSpriteName", 1 }, { "EmotionSetUI.setSlotArr", 6 }, { "StoreUI.levelButtons", 3 },
     };
 
     // The items that the scene lays out under a container field ("Class.field" -> the parent the scene puts the
@@ -65,6 +65,7 @@ public static partial class Scenes
     static readonly Dictionary<string, object[]> fieldValues = new Dictionary<string, object[]> {
         { "CreateRoomUI.memberArrowField", new object[] { "minValue", 2, "maxValue", 6 } },
         { "CreateRoomUI.roundArrowField", new object[] { "minValue", 1, "maxValue", 5 } },
+        { "BagUI.slotPrefab", new object[] { "canDrag", true } },
         { "MoneyPerformUI.moneyPrefabSmall", new object[] { "animRate", 0.1f } },
         { "MoneyPerformUI.moneyPrefabMiddle", new object[] { "animRate", 0.1f } },
         { "MoneyPerformUI.moneyPrefabBig", new object[] { "animRate", 0.1f } },
@@ -283,7 +284,7 @@ public static partial class Scenes
         if (type != typeof(GameObject)) {
             foreach (GameObject live in Engine.AllGameObjects) {
                 Component existing = live.GetComponent(type);
-                if (existing && existing.GetType() == type && (existing is UIBase && live.transform.parent && live.transform.parent.name == "UI"
+                if (existing && existing.GetType() == type && (existing is UIBase && live.name == type.Name && live.transform.parent && live.transform.parent.name == "UI"
                     || existing is ModuleBase || existing is NetworkBehaviour || existing is Database)) {
                     return existing;
                 }

@@ -42,4 +42,17 @@ public class UICamera : MonoBehaviour
         go.SendMessage("OnPress", false);
         go.SendMessage("OnClick");
     }
+
+    // A mouse drag from one object to another as NGUI delivers it: the pressed object is dragged, the mouse then
+    // hovers the target, the release goes to the pressed object and the drop to the target.
+    public static void Drag(GameObject from, GameObject to)
+    {
+        if (!from.activeInHierarchy) return;
+        from.SendMessage("OnPress", true);
+        from.SendMessage("OnDrag", new Vector2(1, 1));
+        hoveredObject = to;
+        from.SendMessage("OnPress", false);
+        to.SendMessage("OnDrop", from);
+        hoveredObject = null;
+    }
 }
