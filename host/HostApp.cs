@@ -73,6 +73,16 @@ public static class HostApp
         return t ? t.gameObject : null;
     }
 
+    // The object at path, or null after saying that there is none.
+    static GameObject find(string path, TextWriter output)
+    {
+        GameObject go = find(path);
+        if (!go) {
+            output.WriteLine("no object at " + path);
+        }
+        return go;
+    }
+
     static Transform find(System.Collections.Generic.List<Transform> level, string[] parts, int i)
     {
         string[] p = parts[i].Split('#');
@@ -93,9 +103,8 @@ public static class HostApp
             Frames(1);
             return;
         }
-        GameObject go = find(path);
+        GameObject go = find(path, output);
         if (!go) {
-            output.WriteLine("no object at " + path);
             return;
         }
         UICamera.Click(go);
@@ -104,9 +113,8 @@ public static class HostApp
 
     static void drag(string from, string to, TextWriter output)
     {
-        GameObject a = find(from), b = find(to);
-        if (!a || !b) {
-            output.WriteLine("no object at " + (a ? to : from));
+        GameObject a = find(from, output), b = a ? find(to, output) : null;
+        if (!b) {
             return;
         }
         UICamera.Drag(a, b);
@@ -123,9 +131,8 @@ public static class HostApp
             Frames(1);
             return;
         }
-        GameObject go = find(path);
+        GameObject go = find(path, output);
         if (!go) {
-            output.WriteLine("no object at " + path);
             return;
         }
         if (go.GetComponent<UIPopupList>() || go.GetComponent<UISlider>()) {

@@ -34,10 +34,7 @@ public class CombatTests
         output += Play.Input("click UI/SceneModeUI/singleModeBtn", "frames 10",
             "click UI/HeroPickUI/heroSlotContainer/heroSlotPrefab(Clone)#" + ((int)hero + 1) + "/btn", "click UI/SingleCharUI/startBtn", "frames 60");
         Assert.Equal(hero, game.player.hero);
-        for (int i = 0; i < 200 && game.ruleModule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
-            output += Play.Input("frames 30");
-        }
-        return output + Play.Input("frames 60");
+        return output + Play.UntilBattle() + Play.Input("frames 60");
     }
 
     // The robots stand still, as the rules hold them in a drama, so that they neither dodge nor strike the hero down.
@@ -122,9 +119,7 @@ public class CombatTests
         Vector2 start = p.pos;
         Play.Input("hold A", "frames 30", "release A");
         Assert.True(start.x - p.pos.x < 0.3f, start + " -> " + p.pos);
-        for (int i = 0; i < 200 && game.ruleModule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
-            Play.Input("frames 30");
-        }
+        Play.UntilBattle();
         Assert.False(game.isLockControl);
         // A robot may stand in the way or knock the hero back: the player walks again.
         for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {

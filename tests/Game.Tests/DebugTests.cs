@@ -16,10 +16,7 @@ public class DebugTests
     static string startMatch()
     {
         string output = Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
-        for (int i = 0; i < 200 && game.ruleModule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
-            output += Play.Input("frames 30");
-        }
-        return output + Play.Input("frames 60");
+        return output + Play.UntilBattle() + Play.Input("frames 60");
     }
 
     [Fact]

@@ -28,6 +28,16 @@ public static class Play
         return Input(lines);
     }
 
+    // Runs frames until the match's battle round begins; returns what was printed.
+    public static string UntilBattle()
+    {
+        string output = "";
+        for (int i = 0; i < 200 && MyApp.instance.myGame.ruleModule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
+            output += Input("frames 30");
+        }
+        return output;
+    }
+
     public static string Input(params string[] lines)
     {
         return Capture(output => {

@@ -22,9 +22,7 @@ public class StoreTests
 
     static void untilBattle()
     {
-        for (int i = 0; i < 200 && game.ruleModule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
-            Play.Input("frames 30");
-        }
+        Play.UntilBattle();
         Play.Input("frames 60");
         CombatTests.holdRobots();
     }
