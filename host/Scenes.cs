@@ -33,7 +33,7 @@ public static partial class Scenes
         "HeroPickUI", "KeySetUI", "EmotionSetUI", "OptionUI", "SingleCharUI", "MedalCollectUI", "StartCountDownUI",
         "BagUI", "EmotionKeyUI", "ControlSupportMain", "EmotionUI", "EntityStateUI", "FinalResultUI", "FragmentTipUI", "TutorUI",
         "RankUI", "QuestTipUI", "StatusInfoUI", "KillMsgUI", "StoreUI", "TutorBobTipUI", "EndingCheck", "MoneyPerformUI", "TipUI",
-        "CompassUI", "HurtScreenHint", "TimeOutWarning", "AltarUI", "BossUI"
+        "CompassUI", "HurtScreenHint", "TimeOutWarning", "AltarUI", "BossUI", "SellUI"
     };
 
     // Those that the scene holds shown but see-through (panel alpha 0, which the panel keeps) until the code uses them.

@@ -87,4 +87,28 @@ public class StoreTests
         Assert.Null(game.player.equipBody.getEquip(EquipPart.Scroll, 0));
         Assert.NotNull(game.player.equipBody.getEquip(EquipPart.Scroll, 2));
     }
+
+    [Fact]
+    public void BoughtGoodsAreUpgradedWornAndSoldAtTheCodesPrice()
+    {
+        startMatch();
+        Player p = game.player;
+        p.setMoney(2000);
+        Play.Input(store, "frames 2", "click UI/StoreUI/tabGroup/tabs2", buy, "frames 2", "click UI/StoreUI/upgradeBtn", "frames 2");
+        Assert.Equal(1, Database.instance.getSkillData((ushort)p.equipBody.getEquip(EquipPart.Scroll, 0).value).level);
+        Play.Input("click UI/StoreUI/tabGroup/tabs1", buy, "frames 2", "click UI/StoreUI/upgradeBtn", "frames 2");
+        Assert.Equal(1, p.equipBody.getEquip(EquipPart.Equip, 0).value);
+        Assert.Equal(2000 - 600 - 800, p.money);
+        untilBattle();
+        p.equipBody.destroyEquip(p.equipBody.getEquip(EquipPart.Equip, 0));
+        p.addItem(game.itemModule.create("equip_iceBoot"));
+        Play.Input("click " + bagSlot(0), "frames 2");
+        Assert.Equal("equip_iceBoot", p.equipBody.getEquip(EquipPart.Equip, 0).kindID);
+        int money = p.money;
+        string output = Play.Input("click UI/StatusInfoUI/equipSlotArr0", "frames 2", "screen");
+        Assert.Contains("label: " + string.Format(MyApp.instance.stringTable.get("ui_sell_level_0"), "Ice boots", 0, 1), output);
+        Play.Input("click UI/SellUI/confirmButton", "frames 2");
+        Assert.Null(p.equipBody.getEquip(EquipPart.Equip, 0));
+        Assert.Equal(money, p.money);
+    }
 }

@@ -21,10 +21,10 @@ public class SellUI : MyPanel
 
     void onLanguageChange()
     {
-        UILabel label = confirmButton.GetComponentInChildren<UILabel>();
+        UILabel label = confirmButton.GetComponentInChildren<UILabel>(true);
         label.text = getStr("ui_warning_confirm");
 
-        label = cancelButton.GetComponentInChildren<UILabel>();
+        label = cancelButton.GetComponentInChildren<UILabel>(true);
         label.text = getStr("ui_warning_cancel");
     }
 
