@@ -48,9 +48,9 @@ public static partial class Scenes
     static readonly Type[] modelViews = { typeof(JellyfishView) };
 
     // Trigger radii of the prefabs' listening areas ("Entity.field"; the lift takes the whole party, a door opens as one
-    // comes near).
+    // comes near, the altar's second area holds the one who channels it).
     static readonly Dictionary<string, float> triggerRadius = new Dictionary<string, float> {
-        { "Lifts.coll", 2.5f }, { "Altar.coll", 1f }, { "Door.coll", 1.5f }
+        { "Lifts.coll", 2.5f }, { "Altar.coll", 1f }, { "Altar.coll2", 1.5f }, { "Door.coll", 1.5f }
     };
 
     // The Database's entity list and the prefabs it hands to the in-game code.
@@ -69,6 +69,8 @@ public static partial class Scenes
         db.stuffIconPrefab = entityPrefab("stuffIcon", new[] { typeof(StuffItem), typeof(StuffItemView) });
         GameObject area = prefab("attackArea", typeof(AttackArea));
         area.AddComponent<CircleCollider2D>().isTrigger = true;
+        // A kinematic body, so that the melee area's trigger meets the boxes and other solid objects it hits.
+        area.AddComponent<Rigidbody2D>().isKinematic = true;
         db.attackArea = area.GetComponent<AttackArea>();
         db.damageText = textPrefab("damageText");
         db.awardText = textPrefab("awardText");

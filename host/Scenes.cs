@@ -82,6 +82,11 @@ public static partial class Scenes
         { "HeroSlot.box", "btn" }, { "SkinButton.box", "" }, { "EmotionTableSlot.box", "" },
     };
 
+    // Animators on the owner's own object whose trigger's clip ends in an animation event ("Class.field" -> trigger, method).
+    static readonly Dictionary<string, (string trigger, string method)> clipEvents = new Dictionary<string, (string, string)> {
+        { "TutorTip.anim", ("t_hide", "onEnd") },
+    };
+
     // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs.
     static readonly string[] unsetFields = { "Entity.myRigidbody2D", "Creature.atkArea" };
 
@@ -212,6 +217,12 @@ public static partial class Scenes
             object value = f.GetValue(comp);
             string key = f.DeclaringType.Name + "." + f.Name;
             if (Array.IndexOf(unsetFields, key) >= 0) {
+                continue;
+            }
+            if (clipEvents.TryGetValue(key, out var clip) && (value == null || (value is UnityEngine.Object a && !a))) {
+                Animator anim = comp.GetComponent<Animator>() ?? comp.gameObject.AddComponent<Animator>();
+                anim.clipEvents[clip.trigger] = clip.method;
+                f.SetValue(comp, anim);
                 continue;
             }
             if (collidersOn.TryGetValue(key, out string on) && (value == null || (value is UnityEngine.Object v && !v))) {
