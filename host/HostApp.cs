@@ -199,7 +199,8 @@ public static class HostApp
         }
         foreach (Entity ent in myGame.world.allEntList.Where(e => e)) {
             string name = ent is Player pl && pl.playerInfo != null ? pl.playerInfo.userName + " " + pl.hero : ent.name;
-            string line = ent.kindID + " " + name + " (" + Mathf.RoundToInt(ent.pos.x) + ", " + Mathf.RoundToInt(ent.pos.y) + ")";
+            string line = ent.kindID + " " + name + " (" + ent.pos.x.ToString("0.0", CultureInfo.InvariantCulture) + ", "
+                + ent.pos.y.ToString("0.0", CultureInfo.InvariantCulture) + ")";
             if (ent is Creature crt) {
                 line += " hp " + Mathf.RoundToInt(crt.hp) + "/" + crt.hpMax + " buffs [" + string.Join(", ", crt.buffSub.buffList.Select(b => b.name)) + "]";
             }
