@@ -37,7 +37,9 @@ public static partial class Scenes
         ("fireTotem iceTotem lightningTotem", new[] { typeof(CreatureMinion), typeof(CreatureMinionView), typeof(CircleCollider2D) }),
         ("knightMonumentMinion", new[] { typeof(KnightMonumentMinion), typeof(MinionView), typeof(CircleCollider2D) }),
         ("windShieldMinion", new[] { typeof(ShieldMinion), typeof(ShieldView), typeof(CircleCollider2D) }),
-        ("grass", new[] { typeof(Trap), typeof(TrapView), typeof(CircleCollider2D) }),
+        ("grass bush", new[] { typeof(Trap), typeof(TrapView), typeof(CircleCollider2D) }),
+        ("rockStatue", new[] { typeof(RockStatue), typeof(RockStatueView), typeof(BoxCollider2D) }),
+        ("transferTeleport", new[] { typeof(TransferTeleport), typeof(TransferTeleportView) }),
         ("darkBallElf", new[] { typeof(ElfFollow) }),
     };
 
@@ -50,7 +52,8 @@ public static partial class Scenes
     // Trigger radii of the prefabs' listening areas ("Entity.field"; the lift takes the whole party, a door opens as one
     // comes near, the altar's second area holds the one who channels it).
     static readonly Dictionary<string, float> triggerRadius = new Dictionary<string, float> {
-        { "Lifts.coll", 2.5f }, { "Altar.coll", 1f }, { "Altar.coll2", 1.5f }, { "Door.coll", 1.5f }
+        { "Lifts.coll", 2.5f }, { "Altar.coll", 1f }, { "Altar.coll2", 1.5f }, { "Door.coll", 1.5f },
+        { "WaterWell.coll", 1.5f }
     };
 
     // The Database's entity list and the prefabs it hands to the in-game code.
@@ -91,8 +94,8 @@ public static partial class Scenes
             area.radius = triggerRadius.TryGetValue(types[0].Name + "." + coll.name, out float r) ? r : area.radius;
             coll.name = coll.name == "coll" ? "Coll" : coll.name;
         }
-        if (go.GetComponent<Bullet>()) {
-            // A bullet passes through what it hits: its collider only reports the touch.
+        if (go.GetComponent<Bullet>() || go.GetComponent<Trap>()) {
+            // A bullet passes through what it hits, a bush or trap is walked into: the collider only reports the touch.
             go.GetComponent<Collider2D>().isTrigger = true;
         }
         Minion minion = go.GetComponent<Minion>();

@@ -52,6 +52,7 @@ public static partial class Scenes
         { "HeroUI.skinButtons", 2 }, { "SingleCharUI.skinButtons", 2 }, { "RoomCharUI.skinButtons", 2 },
         { "FinalMedalSlot.medalSpriteName", Enum.GetValues(typeof(DungeonMedal)).Length }, { "DoorView.animObject", 3 },
         { "MoneyEffect.animSpriteName", 1 }, { "EmotionSetUI.setSlotArr", 6 }, { "StoreUI.levelButtons", 3 },
+        { "TransferTeleportView.transferTeleport", 2 },
     };
 
     // The items that the scene lays out under a container field ("Class.field" -> the parent the scene puts the
@@ -87,8 +88,9 @@ public static partial class Scenes
         { "TutorTip.anim", ("t_hide", "onEnd") },
     };
 
-    // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs.
-    static readonly string[] unsetFields = { "Entity.myRigidbody2D", "Creature.atkArea" };
+    // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs, or the prefab has none
+    // (the route door has no final teleport area).
+    static readonly string[] unsetFields = { "Entity.myRigidbody2D", "Creature.atkArea", "Door.teleColl" };
 
     // The string keys that the scene's button labels hold ("Class.field", one per array element).
     static readonly Dictionary<string, string[]> labelKeys = new Dictionary<string, string[]> {

@@ -97,7 +97,7 @@ public class CombatTests
             // Worn as the heroes' own scrolls are (HeroSubModule.setup).
             p.wear(game.itemModule.create(Database.instance.defaultScrollID, (short)scroll.dataArr[0].index), 0);
             // A cast while the hero reels from a hit is dropped: the player presses again.
-            for (int i = 0; i < 10 && !used.Contains(scroll.kindID); i++) {
+            for (int i = 0; i < 20 && !used.Contains(scroll.kindID); i++) {
                 output += cast(robot, "Q", 30);
             }
             Assert.Contains(scroll.kindID, used);

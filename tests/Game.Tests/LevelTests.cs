@@ -1,0 +1,146 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The level objects: the well, bushes, rock statues, teleport pads and rising lava, as their levels place them
+// (issue 10).
+public class LevelTests
+{
+    static MyGame game { get { return MyApp.instance.myGame; } }
+
+    // A single-player match whose first battle round is on that level (as the debug panel's map window picks it),
+    // with the robots held still out of the way.
+    static void battleOn(int level)
+    {
+        Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
+        game.ruleModule.setNextMapLevel(level);
+        Play.UntilBattle();
+        CombatTests.holdRobots();
+        int i = 0;
+        foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
+            info.ent.transform.position = new Vector3(31 + 5 * i++, 45.5f, 0);
+        }
+        Play.Input("frames 120");
+    }
+
+    static void standAt(float x, float y, int frames = 30)
+    {
+        game.player.transform.position = new Vector3(x, y, 0);
+        Play.Input("frames " + frames);
+    }
+
+    [Fact]
+    public void TheWellHealsThoseInsideItAndABushHidesThem()
+    {
+        battleOn(MapLevel.N_FOREST);
+        Player p = game.player;
+        p.hurt(new AttackInfo { damage = 50, skill = Database.instance.getSkillData("prisoner_hit"), attackDir = Vector2.up });
+        Play.Input("frames 60");
+        float hp = p.hp;
+        standAt(38, 39.2f, 120);
+        Assert.Contains("waterWell_recover", p.buffSub.buffList.Select(b => b.name));
+        Assert.True(p.hp >= hp + 5, hp + " -> " + p.hp);
+        standAt(38, 44);
+        Assert.DoesNotContain("waterWell_recover", p.buffSub.buffList.Select(b => b.name));
+
+        battleOn(MapLevel.N_DENSE_FOREST_LEVEL);
+        standAt(33, 33);
+        Assert.False(game.player.isVisible);
+        standAt(38, 38);
+        Assert.True(game.player.isVisible);
+    }
+
+    [Fact]
+    public void TeleportPadsCycleOrLeadOneWay()
+    {
+        battleOn(MapLevel.N_TELEPORT_FOREST_LEVEL);
+        standAt(33, 33);
+        Assert.True((game.player.pos - new Vector2(43, 33)).magnitude < 0.5f, game.player.pos.ToString());
+        standAt(38, 38);
+        standAt(38, 43);
+        Assert.True((game.player.pos - new Vector2(33, 33)).magnitude < 0.5f, game.player.pos.ToString());
+
+        battleOn(MapLevel.N_TELEPORT_ROCK_LEVEL);
+        standAt(33, 33);
+        Assert.True((game.player.pos - new Vector2(43, 43)).magnitude < 0.5f, game.player.pos.ToString());
+        // The receiving pad leads nowhere.
+        standAt(38, 38);
+        standAt(43, 43);
+        Assert.True((game.player.pos - new Vector2(43, 43)).magnitude < 0.5f, game.player.pos.ToString());
+    }
+
+    [Fact]
+    public void ARockStatueIsPushedOneTileByAHitAndTheLavaRises()
+    {
+        battleOn(MapLevel.N_BOMBMAN_ROCK_LEVEL);
+        RockStatue statue = game.world.allEntList.OfType<RockStatue>().OrderBy(r => (r.pos - new Vector2(35, 35)).sqrMagnitude).First();
+        Vector2 from = statue.pos;
+        standAt(from.x - 1, from.y, 60);
+        UnityEngine.Input.SetMouse(Camera.main.WorldToScreenPoint(statue.transform.position));
+        Play.Input("key Mouse0", "frames 90");
+        Assert.Equal(from + Vector2.right, statue.pos);
+
+        battleOn(MapLevel.N_LAVA_RIVER_RECT);
+        // The lava rises from the edges through the round: after a minute it has reached the tile beside the wall.
+        standAt(38, 38, 3600);
+        standAt(27, 38, 60);
+        Assert.Contains(Database.instance.defaultLavaBuffID, game.player.buffSub.buffList.Select(b => b.name));
+    }
+
+    [Fact]
+    public void TheFinalRoundIsWonAtTheAltarWhichResetsWhenItsChampionLeaves()
+    {
+        Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
+        MyApp.instance.lobbyModule.myClientPlayer.setTimeScale(4);
+        RuleModule rule = game.ruleModule;
+        for (int i = 0; i < 3000 && !rule.isLastRound(); i++) {
+            Play.Input("frames 30");
+        }
+        // The robots are held as soon as the final battle begins, before they knock the fragment loose.
+        for (int i = 0; i < 3000 && rule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
+            Play.Input("frames 2");
+        }
+        CombatTests.holdRobots();
+        Play.Input("frames 30");
+        Player p = game.player;
+        Assert.Single(p.heroFragList);
+        Vector3 altar = rule.altar.transform.position;
+        standAt(altar.x, altar.y - 1);
+        Play.Input("key F", "frames 30");
+        Assert.Equal(Altar.STATE_ARISING, rule.altarState);
+        // Its champion steps out: the altar resets and the fragment drops.
+        standAt(altar.x, altar.y - 6);
+        Assert.Equal(Altar.STATE_RESETING, rule.altarState);
+        Assert.Empty(p.heroFragList);
+        StuffItem fragment = game.world.allEntList.OfType<StuffItem>().First(s => s.itemInfo.kindID == "heroFragment");
+        standAt(fragment.pos.x, fragment.pos.y);
+        Assert.Single(p.heroFragList);
+        standAt(altar.x, altar.y - 1);
+        Play.Input("key F", "frames 320");
+        Assert.True(game.medalModule.hasEscaper);
+        Assert.Equal(p.playerIndex, game.medalModule.escaper);
+    }
+
+    [Fact]
+    public void TheRouteKeyHolderOpensADoorAndItsPadPicksTheNextElement()
+    {
+        Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
+        Play.UntilBattle();
+        game.ruleModule.timeCount = 0.01f;
+        // The doors stand closed a moment after the round's end, before the victor reaches them.
+        for (int i = 0; i < 300 && game.world.getEntitys<Door>().Count < 3; i++) {
+            Play.Input("frames 2");
+        }
+        Player victor = game.ruleModule.tempVictory;
+        TeleportBackShop pad = game.world.getEntitys<TeleportBackShop>().First(t => t.levelElement == LevelElement.rock);
+        Door door = game.world.getEntitys<Door>().OrderBy(d => (d.pos - pad.pos).sqrMagnitude).First();
+        Assert.True(door.block.activeSelf);
+        victor.flyTo(door.pos);
+        Play.Input("frames 30");
+        Assert.False(door.block.activeSelf);
+        victor.flyTo(pad.pos);
+        Play.Input("frames 30");
+        Assert.Equal(LevelElement.rock, game.ruleModule.levelElement);
+        Assert.True(victor.hasBuff("levelAward_champion"));
+    }
+}
