@@ -41,13 +41,22 @@ public static partial class Scenes
         ("rockStatue", new[] { typeof(RockStatue), typeof(RockStatueView), typeof(BoxCollider2D) }),
         ("transferTeleport", new[] { typeof(TransferTeleport), typeof(TransferTeleportView) }),
         ("darkBallElf", new[] { typeof(ElfFollow) }),
+        ("bossFireDragon", new[] { typeof(BossFireDragon), typeof(BossView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("bossIceDragon", new[] { typeof(BossIceDragon), typeof(BossView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("bossWindDragon", new[] { typeof(BossWindDragon), typeof(BossView), typeof(Rigidbody2D), typeof(CircleCollider2D) }),
+        ("blueDragonDefendMinion", new[] { typeof(ServantMinion), typeof(CreatureMinionView), typeof(CircleCollider2D) }),
+        ("windBallMinion_Boss", new[] { typeof(Minion), typeof(MinionView), typeof(CircleCollider2D) }),
+        ("fireDragon_rockMinion", new[] { typeof(FireRockMinion), typeof(MinionView), typeof(CircleCollider2D) }),
+        // The dragons' ground effects: traps without a body of their own, only their listening area.
+        ("fireDragon_flameMinion iceFrozenBombMinion_Boss windDragon_bladeMinion fireDragon_roar iceDragon_roar windDragon_roar",
+            new[] { typeof(Trap), typeof(TrapView) }),
     };
 
     // Effects the data names (hit effects): plain objects placed in the world.
     const string effectKinds = "hit_normal hit_water";
 
-    // Creatures whose view finds its animated model among the prefab's children.
-    static readonly Type[] modelViews = { typeof(JellyfishView) };
+    // Creatures whose view finds its animated model among the prefab's children (a boss's colour flicker works on it too).
+    static readonly Type[] modelViews = { typeof(JellyfishView), typeof(BossView) };
 
     // Trigger radii of the prefabs' listening areas ("Entity.field"; the lift takes the whole party, a door opens as one
     // comes near, the altar's second area holds the one who channels it).
@@ -94,7 +103,7 @@ public static partial class Scenes
             area.radius = triggerRadius.TryGetValue(types[0].Name + "." + coll.name, out float r) ? r : area.radius;
             coll.name = coll.name == "coll" ? "Coll" : coll.name;
         }
-        if (go.GetComponent<Bullet>() || go.GetComponent<Trap>()) {
+        if ((go.GetComponent<Bullet>() || go.GetComponent<Trap>()) && go.GetComponent<Collider2D>()) {
             // A bullet passes through what it hits, a bush or trap is walked into: the collider only reports the touch.
             go.GetComponent<Collider2D>().isTrigger = true;
         }
@@ -109,7 +118,10 @@ public static partial class Scenes
             door.buffName = "route_key";
         }
         if (types.Intersect(modelViews).Any()) {
-            model(child(go, "model"));
+            GameObject model = Scenes.model(child(go, "model"));
+            foreach (BossColorVarity color in go.GetComponentsInChildren<BossColorVarity>(true)) {
+                color.caa = model.GetComponent<CharacterAnimAdapter>();
+            }
         }
         TeleportBackShop shop = go.GetComponent<TeleportBackShop>();
         if (shop && Enum.TryParse(kind.Substring("teleport_".Length), out LevelElement element)) {

@@ -1,0 +1,97 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Monsters, robots and bosses (issue 11).
+public class MonsterTests
+{
+    static MyGame game { get { return MyApp.instance.myGame; } }
+
+    static void battle(int aiLevel = 0)
+    {
+        Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn",
+            "click UI/SingleCharUI/aiLevelBtn" + aiLevel, "click UI/SingleCharUI/startBtn", "frames 60");
+        Play.UntilBattle();
+    }
+
+    // Stands the hero beside the creature and hits it until it dies.
+    static void kill(Creature monster)
+    {
+        for (int i = 0; i < 40 && !monster.isDead; i++) {
+            game.player.transform.position = monster.transform.position - Vector3.right;
+            Play.Input("frames 2");
+            UnityEngine.Input.SetMouse(Camera.main.WorldToScreenPoint(monster.transform.position));
+            Play.Input("key Mouse0", "frames 20");
+        }
+        Assert.True(monster.isDead);
+    }
+
+    [Fact]
+    public void KilledMonstersPayTheirRewards()
+    {
+        battle();
+        CombatTests.holdRobots();
+        Player p = game.player;
+        kill(game.world.allEntList.OfType<Jellyfish>().First(j => j.kindID == "jellyFish"));
+        Assert.Equal(1, p.playerResults.killJelly);
+        Assert.True(p.hasBuff(Database.instance.defaultAttctkSoul) || p.hasBuff("level_attackSoulStack"));
+        Jellyfish mouse = game.world.allEntList.OfType<Jellyfish>().FirstOrDefault(j => j.kindID.StartsWith("mouse"));
+        for (int i = 0; i < 60 && mouse == null; i++) {
+            Play.Input("frames 60");
+            mouse = game.world.allEntList.OfType<Jellyfish>().FirstOrDefault(j => j.kindID.StartsWith("mouse"));
+        }
+        kill(mouse);
+        Assert.Equal(mouse.awardMoneyByKill, p.playerResults.jellyMoney);
+        Assert.True(p.playerResults.jellyMoney > 0);
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void RobotsOnEachAiLevelWalkAndFight(int aiLevel)
+    {
+        battle(aiLevel);
+        Player[] robots = game.playerInfos.Where(info => info.ent.isRobot).Select(info => info.ent).ToArray();
+        Assert.All(robots, r => Assert.Equal(aiLevel, ((Robot)r).intelligence));
+        Vector2[] from = robots.Select(r => r.pos).ToArray();
+        Play.Input("frames 1800");
+        Assert.Contains(robots, r => (r.pos - from[System.Array.IndexOf(robots, r)]).magnitude > 2);
+        Assert.Contains(robots, r => r.playerResults.damageValue > 0);
+    }
+
+    // Each dragon on its level (picked as the debug panel's map window does): it casts, the robots wear it down; the
+    // fire dragon dies by the hero's hand, the others leave when the round times out.
+    [Theory]
+    [InlineData(MapLevel.BOSS_GRASS, "bossWindDragon")]
+    [InlineData(MapLevel.BOSS_ICE, "bossIceDragon")]
+    [InlineData(MapLevel.BOSS_ROCK, "bossFireDragon")]
+    public void EachDragonFightsUntilItDiesOrItsRoundTimesOut(int level, string dragon)
+    {
+        Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
+        game.ruleModule.setNextMapLevel(level);
+        Play.UntilBattle();
+        Boss boss = game.world.allEntList.OfType<Boss>().Single();
+        Assert.Equal(dragon, boss.kindID);
+        System.Collections.Generic.List<string> used = new System.Collections.Generic.List<string>();
+        boss.onUseSkill += request => used.Add(request.skill.skillName);
+        float hp = boss.hp;
+        string output = Play.Input("frames 1800", "screen");
+        Assert.NotEmpty(used);
+        Assert.True(boss.hp < hp, hp + " -> " + boss.hp);
+        Assert.Contains("[BossUI] UI/BossUI", output);
+        if (level == MapLevel.BOSS_ROCK) {
+            CombatTests.holdRobots();
+            boss.hp = 1;
+            kill(boss);
+            // The round's results are filed as it ends.
+            Assert.Equal(1, game.player.playerInfo.record.roundResults.Where(r => r != null).Sum(r => r.killBossCount));
+            Play.Input("frames 120");
+        } else {
+            game.ruleModule.timeCount = 0.01f;
+            Play.Input("frames 120");
+            Assert.True(boss.isDead);
+        }
+        Assert.NotEqual(RuleModule.ROUND_STATE_BATTLE, game.ruleModule.roundState);
+        Assert.DoesNotContain("[error]", output);
+    }
+}
