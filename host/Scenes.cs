@@ -88,9 +88,9 @@ public static partial class Scenes
         { "TutorTip.anim", ("t_hide", "onEnd") },
     };
 
-    // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs, or the prefab has none
-    // (the route door has no final teleport area), or the prefab builder sets them (a boss's colour flicker on its model).
-    static readonly string[] unsetFields = { "Entity.myRigidbody2D", "Creature.atkArea", "Door.teleColl", "BossColorVarity.caa" };
+    // Fields that the inspector leaves empty ("Class.field"): the code sets them when it runs, or the prefab builder
+    // sets them (a boss's colour flicker on its model).
+    static readonly string[] unsetFields = { "Entity.myRigidbody2D", "Creature.atkArea", "BossColorVarity.caa" };
 
     // The string keys that the scene's button labels hold ("Class.field", one per array element).
     static readonly Dictionary<string, string[]> labelKeys = new Dictionary<string, string[]> {

@@ -121,8 +121,12 @@ public class LevelTests
         Assert.Equal(p.playerIndex, game.medalModule.escaper);
     }
 
-    [Fact]
-    public void TheRouteKeyHolderOpensADoorAndItsPadPicksTheNextElement()
+    // The route key holder takes the route through a door (its teleport area leads to the forest) or onto a pad
+    // (which picks its own element).
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheRouteKeyHolderPicksTheNextElementAtADoorOrAPad(bool byDoor)
     {
         Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
         Play.UntilBattle();
@@ -135,12 +139,17 @@ public class LevelTests
         TeleportBackShop pad = game.world.getEntitys<TeleportBackShop>().First(t => t.levelElement == LevelElement.rock);
         Door door = game.world.getEntitys<Door>().OrderBy(d => (d.pos - pad.pos).sqrMagnitude).First();
         Assert.True(door.block.activeSelf);
-        victor.flyTo(door.pos);
+        int routes = game.ruleModule.levelElementRecord.Count;
+        if (byDoor) {
+            // The closed door stops the victor; it opens, and the victor steps into it.
+            victor.flyTo(door.pos);
+            Play.Input("frames 30");
+        }
+        victor.flyTo(byDoor ? door.pos : pad.pos);
         Play.Input("frames 30");
-        Assert.False(door.block.activeSelf);
-        victor.flyTo(pad.pos);
-        Play.Input("frames 30");
-        Assert.Equal(LevelElement.rock, game.ruleModule.levelElement);
-        Assert.True(victor.hasBuff("levelAward_champion"));
+        Assert.Equal(routes + 1, game.ruleModule.levelElementRecord.Count);
+        Assert.Equal(byDoor ? LevelElement.forest : LevelElement.rock, game.ruleModule.levelElement);
+        Assert.Equal(byDoor, !door.block.activeSelf);
+        Assert.Equal(!byDoor, victor.hasBuff("levelAward_champion"));
     }
 }
