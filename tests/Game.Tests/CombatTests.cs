@@ -187,6 +187,10 @@ public class CombatTests
         startMatch(Hero.Prisoner);
         holdRobots();
         Player p = game.player;
+        // The held robots stand clear of the hero's way.
+        foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
+            info.ent.transform.position = p.transform.position + new Vector3(-4, 0, 0);
+        }
         p.addBuff(game.buffModule.createBuff("common_stun"));
         Assert.True(p.buffSub.isStun);
         Vector2 start = p.pos;
