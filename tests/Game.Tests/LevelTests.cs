@@ -15,6 +15,10 @@ public class LevelTests
         Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
         game.ruleModule.setNextMapLevel(level);
         Play.UntilBattle();
+        // The round begins once the level's drama is over.
+        for (int n = 0; n < 60 && game.ruleModule.stopDamage; n++) {
+            Play.Input("frames 10");
+        }
         CombatTests.holdRobots();
         int i = 0;
         foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
@@ -38,7 +42,7 @@ public class LevelTests
         Play.Input("frames 60");
         float hp = p.hp;
         standAt(38, 39.2f, 120);
-        Assert.Contains("waterWell_recover", p.buffSub.buffList.Select(b => b.name));
+        Assert.True(p.hasBuff("waterWell_recover"), p.pos + " " + string.Join(",", p.buffSub.buffList.Select(b => b.name)));
         Assert.True(p.hp >= hp + 5, hp + " -> " + p.hp);
         standAt(38, 44);
         Assert.DoesNotContain("waterWell_recover", p.buffSub.buffList.Select(b => b.name));

@@ -80,7 +80,9 @@ public class MonsterTests
         Assert.True(boss.hp < hp, hp + " -> " + boss.hp);
         Assert.Contains("[BossUI] UI/BossUI", output);
         if (level == MapLevel.BOSS_ROCK) {
+            // The robots held, their shots and burns die out before the hero strikes.
             CombatTests.holdRobots();
+            Play.Input("frames 240");
             boss.hp = 1;
             kill(boss);
             // The round's results are filed as it ends.
