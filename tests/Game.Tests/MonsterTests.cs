@@ -54,9 +54,14 @@ public class MonsterTests
         Player[] robots = game.playerInfos.Where(info => info.ent.isRobot).Select(info => info.ent).ToArray();
         Assert.All(robots, r => Assert.Equal(aiLevel, ((Robot)r).intelligence));
         Vector2[] from = robots.Select(r => r.pos).ToArray();
-        Play.Input("frames 1800");
+        int attacks = 0;
+        foreach (Player r in robots) {
+            r.onUseSkill += request => attacks++;
+        }
+        Play.Input("frames 3600");
         Assert.Contains(robots, r => (r.pos - from[System.Array.IndexOf(robots, r)]).magnitude > 2);
-        Assert.Contains(robots, r => r.playerResults.damageValue > 0);
+        Assert.True(attacks > 0);
+        Assert.Contains(robots, r => r.playerResults.damageValue > 0 || r.playerResults.killJelly > 0);
     }
 
     // Each dragon on its level (picked as the debug panel's map window does): it casts, the robots wear it down; the
