@@ -100,13 +100,13 @@ public class LevelTests
         for (int i = 0; i < 3000 && !rule.isLastRound(); i++) {
             Play.Input("frames 30");
         }
-        // The robots are held as soon as the final battle begins, before they knock the fragment loose.
-        for (int i = 0; i < 3000 && rule.roundState != RuleModule.ROUND_STATE_BATTLE; i++) {
+        // The robots are held as soon as the final round hands out the fragments, before they knock the hero's loose.
+        Player p = game.player;
+        for (int i = 0; i < 3000 && !(rule.roundState == RuleModule.ROUND_STATE_BATTLE && p.heroFragList.Count > 0); i++) {
             Play.Input("frames 2");
         }
         CombatTests.holdRobots();
         Play.Input("frames 30");
-        Player p = game.player;
         Assert.Single(p.heroFragList);
         Vector3 altar = rule.altar.transform.position;
         standAt(altar.x, altar.y - 1);
