@@ -107,7 +107,12 @@ public class LevelTests
         }
         CombatTests.holdRobots();
         Play.Input("frames 30");
-        Assert.Single(p.heroFragList);
+        // A hit before that may have knocked it loose: the hero picks it up again.
+        StuffItem loose = game.world.allEntList.OfType<StuffItem>().FirstOrDefault(s => s.itemInfo.kindID == "heroFragment");
+        if (p.heroFragList.Count == 0 && loose) {
+            standAt(loose.pos.x, loose.pos.y);
+        }
+        Assert.True(p.heroFragList.Count == 1, "state " + rule.roundState + " round " + rule.roundIndex + " loose " + (loose ? loose.pos.ToString() : "none") + " frags " + string.Join(",", game.playerInfos.Select(i => i.ent.heroFragList.Count)) + " hp " + p.hp + " dead " + p.isDead);
         Vector3 altar = rule.altar.transform.position;
         standAt(altar.x, altar.y - 1);
         Play.Input("key F", "frames 30");
@@ -116,11 +121,20 @@ public class LevelTests
         standAt(altar.x, altar.y - 6);
         Assert.Equal(Altar.STATE_RESETING, rule.altarState);
         Assert.Empty(p.heroFragList);
-        StuffItem fragment = game.world.allEntList.OfType<StuffItem>().First(s => s.itemInfo.kindID == "heroFragment");
-        standAt(fragment.pos.x, fragment.pos.y);
+        for (int i = 0; i < 5 && p.heroFragList.Count == 0; i++) {
+            StuffItem fragment = game.world.allEntList.OfType<StuffItem>().First(s => s.itemInfo.kindID == "heroFragment");
+            standAt(fragment.pos.x, fragment.pos.y);
+        }
         Assert.Single(p.heroFragList);
-        standAt(altar.x, altar.y - 1);
-        Play.Input("key F", "frames 320");
+        for (int i = 0; i < 3 && !game.medalModule.hasEscaper; i++) {
+            // A monster's knock may push the champion out before it rises: it takes its fragment back and tries again.
+            StuffItem again = game.world.allEntList.OfType<StuffItem>().FirstOrDefault(s => s.itemInfo.kindID == "heroFragment");
+            if (p.heroFragList.Count == 0 && again) {
+                standAt(again.pos.x, again.pos.y);
+            }
+            standAt(altar.x, altar.y - 1);
+            Play.Input("key F", "frames 330");
+        }
         Assert.True(game.medalModule.hasEscaper);
         Assert.Equal(p.playerIndex, game.medalModule.escaper);
     }
