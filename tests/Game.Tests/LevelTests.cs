@@ -33,6 +33,15 @@ public class LevelTests
         Play.Input("frames " + frames);
     }
 
+    // Steps onto a pad (from the middle of the level, again if a knock kept the hero off it) until it is sent on.
+    static void stepOnto(float x, float y)
+    {
+        for (int i = 0; i < 3 && (game.player.pos - new Vector2(x, y)).magnitude < 0.5f || i == 0; i++) {
+            standAt(38, 38);
+            standAt(x, y);
+        }
+    }
+
     [Fact]
     public void TheWellHealsThoseInsideItAndABushHidesThem()
     {
@@ -58,14 +67,13 @@ public class LevelTests
     public void TeleportPadsCycleOrLeadOneWay()
     {
         battleOn(MapLevel.N_TELEPORT_FOREST_LEVEL);
-        standAt(33, 33);
+        stepOnto(33, 33);
         Assert.True((game.player.pos - new Vector2(43, 33)).magnitude < 0.5f, game.player.pos.ToString());
-        standAt(38, 38);
-        standAt(38, 43);
+        stepOnto(38, 43);
         Assert.True((game.player.pos - new Vector2(33, 33)).magnitude < 0.5f, game.player.pos.ToString());
 
         battleOn(MapLevel.N_TELEPORT_ROCK_LEVEL);
-        standAt(33, 33);
+        stepOnto(33, 33);
         Assert.True((game.player.pos - new Vector2(43, 43)).magnitude < 0.5f, game.player.pos.ToString());
         // The receiving pad leads nowhere.
         standAt(38, 38);

@@ -24,6 +24,7 @@ public static class Play
         // A new program start: nothing that an earlier boot in this process left to invoke may run.
         ((System.Collections.IList)typeof(InvokeManager).GetField("entryList", System.Reflection.BindingFlags.NonPublic
             | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        TransferTeleport.clear();
         HostApp.Boot();
         return Input(lines);
     }
