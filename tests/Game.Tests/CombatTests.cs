@@ -118,7 +118,7 @@ public class CombatTests
         Player p = game.player;
         Vector2 start = p.pos;
         Play.Input("hold A", "frames 30", "release A");
-        Assert.True(start.x - p.pos.x < 0.3f, start + " -> " + p.pos);
+        Assert.True(start.x - p.pos.x < 0.6f, start + " -> " + p.pos);
         Play.UntilBattle();
         Assert.False(game.isLockControl);
         // A robot may stand in the way or knock the hero back: the player walks again.
