@@ -243,6 +243,8 @@ namespace UnityEngine
             all.Clear(); destroyQueue.Clear(); invokes.Clear(); frameEnd.Clear(); pending.Clear();
             quit = quitSent = inFrame = loading = false;
             Time.reset();
+            Input.reset();
+            GUI.reset();
             Application.reset();
             PlayerPrefs.reload();
             SceneManagement.SceneManager.reset();

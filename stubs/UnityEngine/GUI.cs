@@ -42,6 +42,7 @@ namespace UnityEngine
         // Engine: before and after each OnGUI pass.
         internal static void BeginPass() { drawn.Clear(); }
         internal static void EndPass() { clicked = null; Event.current = new Event(); }
+        internal static void reset() { EndPass(); typed = focused = null; }
 
         public static void Label(Rect r, string text, GUIStyle style = null) { drawn.Add(text); }
         public static bool Button(Rect r, string text) => press(text);

@@ -25,5 +25,7 @@ namespace UnityEngine
         public static void SetMouse(Vector3 pos) => mousePosition = pos;
         public static void SetAxis(string name, float v) => axes[name] = v;
         public static void EndFrame() { down.Clear(); up.Clear(); }
+        // A new program start holds no key or button, and the mouse and axes rest.
+        internal static void reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
     }
 }

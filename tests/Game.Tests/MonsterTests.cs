@@ -58,10 +58,17 @@ public class MonsterTests
         foreach (Player r in robots) {
             r.onUseSkill += request => attacks++;
         }
-        Play.Input("frames 3600");
-        Assert.Contains(robots, r => (r.pos - from[System.Array.IndexOf(robots, r)]).magnitude > 2);
+        // The robots pick their targets at random: the test waits until one has walked off and one has hurt someone, for
+        // up to five minutes (a round's end files each robot's results and starts them anew).
+        bool walked = false, fought = false;
+        for (int i = 0; i < 300 && !(walked && fought); i++) {
+            Play.Input("frames 60");
+            walked |= robots.Any(r => (r.pos - from[System.Array.IndexOf(robots, r)]).magnitude > 2);
+            fought |= robots.Any(r => r.playerResults.damageValue > 0 || r.playerResults.killJelly > 0);
+        }
+        Assert.True(walked);
         Assert.True(attacks > 0);
-        Assert.Contains(robots, r => r.playerResults.damageValue > 0 || r.playerResults.killJelly > 0);
+        Assert.True(fought);
     }
 
     // Each dragon on its level (picked as the debug panel's map window does): it casts, the robots wear it down; the

@@ -21,10 +21,12 @@ public static class Play
     // Starts the program again in the same home folder.
     public static string Restart(params string[] lines)
     {
-        // A new program start: nothing that an earlier boot in this process left to invoke may run.
+        // A new program start: nothing that an earlier boot in this process left to invoke may run, and the debug
+        // hotkeys' attack delay starts unset.
         ((System.Collections.IList)typeof(InvokeManager).GetField("entryList", System.Reflection.BindingFlags.NonPublic
             | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         TransferTeleport.clear();
+        DebugModule.delayAttackTime = 0f;
         HostApp.Boot();
         return Input(lines);
     }
