@@ -56,8 +56,11 @@ namespace UnityEngine
             inFrame = true;
             Time.advance();
             each(null);
-            each("FixedUpdate");
-            try { Physics2D.Step(Time.fixedDeltaTime); } catch (Exception e) { Debug.LogException(e); }
+            while (Time.nextFixedStep())
+            {
+                each("FixedUpdate");
+                try { Physics2D.Step(Time.fixedDeltaTime); } catch (Exception e) { Debug.LogException(e); }
+            }
             each("Update");
             runInvokes();
             each("LateUpdate");
@@ -76,22 +79,24 @@ namespace UnityEngine
         static int builtVersion = -1;
         static Type[] builtEarly, builtLate;
         static List<Component>[] passes = new List<Component>[0];
+        static List<Component> physical = new List<Component>();
+        static readonly Dictionary<string, List<Component>[]> byMessage = new Dictionary<string, List<Component>[]>();
 
         static void each(string message)
         {
             for (int pass = 0; pass <= early.Length + 1; pass++) each(message, pass);
         }
 
-        static void each(string message, int pass)
+        static void each(string name, int pass)
         {
             if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
-            var list = passes[pass];
+            var list = name == null ? passes[pass] : receivers(name)[pass];
             for (int i = 0; i < list.Count; i++)
             {
                 var c = list[i];
                 if (c.destroyed || !c.onEnabled) continue;
                 if (!c.started) { c.started = true; send(c, "Start"); }
-                if (message != null && c.onEnabled) send(c, message);
+                if (name != null && c.onEnabled) send(c, name);
             }
         }
 
@@ -104,6 +109,21 @@ namespace UnityEngine
                     if (!list[i].destroyed) yield return list[i];
         }
 
+        // Each pass's components that have the message or have yet to start (one without it is only started).
+        static List<Component>[] receivers(string name)
+        {
+            if (!byMessage.TryGetValue(name, out var lists))
+                byMessage[name] = lists = Array.ConvertAll(passes, l => l.FindAll(c => !c.started || lookup(c.GetType(), name).Item1 != null));
+            return lists;
+        }
+
+        // The rigid bodies and colliders among them (the physics steps several times a frame at a raised time scale).
+        internal static List<Component> LivePhysical()
+        {
+            if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
+            return physical;
+        }
+
         static void rebuild()
         {
             if (builtEarly != early || builtLate != late) ranks.Clear();
@@ -114,6 +134,9 @@ namespace UnityEngine
                 if (!go.destroyed && !go.isAsset)
                     foreach (var c in go.comps)
                         if (!(c is Transform)) passes[rank(c)].Add(c);
+            byMessage.Clear();
+            physical = new List<Component>();
+            foreach (var list in passes) physical.AddRange(list.FindAll(c => c is Rigidbody2D || c is Collider2D));
         }
 
         static void runInvokes()
@@ -195,9 +218,8 @@ namespace UnityEngine
         }
 
         // Unity finds messages by name on the most derived class that declares one, private ones too.
-        internal static void send(Component c, string name, object arg = null)
+        static (MethodInfo, int) lookup(Type type, string name)
         {
-            var type = c.GetType();
             if (!methods.TryGetValue((type, name), out var m))
             {
                 for (var t = type; m.Item1 == null && t != null && t != typeof(Component); t = t.BaseType)
@@ -205,6 +227,12 @@ namespace UnityEngine
                         if (mi.Name == name && !mi.ContainsGenericParameters && mi.GetParameters().Length <= 1) { m = (mi, mi.GetParameters().Length); break; }
                 methods[(type, name)] = m;
             }
+            return m;
+        }
+
+        internal static void send(Component c, string name, object arg = null)
+        {
+            var m = lookup(c.GetType(), name);
             if (m.Item1 == null) return;
             try { m.Item1.Invoke(c, m.Item2 == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }

@@ -37,8 +37,8 @@ namespace UnityEngine
         static List<Collider2D> LiveColliders()
         {
             List<Collider2D> list = new List<Collider2D>();
-            foreach (Component c in Engine.Live())
-                if (c is Collider2D col && c.onEnabled) list.Add(col);
+            foreach (Component c in Engine.LivePhysical())
+                if (c is Collider2D col && !c.destroyed && c.onEnabled) list.Add(col);
             return list;
         }
 
@@ -52,8 +52,8 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             List<Rigidbody2D> rbs = new List<Rigidbody2D>();
-            foreach (Component c in Engine.Live())
-                if (c is Rigidbody2D rb && c.onEnabled) rbs.Add(rb);
+            foreach (Component c in Engine.LivePhysical())
+                if (c is Rigidbody2D rb && !c.destroyed && c.onEnabled) rbs.Add(rb);
             float move = 0f;
             Vector2[] pos = new Vector2[rbs.Count];
             var index = new Dictionary<Rigidbody2D, int>(ReferenceEqualityComparer.Instance);

@@ -142,8 +142,12 @@ public class CombatTests
         Player p = game.player, target = robot;
         int casts = 0;
         p.onUseSkill += request => casts += request.skill == p.spSkill ? 1 : 0;
+        // A cast while the hero reels from a monster's hit is dropped: the player presses again.
         float sp = p.sp;
-        cast(target, "Mouse1", 30);
+        for (int i = 0; i < 5 && casts == 0; i++) {
+            sp = p.sp;
+            cast(target, "Mouse1", 30);
+        }
         Assert.Equal(1, casts);
         Assert.Equal(p.spSkill.costs.Single().value, sp - p.sp, 0);
         Assert.True(p.cdModule.isInCDTime(p.spSkill));

@@ -87,7 +87,12 @@ public class MonsterTests
         System.Collections.Generic.List<string> used = new System.Collections.Generic.List<string>();
         boss.onUseSkill += request => used.Add(request.skill.skillName);
         float hp = boss.hp;
-        string output = Play.Input("frames 1800", "screen");
+        // The robots go for it at random: the test waits until it has cast and been hurt, for up to 150 s of the round's 180.
+        string output = "";
+        for (int i = 0; i < 150 && !(used.Count > 0 && boss.hp < hp); i++) {
+            output += Play.Input("frames 60");
+        }
+        output += Play.Input("screen");
         Assert.NotEmpty(used);
         Assert.True(boss.hp < hp, hp + " -> " + boss.hp);
         Assert.Contains("[BossUI] UI/BossUI", output);

@@ -109,6 +109,10 @@ public class PathFindingModule : NetModuleBase
             {
                 int mapX = Mathf.FloorToInt(line[i].x / 4f + 0.5f);
                 int mapY = Mathf.FloorToInt(line[i].y / 4f + 0.5f);
+                if (isPastGrid(mapX, mapY))
+                {
+                    return false;
+                }
                 if (checkLava)
                 {
                     if (Map.isLava(mapIndexArr[mapX, mapY]))
@@ -200,9 +204,16 @@ public class PathFindingModule : NetModuleBase
         }
     }
 
+    // Past the grid (beyond the walls that the lava took) is wall, as MapModule.getTile has it.
+    static bool isPastGrid(int x, int y)
+    {
+        return x < 0 || y < 0 || x >= 76 || y >= 76;
+    }
+
     public Vector2[] find(Vector2 from, Vector2 to, bool checkLava = false)
     {
-        if (obstacleArr[Mathf.RoundToInt(to.x), Mathf.RoundToInt(to.y)])
+        if (isPastGrid(Mathf.RoundToInt(from.x), Mathf.RoundToInt(from.y)) || isPastGrid(Mathf.RoundToInt(to.x), Mathf.RoundToInt(to.y))
+            || obstacleArr[Mathf.RoundToInt(to.x), Mathf.RoundToInt(to.y)])
         {
             return null;
         }
