@@ -11,7 +11,8 @@ public class CombatTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }
 
-    static Player robot { get { return game.playerInfos.Select(p => p.ent).First(p => p.isRobot && !p.isDead); } }
+    // Not an engineer: a blow wakes a held one (see holdRobots).
+    static Player robot { get { return game.playerInfos.Select(p => p.ent).First(p => p.isRobot && !p.isDead && p.hero != Hero.Engineer); } }
 
     // Picks the hero on the single-player page as the player does and starts; the free heroes come from the free-hero URL.
     static string startMatch(Hero hero, string freeHeroes = null)
@@ -37,11 +38,17 @@ public class CombatTests
         return output + Play.UntilBattle() + Play.Input("frames 60");
     }
 
-    // The robots stand still, as the rules hold them in a drama, so that they neither dodge nor strike the hero down.
+    // The robots stand still, as the rules hold them in a drama, so that they neither dodge nor strike the hero down;
+    // so do the monsters there, so that none pushes the hero about.
     internal static void holdRobots()
     {
-        foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
-            info.ent.isLockControl = true;
+        foreach (Creature crt in game.world.allEntList.OfType<Creature>().Where(crt => crt != game.player)) {
+            crt.isLockControl = true;
+        }
+        // A held engineer still lets off steam each second, which blunts the hero's main attack, until standing still it
+        // falls asleep: it sleeps at once.
+        foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot && info.ent.hero == Hero.Engineer)) {
+            info.ent.addBuff(game.buffModule.createBuff("engineer_sleep"));
         }
     }
 
@@ -142,7 +149,7 @@ public class CombatTests
         Player p = game.player, target = robot;
         int casts = 0;
         p.onUseSkill += request => casts += request.skill == p.spSkill ? 1 : 0;
-        // A cast while the hero reels from a monster's hit is dropped: the player presses again.
+        // A cast while the hero reels from a hit is dropped: the player presses again.
         float sp = p.sp;
         for (int i = 0; i < 5 && casts == 0; i++) {
             sp = p.sp;
@@ -191,10 +198,11 @@ public class CombatTests
         startMatch(Hero.Prisoner);
         holdRobots();
         Player p = game.player;
-        // The held robots stand clear of the hero's way.
+        // The held robots stand clear of the hero's way, and the shots that they fired land first.
         foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
             info.ent.transform.position = p.transform.position + new Vector3(-4, 0, 0);
         }
+        Play.Input("frames 120");
         p.addBuff(game.buffModule.createBuff("common_stun"));
         Assert.True(p.buffSub.isStun);
         // A monster may push the stunned hero a little; walking would take it a whole step.
@@ -204,7 +212,7 @@ public class CombatTests
         Play.Input("frames 40");
         Assert.False(p.hasBuff("common_stun"));
         Assert.False(p.buffSub.isStun);
-        // A monster may stand in the way or knock the hero back: it walks on.
+        // A monster may stand in the way or push the hero back: it walks on.
         for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {
             start = p.pos;
             Play.Input("frames 30");
