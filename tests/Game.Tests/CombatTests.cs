@@ -38,17 +38,24 @@ public class CombatTests
         return output + Play.UntilBattle() + Play.Input("frames 60");
     }
 
-    // The robots stand still, as the rules hold them in a drama, so that they neither dodge nor strike the hero down;
-    // so do the monsters there, so that none pushes the hero about.
+    // The robots stand still, as the rules hold them in a drama, so that they neither dodge nor strike the hero down.
     internal static void holdRobots()
     {
-        foreach (Creature crt in game.world.allEntList.OfType<Creature>().Where(crt => crt != game.player)) {
-            crt.isLockControl = true;
+        foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
+            info.ent.isLockControl = true;
         }
         // A held engineer still lets off steam each second, which blunts the hero's main attack, until standing still it
         // falls asleep: it sleeps at once.
         foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot && info.ent.hero == Hero.Engineer)) {
             info.ent.addBuff(game.buffModule.createBuff("engineer_sleep"));
+        }
+    }
+
+    // The monsters (but the one spared) leave the level, so that none pushes the hero about or takes its blows.
+    internal static void clearMonsters(Jellyfish spared = null)
+    {
+        foreach (Jellyfish monster in game.world.allEntList.OfType<Jellyfish>().Where(j => j != spared).ToArray()) {
+            monster.destroy();
         }
     }
 
@@ -128,6 +135,7 @@ public class CombatTests
         Assert.True(start.x - p.pos.x < 0.6f, start + " -> " + p.pos);
         Play.UntilBattle();
         Assert.False(game.isLockControl);
+        clearMonsters();
         // A robot may stand in the way or knock the hero back: the player walks again.
         for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {
             start = p.pos;
@@ -197,6 +205,7 @@ public class CombatTests
     {
         startMatch(Hero.Prisoner);
         holdRobots();
+        clearMonsters();
         Player p = game.player;
         // The held robots stand clear of the hero's way, and the shots that they fired land first.
         foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {

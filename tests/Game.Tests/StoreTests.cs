@@ -25,6 +25,9 @@ public class StoreTests
         Play.UntilBattle();
         Play.Input("frames 60");
         CombatTests.holdRobots();
+        CombatTests.clearMonsters();
+        // The shots that the robots fired land first.
+        Play.Input("frames 120");
     }
 
     [Fact]
