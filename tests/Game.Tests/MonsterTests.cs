@@ -62,13 +62,14 @@ public class MonsterTests
         foreach (Player r in robots) {
             r.onUseSkill += request => attacks++;
         }
-        // The robots pick their targets at random: the test waits until one has walked off and one has hurt someone, for
-        // up to five minutes (a round's end files each robot's results and starts them anew).
+        // The robots pick their targets at random: the test waits until one has walked off and one has hurt a player or a
+        // monster, for up to five minutes (a round's end files each robot's results and starts them anew).
         bool walked = false, fought = false;
         for (int i = 0; i < 300 && !(walked && fought); i++) {
             Play.Input("frames 60");
             walked |= robots.Any(r => (r.pos - from[System.Array.IndexOf(robots, r)]).magnitude > 2);
-            fought |= robots.Any(r => r.playerResults.damageValue > 0 || r.playerResults.killJelly > 0);
+            fought |= robots.Any(r => r.playerResults.damageValue > 0 || r.playerResults.killJelly > 0)
+                || game.world.allEntList.OfType<Creature>().Any(c => c && !robots.Contains(c) && robots.Contains(c.lastAttacker));
         }
         Assert.True(walked);
         Assert.True(attacks > 0);
