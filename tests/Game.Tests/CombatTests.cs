@@ -51,11 +51,12 @@ public class CombatTests
         }
     }
 
-    // The monsters (but the one spared) leave the level, so that none pushes the hero about or takes its blows.
-    internal static void clearMonsters(Jellyfish spared = null)
+    // The monsters (but the one spared) and the boxes leave the level, so that none stands in the hero's way, pushes it
+    // about or takes its blows.
+    internal static void clearLevel(Jellyfish spared = null)
     {
-        foreach (Jellyfish monster in game.world.allEntList.OfType<Jellyfish>().Where(j => j != spared).ToArray()) {
-            monster.destroy();
+        foreach (Entity ent in game.world.allEntList.Where(e => e is Jellyfish && e != spared || e is StorageBox).ToArray()) {
+            ent.destroy();
         }
     }
 
@@ -135,7 +136,7 @@ public class CombatTests
         Assert.True(start.x - p.pos.x < 0.6f, start + " -> " + p.pos);
         Play.UntilBattle();
         Assert.False(game.isLockControl);
-        clearMonsters();
+        clearLevel();
         // A robot may stand in the way or knock the hero back: the player walks again.
         for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {
             start = p.pos;
@@ -205,7 +206,7 @@ public class CombatTests
     {
         startMatch(Hero.Prisoner);
         holdRobots();
-        clearMonsters();
+        clearLevel();
         Player p = game.player;
         // The held robots stand clear of the hero's way, and the shots that they fired land first.
         foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {

@@ -9,7 +9,7 @@ public class LevelTests
     static MyGame game { get { return MyApp.instance.myGame; } }
 
     // A single-player match whose first battle round is on that level (as the debug panel's map window picks it),
-    // with the robots held still out of the way and no monsters.
+    // with the robots held still out of the way and no monsters or boxes.
     static void battleOn(int level)
     {
         Play.Boot("frames 60", "click UI/WarningUI/cancelButton", "click UI/SceneModeUI/singleModeBtn", "click UI/SingleCharUI/startBtn", "frames 60");
@@ -20,7 +20,7 @@ public class LevelTests
             Play.Input("frames 10");
         }
         CombatTests.holdRobots();
-        CombatTests.clearMonsters();
+        CombatTests.clearLevel();
         int i = 0;
         foreach (PlayerInfo info in game.playerInfos.Where(info => info.ent.isRobot)) {
             info.ent.transform.position = new Vector3(31 + 5 * i++, 45.5f, 0);

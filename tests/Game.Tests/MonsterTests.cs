@@ -34,7 +34,7 @@ public class MonsterTests
         Player p = game.player;
         // The other monsters leave, so that the hero's blows fall on this one alone.
         Jellyfish jelly = game.world.allEntList.OfType<Jellyfish>().First(j => j.kindID == "jellyFish");
-        CombatTests.clearMonsters(jelly);
+        CombatTests.clearLevel(jelly);
         kill(jelly);
         Assert.Equal(1, p.playerResults.killJelly);
         Assert.True(p.hasBuff(Database.instance.defaultAttctkSoul) || p.hasBuff("level_attackSoulStack"));
@@ -43,7 +43,7 @@ public class MonsterTests
             Play.Input("frames 60");
             mouse = game.world.allEntList.OfType<Jellyfish>().FirstOrDefault(j => j.kindID.StartsWith("mouse"));
         }
-        CombatTests.clearMonsters(mouse);
+        CombatTests.clearLevel(mouse);
         kill(mouse);
         Assert.Equal(mouse.awardMoneyByKill, p.playerResults.jellyMoney);
         Assert.True(p.playerResults.jellyMoney > 0);

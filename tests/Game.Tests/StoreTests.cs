@@ -25,7 +25,7 @@ public class StoreTests
         Play.UntilBattle();
         Play.Input("frames 60");
         CombatTests.holdRobots();
-        CombatTests.clearMonsters();
+        CombatTests.clearLevel();
         // The shots that the robots fired land first.
         Play.Input("frames 120");
     }
