@@ -215,14 +215,14 @@ public class CombatTests
         Play.Input("frames 120");
         p.addBuff(game.buffModule.createBuff("common_stun"));
         Assert.True(p.buffSub.isStun);
-        // A monster may push the stunned hero a little; walking would take it a whole step.
+        // A late blow may push the stunned hero a little; walking would take it a whole step.
         Vector2 start = p.pos;
         Play.Input("hold D", "frames 30");
         Assert.True(p.pos.x - start.x < 0.6f, start + " -> " + p.pos);
         Play.Input("frames 40");
         Assert.False(p.hasBuff("common_stun"));
         Assert.False(p.buffSub.isStun);
-        // A monster may stand in the way or push the hero back: it walks on.
+        // A monster come since may stand in the way or push the hero back: it walks on.
         for (int i = 0; i < 3 && !(p.pos.x > start.x + 0.6f); i++) {
             start = p.pos;
             Play.Input("frames 30");
