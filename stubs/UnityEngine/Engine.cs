@@ -87,23 +87,23 @@ namespace UnityEngine
             for (int pass = 0; pass <= early.Length + 1; pass++) each(message, pass);
         }
 
-        static void each(string name, int pass)
+        static void each(string message, int pass)
         {
-            if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
-            var list = name == null ? passes[pass] : receivers(name)[pass];
+            refresh();
+            var list = message == null ? passes[pass] : receivers(message)[pass];
             for (int i = 0; i < list.Count; i++)
             {
                 var c = list[i];
                 if (c.destroyed || !c.onEnabled) continue;
                 if (!c.started) { c.started = true; send(c, "Start"); }
-                if (name != null && c.onEnabled) send(c, name);
+                if (message != null && c.onEnabled) send(c, message);
             }
         }
 
         // Every component of the live objects but their transforms, in pass order.
         internal static IEnumerable<Component> Live()
         {
-            if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
+            refresh();
             foreach (var list in passes)
                 for (int i = 0; i < list.Count; i++)
                     if (!list[i].destroyed) yield return list[i];
@@ -120,8 +120,14 @@ namespace UnityEngine
         // The rigid bodies and colliders among them (the physics steps several times a frame at a raised time scale).
         internal static List<Component> LivePhysical()
         {
-            if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
+            refresh();
             return physical;
+        }
+
+        // Rebuilds the passes when components came or went, or the order changed.
+        static void refresh()
+        {
+            if (builtVersion != version || builtEarly != early || builtLate != late) rebuild();
         }
 
         static void rebuild()
