@@ -20,6 +20,7 @@ public class BagUI : MyPanel {
     public void refreshSlotCount() {
         if(slotCount != myGame.player.storage.capacity) {
             slotCount = myGame.player.storage.capacity;
+            clearContainer(table);
             slotArr = new IconSlot[slotCount];
             for(int i = 0; i < slotCount; i++) {
                 IconSlot s = Instantiate(slotPrefab);
