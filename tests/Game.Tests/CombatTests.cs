@@ -199,6 +199,13 @@ public class CombatTests
         Assert.True(target.hasBuff("common_revivalTitanium"));
         Play.Input("frames 150");
         Assert.False(target.hasBuff("common_revivalTitanium"));
+        // A kill earns the attack soul whoever makes it, not only the host's own hero.
+        string soul = Database.instance.defaultAttctkSoul;
+        Player victim = game.playerInfos.Select(info => info.ent).First(r => r.isRobot && !r.isDead && r != target);
+        target.removeBuff(soul);
+        victim.hurt(new AttackInfo { damage = 10000, owner = target, skill = Database.instance.getSkillData("prisoner_hit"), attackDir = Vector2.up });
+        Assert.True(victim.isDead);
+        Assert.True(target.hasBuff(soul));
     }
 
     [Fact]

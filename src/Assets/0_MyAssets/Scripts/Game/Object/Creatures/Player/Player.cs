@@ -797,15 +797,15 @@ public class Player : Creature {
             }
             if (isSelf) {
                 this.ui.getUI<MoneyPerformUI>().createMoney(0, ap.pos, Vector2.zero);
-                if (isServer) {
-                    Buff buff;
-                    buff = myGame.buffModule.createBuff(data.defaultAttctkSoul, null);
-                    addBuff(buff);
-                    soulAccLevel = buffSub.getBuffAcc(data.defaultAttctkSoul);
+            }
+            if (isServer) {
+                Buff buff;
+                buff = myGame.buffModule.createBuff(data.defaultAttctkSoul, null);
+                addBuff(buff);
+                soulAccLevel = buffSub.getBuffAcc(data.defaultAttctkSoul);
 
-                    if (hasBuff(data.defaultAttctkSoul) && buffSub.getBuffAcc(data.defaultAttctkSoul) >= 4) {
-                        removeBuff("level_attackSoulStack");
-                    }
+                if (hasBuff(data.defaultAttctkSoul) && buffSub.getBuffAcc(data.defaultAttctkSoul) >= 4) {
+                    removeBuff("level_attackSoulStack");
                 }
             }
         }
