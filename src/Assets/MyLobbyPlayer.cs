@@ -38,7 +38,7 @@ public class MyLobbyPlayer : NetworkLobbyPlayer {
 
     public void say(string str)
     {
-        Rpc_say(str);
+        Cmd_say(str);
     }
     [Command]
     void Cmd_say(string str)
