@@ -136,13 +136,13 @@ public class CustomValue {
 				
 				//放進快取
 				if(cv.isLevelValue){
-					if(cv.valueL==null)cv.valueL=new object[cv.valueStrArr.Length];
-					cv.valueL[level]=oo;
+					if(cv.valueL==null && cv.valueStrArr!=null)cv.valueL=new object[cv.valueStrArr.Length];
+					if(cv.valueL!=null && level<cv.valueL.Length)cv.valueL[level]=oo;
 				}
 				else cv.value=oo;
 			}
 			
-			fi.SetValue(obj, oo);
+			if(fi!=null)fi.SetValue(obj, oo);
 		}
 		
 	}
