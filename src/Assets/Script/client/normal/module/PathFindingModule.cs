@@ -66,7 +66,7 @@ public class PathFindingModule : NetModuleBase
             else { from = (int)y1; to = (int)y0; }
             for (int y = from + 1; y < to; y++)
             {
-                if (obstacleArr[(int)(x0), y])
+                if (obstacleArr[(int)(x0), y] || (checkLava && (Map.isLava(mapIndexArr[(int)(x0), y]) || moveCostArr[(int)(x0), y] != 0)))
                 {
                     return false;
                 }
@@ -79,7 +79,7 @@ public class PathFindingModule : NetModuleBase
             else { from = (int)x1; to = (int)x0; }
             for (int x = from + 1; x < to; x++)
             {
-                if (obstacleArr[x, (int)y0])
+                if (obstacleArr[x, (int)y0] || (checkLava && (Map.isLava(mapIndexArr[x, (int)y0]) || moveCostArr[x, (int)y0] != 0)))
                 {
                     return false;
                 }
