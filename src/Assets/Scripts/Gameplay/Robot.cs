@@ -79,10 +79,10 @@ public class Robot : Player {
 	public void setupRobot() {
         ai = gameObject.AddComponent<AISubModule>();
         ai.thinkTimeMin = 0.6f;
-        ai.thinkTimeMin = 1.2f;
+        ai.thinkTimeMax = 1.2f;
         if (intelligence == 0) {
             ai.thinkTimeMin = 1f;
-            ai.thinkTimeMin = 1.6f;
+            ai.thinkTimeMax = 1.6f;
         }
         if (hero == Hero.Assassin || (int)hero == 0) {
             ai.thinkTimeMin += DASH_BREAK_MAGNI;
