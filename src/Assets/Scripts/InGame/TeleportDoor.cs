@@ -13,7 +13,7 @@ public class TeleportDoor : Entity
     // Use this for initialization
     protected override void awake()
     {
-        base.start();
+        base.awake();
 
         coll.type = typeof(Player);
         coll.onEnter = onEnter;
