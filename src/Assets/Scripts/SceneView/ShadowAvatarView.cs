@@ -45,6 +45,7 @@ public class ShadowAvatarView : CreatureView {
 	}
 
 	private void setupCharacter() {
+		if(!masterPlayer) return;
 		GameObject prefab = masterPlayer.heroData.getPrefab(masterPlayer.playerInfo.skinIndex);
 
 		if(prefab == null) {
@@ -61,7 +62,7 @@ public class ShadowAvatarView : CreatureView {
 
 	protected override void update() {
 		base.update();
-		if(userNameEffect) {
+		if(userNameEffect && masterPlayer) {
 			userNameEffect.setEffectLevel(masterPlayer.soulAccLevel);
 		}
 	}
