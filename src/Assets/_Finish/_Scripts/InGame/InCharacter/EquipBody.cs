@@ -222,7 +222,7 @@ using UnityEngine;
                  for (int i = 0; i < this.equipSlotArr.Length; i++)
                  {
                      ItemInfo item = this.equipSlotArr[i].item;
-                     if (item != null)
+                     if (item != null && item != oldItem)
                      {
                          EquipData equipData3 = item.data as EquipData;
                          if (equipData3.buffName == buffName)
@@ -351,6 +351,7 @@ using UnityEngine;
              if (this.equipSlotArr[i].item != null)
              {
                  this.refreshBuff(this.equipSlotArr[i].item, null);
+                 this.equipSlotArr[i].item = null;
              }
          }
          this.CallRpc_clear();
