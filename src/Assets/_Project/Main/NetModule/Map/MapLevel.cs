@@ -910,7 +910,7 @@ public class MapLevel : NetModuleBase {
                 }
 
                 //建置通道
-                for (int i = 0; i < 8; i++) {
+                for (int i = 0; i < 8 && connectIndex != 0; i++) {
                     int lineX = (int)nearRoom.x + MyUtility.near_8[i, 0];
                     int lineY = (int)nearRoom.y + MyUtility.near_8[i, 1];
                     if (roomIndexArr[Map.getIndex(lineX, lineY)] == connectIndex) {
