@@ -9,6 +9,10 @@ public class DelayAppear : MonoBehaviour {
         if (target == null) {
             target = gameObject;
         }
+        if (target == gameObject) {
+            // an inactive object gets no Update: the invoke manager calls it each frame while this lives
+            InvokeManager.invoke(this, Update, 0, float.Epsilon);
+        }
         target.SetActive(false);
         lockUpdate = false;
     }
