@@ -51,6 +51,7 @@ public class ActTimer : SubModule {
             if (totalTimeArr[i] == 0) {
                 _onActPhase(i);
                 if (i == COUNT - 1) {
+                    isPlaying = false;
                     return;
                 }
             }
