@@ -196,7 +196,7 @@ public class MapModule : NetModuleBase
             GridEntInfo ginfo = entList[i];
             if (ginfo.ent != null)
             {
-                if (ginfo.ent.pos.x > xp && ginfo.ent.pos.x < xp + w && ginfo.ent.pos.y > yp && ginfo.ent.pos.y < yp + h)
+                if (ginfo.ent.pos.x >= xp && ginfo.ent.pos.x < xp + w && ginfo.ent.pos.y >= yp && ginfo.ent.pos.y < yp + h)
                 {
                     ginfo.ent.destroy(false);
                     ginfo.ent = null;
