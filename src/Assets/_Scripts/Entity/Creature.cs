@@ -422,7 +422,7 @@ public class Creature : AssetsPoint
 				}
 				else
 				{
-					spStatusValue = 1 + 0.025f * (sp - 20);
+					spStatusValue = 2f - 2.5f * (spRate - 0.2f);
 				}
 				
 				backBearDistance = backBearDistance * spStatusValue * 1.25f * 2f;
