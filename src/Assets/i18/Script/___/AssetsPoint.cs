@@ -232,7 +232,7 @@ public class AssetsPoint:Building{
             return;
         }
         foreach(SkillType type in this.immuneTypes) {
-            if (type == attackInfo.skill.type) {
+            if (attackInfo.skill != null && type == attackInfo.skill.type) {
                 return;
             }
         }
