@@ -60,7 +60,7 @@ public class BulletView : EntityView {
 
     private void changeRotate()
     {
-        if (bullet.skill.rotateBullet)
+        if (bullet.skill != null && bullet.skill.rotateBullet)
         {
             float degree = MyUtility.v2ToAngle(bullet.dir);
             this.effectLayer.transform.localRotation = Quaternion.Euler(0, 0, degree);
