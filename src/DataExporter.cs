@@ -483,13 +483,13 @@ public class DataExporter
 
             sw.Write("describe\t");
             string describe = data.describe;
-            describe = describe.Replace("\r\n", "__n");
+            describe = describe.Replace("\r\n", "__n").Replace("\n", "__n");
             sw.Write(describe);
             sw.Write("\r\n");
 
             sw.Write("feature\t");
             string feature = data.feature;
-            feature = feature.Replace("\r\n", "__n");
+            feature = feature.Replace("\r\n", "__n").Replace("\n", "__n");
             sw.Write(feature);
             sw.Write("\r\n");
 
@@ -503,7 +503,7 @@ public class DataExporter
                     sw.Write(ability.img.name);
                 sw.Write("\t");
                 string str = ability.describe;
-                str = str.Replace("\r\n", "__n");
+                str = str.Replace("\r\n", "__n").Replace("\n", "__n");
                 sw.Write(str);
                 sw.Write("\r\n");
             }
