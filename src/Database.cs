@@ -290,6 +290,7 @@ public class Database : MonoBehaviour
             Texture2D result = new Texture2D((int)rec.width,(int)rec.height);
             Color[] pixs = atlas.GetPixels((int)rec.x, (int)rec.y, (int)rec.width, (int)rec.height);
             result.SetPixels(pixs);
+            result.Apply();
 
             return result;
         }
