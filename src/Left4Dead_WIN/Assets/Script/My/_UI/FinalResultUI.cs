@@ -254,6 +254,10 @@ public class FinalResultUI : MyPanel
             {
                 this.perform();
             }
+            else
+            {
+                this.newMedalTip.show();
+            }
         }
         else if (process == 1)
         {
@@ -296,7 +300,7 @@ public class FinalResultUI : MyPanel
                     int _i = i;
                      this.invoke(delegate
                      {
-                         currLevel = levelFrom + _i;
+                         currLevel = levelFrom + _i + 1;
                          currLevelMax = data.playerLevelExpMax[(int)currLevel];
                          this.advValueBar0.setValueAnim(0, currLevelMax, currLevelMax, 1.0f);
 
