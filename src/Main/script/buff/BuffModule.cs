@@ -274,7 +274,6 @@ public class BuffModule : NetModuleBase
                                 if (effect.i == 1)
                                 {
                                     last1 = crt.mp;
-                                    crt.cure((byte)effect.i, -effect.power, true);
                                 }
                                 else if (effect.i == 2)
                                 {
