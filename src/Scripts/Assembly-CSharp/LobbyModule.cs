@@ -927,7 +927,7 @@ public class LobbyModule : ModuleBase
 				break;
 			}
 		}
-		if (isServer && flag && lobbyPlayerList.Count == playerCount && lobbyPlayerList.Count > 1)
+		if (isServer && flag && lobbyPlayerList.Count + robotCount == playerCount && lobbyPlayerList.Count > 1)
 		{
 			myApp.lobbyModule.startCountDown();
 		}
