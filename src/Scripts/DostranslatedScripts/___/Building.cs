@@ -48,7 +48,7 @@ public class Building :TriggerObj{
     protected override void onDestroy() {
         base.onDestroy();
         if (myGame) {
-            if (this.moveCost != 0 && this.moveCostRange > 0) {
+            if (this.isServer && this.moveCost != 0 && this.moveCostRange > 0) {
                 myGame.mapModule.setMoveCost(this.moveCostPosX, this.moveCostPosY, -this.moveCost, this.moveCostRange);
             }
         }
