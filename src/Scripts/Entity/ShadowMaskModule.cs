@@ -311,6 +311,10 @@ public class ShadowMaskModule : NetModuleBase
                     {
                         if (!brickArr[x0 - 1, y0]) isAdd = true;
                     }
+                    if (isAdd)
+                    {
+                        lineList.Add(new Line(x0, y0, i, j));
+                    }
                     x0 = i;
                     y0 = j;
                 }
