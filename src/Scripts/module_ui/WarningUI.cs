@@ -59,7 +59,7 @@ public class WarningUI : MyPanel {
                     if (onButtonClick != null) {
                         onButtonClick();
                     } else if (onButtonClick_bool != null) {
-                        onButtonClick_bool(false);
+                        onButtonClick_bool(true);
                     }
                 }
             }
