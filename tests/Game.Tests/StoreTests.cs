@@ -72,6 +72,7 @@ public class StoreTests
         float hp = p.hp;
         Play.Input("key Alpha1", "frames 40");
         Assert.True(p.hp > hp, hp + " -> " + p.hp);
+        Assert.True(p.cdModule.isInCDTime(Database.instance.getEntityData<ItemData>("potionRed")));
         Assert.Equal(new[] { "-", "potionRed", "-", "-", "-", "-" }, bag());
         // The wolf's blood ball is the wolf's alone: the prisoner can't use it.
         p.addItem(game.itemModule.create("wolf_bloodBallItem"));

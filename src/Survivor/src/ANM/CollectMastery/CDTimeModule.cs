@@ -149,9 +149,7 @@ public class CDTimeModule : SubModule {
 		var c = getCDTime(name);
 		if (c == null) {
          c = new CDTimer();
-         if (isSkill) {
-            c.name = name;
-         }
+         c.name = name;
          c.time = cdTime;
          c.timeMax = cdTime;
          cdTimerList.Add(c);
