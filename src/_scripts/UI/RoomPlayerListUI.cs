@@ -181,11 +181,11 @@ public class RoundResultSlot : UIBase
 				moneyLabel.text = fpi.earnedMoney + string.Empty;
 			}
 		}
-		if(isFinalResults)
+		if(isFinalResults && fpi != null)
 		{
 			valueText.text = fpi.killJelly+"/"+fpi.openBox;
 		}
-		else if(isLastRound)
+		else if(isLastRound || fpi == null)
 		{
 			valueText.text = string.Empty;
 		}
@@ -227,9 +227,9 @@ public class RoundResultSlot : UIBase
 
 		// 装备
 		int counter = 0;
-		fpi.readEquips();
-		var equips = fpi.equips;
-		var levels = fpi.equipsLevel;
+		if(fpi != null) fpi.readEquips();
+		var equips = fpi != null ? fpi.equips : null;
+		var levels = fpi != null ? fpi.equipsLevel : null;
 		if(equips != null)
 		{
 			for(int i=0;i < equips.Length; i++)
