@@ -91,6 +91,7 @@ public class MatchTests
         MyApp.instance.versionCheck.analysisURL = url;
         MyApp.instance.lobbyModule.myClientPlayer.setTimeScale(4);
         RuleModule rule = game.ruleModule;
+        PlayerInfo[] infos = game.playerInfos;
         output += until(() => rule.roundIndex == 1 && rule.roundState == RuleModule.ROUND_STATE_MARKET, 6000) + Play.Input("frames 120", "screen");
         Assert.Contains("bigTitle: ", output);
         Assert.Contains("slotContainer/slotPrefab(Clone)/rankLabel: #4", output);
@@ -102,6 +103,10 @@ public class MatchTests
         Assert.Equal(3, rule.roundCount);
         Assert.Equal(3, rule.allRankList.Count);
         Assert.Equal("lastRound", rule.levelDataList[2].rankType.ToString());
+        // The final results count each round's earned and rank money once.
+        foreach (PlayerInfo info in infos) {
+            Assert.Equal(info.record.roundResults.Where(r => r != null).Sum(r => r.earnedMoney + r.rankMoney), info.record.finalResults.earnedMoney);
+        }
         Assert.False(game);
         output += Play.Input("frames 60", "screen");
         Assert.Contains("[EndingCheck] UI/EndingCheck", output);

@@ -68,7 +68,7 @@ public class MedalModule:NetModuleBase {
 				result.ateFood+=roundResult.ateFood;
 				result.killJelly+=roundResult.killJelly;
 				result.openBox+=roundResult.openBox;
-				result.earnedMoney+=roundResult.earnedMoney+roundResult.rankMoney;
+				result.earnedMoney+=roundResult.rankMoney;
 			}
 			info.record.finalResults=result;
 			resultArr[i]=result;
