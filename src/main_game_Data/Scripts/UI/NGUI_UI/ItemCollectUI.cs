@@ -21,7 +21,9 @@ public class ItemCollectUI :MyPanel
         base.start();
         clearContainer(this.grid);
         clearContainer(this.bgContainer);
-        this.refreshGrid(this.currType);
+        int startType = this.currType;
+        this.currType = -1;
+        this.refreshGrid(startType);
         this.tipUI = this.ui.getUI<TipUI>();
     }
 
