@@ -157,7 +157,7 @@ public class IconSlot : UIBase
             {
                 ushort skillI = (ushort)item.value;
                 SkillData skillData = Database.instance.getSkillData(skillI);
-                this.spriteName = skillData.group.iconName;
+                this.spriteName = skillData != null ? skillData.group.iconName : null;
             }
             else
             {
