@@ -192,6 +192,10 @@ public class LobbyTests
         Play.Input("key Return");
         Assert.Same(MyApp.instance.ui.getUI<InGameChatUI>().inputField.gameObject, EventSystem.current.currentSelectedGameObject);
         Assert.Contains("textList: " + me + " : gl hf", Play.Input("type UI/InGameChatUI/inputField gl hf", "screen"));
+        // A line with an emoji goes out too, and its Chinese characters bring up the IME warning.
+        string output = Play.Input("key Return", "type UI/InGameChatUI/inputField \U0001F600 \u4F60\u597D", "frames 20", "screen");
+        Assert.Contains(me + " : \U0001F600 \u4F60\u597D", output);
+        Assert.True(MyApp.instance.ui.getUI<InGameChatUI>().imeWarning.activeSelf);
     }
 
     [Fact]

@@ -582,7 +582,7 @@ public class MyUtility
         {
             for (int i = 0; i < strInputString.Length; i++)
             {
-                int code = char.ConvertToUtf32(strInputString, i);
+                int code = strInputString[i];
                 if (code >= code_start && code <= code_end)
                 {
                     thereis = true;
