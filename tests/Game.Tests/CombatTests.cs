@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Fighting in a single-player match from the player's input: move, attack and cast, damage, death and revival, buffs (issue 8).
+// Fighting in a single-player match from the player's input: move, attack and cast, damage, death and revival, buffs.
 public class CombatTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }

@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The debug console, its hotkeys and control panel on the immediate-mode GUI, and the data export (issue 15).
+// The debug console, its hotkeys and control panel on the immediate-mode GUI, and the data export.
 public class DebugTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }

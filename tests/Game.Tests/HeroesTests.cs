@@ -4,7 +4,7 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-// Heroes and skins, the hero gallery, the Pro DLC (unpaid), collections and emotions (issue 14).
+// Heroes and skins, the hero gallery, the Pro DLC (unpaid), collections and emotions.
 public class HeroesTests
 {
     const string start = "frames 60", noTutor = "click UI/WarningUI/cancelButton";

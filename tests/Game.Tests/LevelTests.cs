@@ -2,8 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The level objects: the well, bushes, rock statues, teleport pads and rising lava, as their levels place them
-// (issue 10).
+// The level objects: the well, bushes, rock statues, teleport pads and rising lava, as their levels place them.
 public class LevelTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }

@@ -4,7 +4,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// A single-player match in PlayScene: the start, the levels and the rounds (issue 5).
+// A single-player match in PlayScene: the start, the levels and the rounds.
 public class MatchTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }

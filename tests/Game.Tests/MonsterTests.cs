@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Monsters, robots and bosses (issue 11).
+// Monsters, robots and bosses.
 public class MonsterTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Items and the store: buy, pick up, use, drag between slots, sell (issue 9).
+// Items and the store: buy, pick up, use, drag between slots, sell.
 public class StoreTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The tutorial: the first-run prompt, the tutorial match with its tips and the altar, then the match against the
-// computer (issue 13).
+// computer.
 public class TutorialTests
 {
     static MyGame game { get { return MyApp.instance.myGame; } }
