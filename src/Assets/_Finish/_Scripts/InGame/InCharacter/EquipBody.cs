@@ -21,7 +21,7 @@ using UnityEngine;
      protected override void awake()
      {
          base.awake();
-         this.equipSlotArr = new EquipSlot[5];
+         this.equipSlotArr = new EquipSlot[SCROLL_SLOT_COUNT + EQUIP_SLOT_COUNT];
          for (int i = 0; i < this.equipSlotArr.Length; i++)
          {
              this.equipSlotArr[i] = new EquipSlot();
@@ -57,7 +57,7 @@ using UnityEngine;
          {
              item = null;
          }
-         this.equipSlotArr[(int)slotIndex].item = item;
+         this.equipSlotArr[slotIndex].item = item;
          this.refresh();
      }
      public static int getSlotIndex(EquipPart type, int index)
@@ -68,7 +68,7 @@ using UnityEngine;
          }
          if (type == EquipPart.Equip)
          {
-             return index + 3;
+             return index + SCROLL_SLOT_COUNT;
          }
          return -1;
      }
@@ -123,7 +123,7 @@ using UnityEngine;
          {
              if (equipData.part == EquipPart.Scroll)
              {
-                 for (int i = 0; i < 3; i++)
+                 for (int i = 0; i < SCROLL_SLOT_COUNT; i++)
                  {
                      if (this.getEquip(EquipPart.Scroll, i) == null)
                      {
@@ -134,7 +134,7 @@ using UnityEngine;
              }
              else if (equipData.part == EquipPart.Equip)
              {
-                 for (int j = 0; j < 2; j++)
+                 for (int j = 0; j < EQUIP_SLOT_COUNT; j++)
                  {
                      if (this.getEquip(EquipPart.Equip, j) == null)
                      {
@@ -149,8 +149,8 @@ using UnityEngine;
              return;
          }
          int slotIndex = EquipBody.getSlotIndex(equipData.part, index);
-         ItemInfo itemInfo2 = this.equipSlotArr[slotIndex].item;
-         this.refreshBuff(itemInfo2, itemInfo);
+         ItemInfo oldItem = this.equipSlotArr[slotIndex].item;
+         this.refreshBuff(oldItem, itemInfo);
          this.syncSlot((byte)slotIndex, itemInfo);
      }
      public void upgrade(EquipPart type, string id, ref int newLevel)
@@ -172,9 +172,9 @@ using UnityEngine;
                          SkillData skillData = data.getSkillData((ushort)item.value);
                          if (skillData.skillName == id && skillData.level < skillData.levelMax)
                          {
-                             SkillData skillData2 = skillData.group.dataArr[skillData.level + 1];
-                             item.value = (short)skillData2.index;
-                             newLevel = (int)skillData2.level;
+                             SkillData nextData = skillData.group.dataArr[skillData.level + 1];
+                             item.value = (short)nextData.index;
+                             newLevel = nextData.level;
                              this.syncSlot((byte)i, item);
                          }
                      }
@@ -184,18 +184,17 @@ using UnityEngine;
                          if (!string.IsNullOrEmpty(equipData.buffName))
                          {
                              BuffData buffData = data.getBuffData(equipData.buffName);
-                             int num = buffData.effects.Length - 1;
-                             short num2 = item.value;
-                             if ((int)num2 < num)
+                             int maxLevel = buffData.effects.Length - 1;
+                             if (item.value < maxLevel)
                              {
-                                 ItemInfo itemInfo = null;
+                                 ItemInfo oldItem = null;
                                  if (item != null)
                                  {
-                                     itemInfo = item.clone();
+                                     oldItem = item.clone();
                                  }
                                  item.value += 1;
-                                 newLevel = (int)item.value;
-                                 this.refreshBuff(itemInfo, item);
+                                 newLevel = item.value;
+                                 this.refreshBuff(oldItem, item);
                                  this.syncSlot((byte)i, item);
                              }
                          }
@@ -213,74 +212,74 @@ using UnityEngine;
          BuffSubModule buffSub = this.crt.buffSub;
          if (oldItem != null && newItem != null)
          {
-             EquipData equipData = oldItem.data as EquipData;
-             EquipData equipData2 = newItem.data as EquipData;
-             if (!string.IsNullOrEmpty(equipData.buffName) && equipData.buffName == equipData2.buffName)
+             EquipData oldData = oldItem.data as EquipData;
+             EquipData newData = newItem.data as EquipData;
+             if (!string.IsNullOrEmpty(oldData.buffName) && oldData.buffName == newData.buffName)
              {
-                 string buffName = equipData.buffName;
-                 int num = (int)newItem.value;
+                 string buffName = oldData.buffName;
+                 int level = newItem.value;
                  for (int i = 0; i < this.equipSlotArr.Length; i++)
                  {
                      ItemInfo item = this.equipSlotArr[i].item;
                      if (item != null && item != oldItem)
                      {
-                         EquipData equipData3 = item.data as EquipData;
-                         if (equipData3.buffName == buffName)
+                         EquipData itemData = item.data as EquipData;
+                         if (itemData.buffName == buffName)
                          {
-                             num = Mathf.Max((int)item.value, num);
+                             level = Mathf.Max(item.value, level);
                          }
                      }
                  }
-                 buffSub.setBuffAcc(buffName, num);
+                 buffSub.setBuffAcc(buffName, level);
                  return;
              }
          }
          if (oldItem != null)
          {
-             EquipData equipData4 = oldItem.data as EquipData;
-             string buffName2 = equipData4.buffName;
-             if (!string.IsNullOrEmpty(buffName2))
+             EquipData oldData = oldItem.data as EquipData;
+             string buffName = oldData.buffName;
+             if (!string.IsNullOrEmpty(buffName))
              {
-                 bool flag = false;
-                 int num2 = 0;
+                 bool isStillWorn = false;
+                 int level = 0;
                  for (int j = 0; j < this.equipSlotArr.Length; j++)
                  {
-                     ItemInfo item2 = this.equipSlotArr[j].item;
-                     if (item2 != null && item2 != oldItem)
+                     ItemInfo item = this.equipSlotArr[j].item;
+                     if (item != null && item != oldItem)
                      {
-                         EquipData equipData5 = item2.data as EquipData;
-                         if (equipData5.buffName == buffName2)
+                         EquipData itemData = item.data as EquipData;
+                         if (itemData.buffName == buffName)
                          {
-                             flag = true;
-                             num2 = Mathf.Max((int)item2.value, num2);
+                             isStillWorn = true;
+                             level = Mathf.Max(item.value, level);
                          }
                      }
                  }
-                 if (flag)
+                 if (isStillWorn)
                  {
-                     buffSub.setBuffAcc(buffName2, num2);
+                     buffSub.setBuffAcc(buffName, level);
                  }
                  else
                  {
-                     buffSub.removeBuff(buffName2);
+                     buffSub.removeBuff(buffName);
                  }
              }
          }
          if (newItem != null)
          {
-             EquipData equipData6 = newItem.data as EquipData;
-             string buffName3 = equipData6.buffName;
-             if (!string.IsNullOrEmpty(buffName3))
+             EquipData newData = newItem.data as EquipData;
+             string buffName = newData.buffName;
+             if (!string.IsNullOrEmpty(buffName))
              {
-                 Buff buff = buffSub.getBuff(buffName3);
+                 Buff buff = buffSub.getBuff(buffName);
                  if (buff != null)
                  {
-                     int num3 = Mathf.Max(buff.acc, (int)newItem.value);
-                     buffSub.setBuffAcc(buffName3, num3);
+                     int level = Mathf.Max(buff.acc, newItem.value);
+                     buffSub.setBuffAcc(buffName, level);
                  }
                  else
                  {
-                     buff = myGame.buffModule.createBuff(buffName3, this.owner, (int)newItem.value, 99);
+                     buff = myGame.buffModule.createBuff(buffName, this.owner, newItem.value, 99);
                      buffSub.addBuff(buff);
                  }
              }
@@ -329,7 +328,7 @@ using UnityEngine;
                      SkillDataGroup group = skillData.group;
                      for (int j = 0; j < group.dataArr.Length; j++)
                      {
-                         if ((int)item.value == group.dataArr[j].index)
+                         if (item.value == group.dataArr[j].index)
                          {
                              return item;
                          }
