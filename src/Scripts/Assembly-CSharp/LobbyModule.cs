@@ -197,10 +197,10 @@ public class LobbyModule : ModuleBase
 		}
 		else
 		{
-			FinalResultUI finalResultUI2 = ui.getUI<FinalResultUI>();
-			finalResultUI2.reset();
-			finalResultUI2.show();
-			finalResultUI2.play();
+			FinalResultUI finalResultUI = ui.getUI<FinalResultUI>();
+			finalResultUI.reset();
+			finalResultUI.show();
+			finalResultUI.play();
 			ui.showInGameUI(false);
 		}
 	}
@@ -349,21 +349,21 @@ public class LobbyModule : ModuleBase
 	{
 		if (isInRoom && isServer && _isStartCountDown)
 		{
-			float num = startCountTime;
+			float lastTime = startCountTime;
 			startCountTime += Time.deltaTime;
-			if (num < 1f && startCountTime >= 1f)
+			if (lastTime < 1f && startCountTime >= 1f)
 			{
 				myClientPlayer.startCountDown(2);
 			}
-			else if (num < 2f && startCountTime >= 2f)
+			else if (lastTime < 2f && startCountTime >= 2f)
 			{
 				myClientPlayer.startCountDown(1);
 			}
-			else if (num < 3f && startCountTime >= 3f)
+			else if (lastTime < 3f && startCountTime >= 3f)
 			{
 				myClientPlayer.startCountDown(0);
 			}
-			else if (num < 4f && startCountTime >= 4f)
+			else if (lastTime < 4f && startCountTime >= 4f)
 			{
 				myClientPlayer.startCountDown(-1);
 				startGame();
@@ -520,15 +520,15 @@ public class LobbyModule : ModuleBase
 		}
 		else if (expel == ExpelType.kickOut)
 		{
-			WarningUI warningUI2 = ui.getUI<WarningUI>();
-			warningUI2.set(getStr("ui_roomList_been_kick_out"));
-			warningUI2.show();
+			WarningUI warningUI = ui.getUI<WarningUI>();
+			warningUI.set(getStr("ui_roomList_been_kick_out"));
+			warningUI.show();
 		}
 		else if (expel == ExpelType.alreadyStarted)
 		{
-			WarningUI warningUI3 = ui.getUI<WarningUI>();
-			warningUI3.set(getStr("ui_warning_gameAlreadyStart"));
-			warningUI3.show();
+			WarningUI warningUI = ui.getUI<WarningUI>();
+			warningUI.set(getStr("ui_warning_gameAlreadyStart"));
+			warningUI.show();
 		}
 		backToLobby();
 	}
@@ -624,19 +624,18 @@ public class LobbyModule : ModuleBase
 	
 	private void refreshRoom(SteamLobbyInfo lobbyInfo)
 	{
-		SteamLobbyInfo lobbyInfo2 = lobbyInfo;
 		for (int i = 0; i < roomInfoList.Count; i++)
 		{
 			if (roomInfoList[i].lobbyInfo.LobbyID.m_SteamID == lobbyInfo.LobbyID.m_SteamID)
 			{
 				RoomInfo roomInfo = roomInfoList[i];
-				roomInfo.lobbyInfo = lobbyInfo2;
-				roomInfo.name = lobbyInfo2.name;
-				roomInfo.hostPlayer = lobbyInfo2.hostPlayer;
-				roomInfo.playerCount = lobbyInfo2.playerCount;
-				roomInfo.playerCountMax = lobbyInfo2.playerCountMax;
-				roomInfo.roundCount = lobbyInfo2.roundCount;
-				roomInfo.progress = lobbyInfo2.progress;
+				roomInfo.lobbyInfo = lobbyInfo;
+				roomInfo.name = lobbyInfo.name;
+				roomInfo.hostPlayer = lobbyInfo.hostPlayer;
+				roomInfo.playerCount = lobbyInfo.playerCount;
+				roomInfo.playerCountMax = lobbyInfo.playerCountMax;
+				roomInfo.roundCount = lobbyInfo.roundCount;
+				roomInfo.progress = lobbyInfo.progress;
 				break;
 			}
 		}
@@ -785,18 +784,18 @@ public class LobbyModule : ModuleBase
 			}
 			else if (lobbyInfo.isStarted)
 			{
-				WarningUI warningUI2 = ui.getUI<WarningUI>();
-				warningUI2.set(getStr("ui_warning_gameAlreadyStart"));
-				warningUI2.show();
+				WarningUI warningUI = ui.getUI<WarningUI>();
+				warningUI.set(getStr("ui_warning_gameAlreadyStart"));
+				warningUI.show();
 				onJoinRoomInterrupt();
 				steam.lobby.leaveLobby();
 				refreshRoom(lobbyInfo);
 			}
 			else if (lobbyInfo.playerCount >= lobbyInfo.playerCountMax)
 			{
-				WarningUI warningUI3 = ui.getUI<WarningUI>();
-				warningUI3.set(getStr("ui_roomList_error_full_up"));
-				warningUI3.show();
+				WarningUI warningUI = ui.getUI<WarningUI>();
+				warningUI.set(getStr("ui_roomList_error_full_up"));
+				warningUI.show();
 				onJoinRoomInterrupt();
 				steam.lobby.leaveLobby();
 				refreshRoom(lobbyInfo);
@@ -810,18 +809,18 @@ public class LobbyModule : ModuleBase
 		{
 			if (steamError == 2)
 			{
-				WarningUI warningUI4 = ui.getUI<WarningUI>();
-				warningUI4.set(getStr("ui_warning_roomClosed"));
-				warningUI4.show();
+				WarningUI warningUI = ui.getUI<WarningUI>();
+				warningUI.set(getStr("ui_warning_roomClosed"));
+				warningUI.show();
 				onJoinRoomInterrupt();
 				removeRoom(lobbyInfo);
 				closedRoomList.Add(lobbyInfo.LobbyID.m_SteamID);
 			}
 			else
 			{
-				WarningUI warningUI5 = ui.getUI<WarningUI>();
-				warningUI5.set(getStr("Enter Steam Lobby Error : " + steamError));
-				warningUI5.show();
+				WarningUI warningUI = ui.getUI<WarningUI>();
+				warningUI.set(getStr("Enter Steam Lobby Error : " + steamError));
+				warningUI.show();
 				onJoinRoomInterrupt();
 				closedRoomList.Add(lobbyInfo.LobbyID.m_SteamID);
 				removeRoom(lobbyInfo);
@@ -893,7 +892,7 @@ public class LobbyModule : ModuleBase
 	public void onPlayerSay(ClientPlayer player, string str)
 	{
 		string userName = player.userName;
-		string str2 = string.Format("{0} : {1}", userName, str);
+		string line = string.Format("{0} : {1}", userName, str);
 		if (chatString.Length == 0)
 		{
 			chatString.AppendFormat("{0} : {1}", userName, str);
@@ -902,8 +901,8 @@ public class LobbyModule : ModuleBase
 		{
 			chatString.AppendFormat("\n{0} : {1}", userName, str);
 		}
-		ui.getUI<RoomCharUI>().onChatTextChange(str2);
-		ui.getUI<InGameChatUI>().onChatTextChange(str2);
+		ui.getUI<RoomCharUI>().onChatTextChange(line);
+		ui.getUI<InGameChatUI>().onChatTextChange(line);
 		SoundRequest soundRequest = new SoundRequest();
 		soundRequest.name = "system_dialogueBubble_use";
 		soundRequest.pitch = 1.5f;
@@ -918,16 +917,16 @@ public class LobbyModule : ModuleBase
 	{
 		ui.getUI<RoomCharUI>().onRefreshPlayerList();
 		steam.lobby.setRoomMembers(lobbyPlayerList.Count + robotCount);
-		bool flag = true;
+		bool allReady = true;
 		for (int i = 0; i < lobbyPlayerList.Count; i++)
 		{
 			if (!lobbyPlayerList[i].isReady)
 			{
-				flag = false;
+				allReady = false;
 				break;
 			}
 		}
-		if (isServer && flag && lobbyPlayerList.Count + robotCount == playerCount && lobbyPlayerList.Count > 1)
+		if (isServer && allReady && lobbyPlayerList.Count + robotCount == playerCount && lobbyPlayerList.Count > 1)
 		{
 			myApp.lobbyModule.startCountDown();
 		}
