@@ -227,9 +227,14 @@ public class RoundResultSlot : UIBase
 
 		// 装备
 		int counter = 0;
-		if(fpi != null) fpi.readEquips();
-		var equips = fpi != null ? fpi.equips : null;
-		var levels = fpi != null ? fpi.equipsLevel : null;
+		ushort[] equips = null;
+		byte[] levels = null;
+		if(fpi != null)
+		{
+			fpi.readEquips();
+			equips = fpi.equips;
+			levels = fpi.equipsLevel;
+		}
 		if(equips != null)
 		{
 			for(int i=0;i < equips.Length; i++)
