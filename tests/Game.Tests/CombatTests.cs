@@ -76,6 +76,8 @@ public class CombatTests
     {
         string output = startMatch(hero, string.Join(",", Enumerable.Range(0, 12)));
         holdRobots();
+        // The shots that the robots fired land first.
+        Play.Input("frames 120");
         Player target = robot;
         System.Collections.Generic.List<string> used = new System.Collections.Generic.List<string>();
         game.player.onUseSkill += request => used.Add(request.skill.skillName);
@@ -155,6 +157,7 @@ public class CombatTests
     {
         startMatch(Hero.Orc);
         holdRobots();
+        Play.Input("frames 120");
         Player p = game.player, target = robot;
         int casts = 0;
         p.onUseSkill += request => casts += request.skill == p.spSkill ? 1 : 0;
