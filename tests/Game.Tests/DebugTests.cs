@@ -42,9 +42,13 @@ public class DebugTests
     {
         startMatch();
         CombatTests.holdRobots();
+        CombatTests.clearLevel();
+        // The shots that the robots fired land first.
+        Play.Input("frames 120");
         float hp = game.player.hp;
         Play.Input(console, "key V", noControl);
-        Assert.Equal(hp, game.player.hp, 1);
+        // A hurt hero's hp creeps back meanwhile; the debug hit takes 1.
+        Assert.True(game.player.hp > hp - 0.5f, hp + " -> " + game.player.hp);
         Play.Input(console, f1, noControl, "type GUI keyDebug", console, "key Keypad2");
         Assert.Equal(0.2f, DebugModule.delayAttackTime);
         Play.Input("key Keypad0", "key V", noControl, "frames 2");
