@@ -60,15 +60,20 @@ public class CombatTests
         }
     }
 
-    // Brings the robot beside the hero, on a side where no wall stands on the spot or in between and no pad, box, monster
-    // or other robot near the spot, aims at its body (drawn 0.4 above its feet) and presses the key.
+    // A spot 1.2 from `at`, to its right, left, below or above, with no wall on it or halfway to it and no pad, box, monster
+    // or robot near it but those named; the right if none is clear.
+    internal static Vector2 clearSpotBeside(Vector2 at, params Entity[] those)
+    {
+        return new[] { Vector2.right, -Vector2.right, Vector2.down, Vector2.up }.Select(side => at + side * 1.2f)
+            .FirstOrDefault(spot => !Map.isWall(game.mapModule.getTile(spot)) && !Map.isWall(game.mapModule.getTile(at + (spot - at) / 2))
+                && !game.world.allEntList.Any(e => e is AssetsPoint && !those.Contains(e) && (e.pos - spot).magnitude < 1),
+                at + Vector2.right * 1.2f);
+    }
+
+    // Brings the robot to a clear spot beside the hero, aims at its body (drawn 0.4 above its feet) and presses the key.
     static string cast(Player target, string key, int frames = 40)
     {
-        Vector2 me = game.player.pos;
-        target.transform.position = new[] { Vector2.right, -Vector2.right, Vector2.down, Vector2.up }.Select(side => me + side * 1.2f)
-            .FirstOrDefault(spot => !Map.isWall(game.mapModule.getTile(spot)) && !Map.isWall(game.mapModule.getTile(me + (spot - me) / 2))
-                && !game.world.allEntList.Any(e => e is AssetsPoint && e != game.player && e != target && (e.pos - spot).magnitude < 1),
-                me + Vector2.right * 1.2f);
+        target.transform.position = clearSpotBeside(game.player.pos, game.player, target);
         Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position + new Vector3(0, 0.4f, 0));
         return Play.Input("mouse " + screen.x + " " + screen.y, "key " + key, "frames " + frames);
     }

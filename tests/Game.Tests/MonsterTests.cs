@@ -14,11 +14,11 @@ public class MonsterTests
         Play.UntilBattle();
     }
 
-    // Stands the hero beside the creature and hits it until it dies.
+    // Stands the hero on a clear spot beside the creature and hits it until it dies.
     static void kill(Creature monster)
     {
         for (int i = 0; i < 40 && !monster.isDead; i++) {
-            game.player.transform.position = monster.transform.position - Vector3.right;
+            game.player.transform.position = CombatTests.clearSpotBeside(monster.pos, game.player, monster);
             Play.Input("frames 2");
             UnityEngine.Input.SetMouse(Camera.main.WorldToScreenPoint(monster.transform.position));
             Play.Input("key Mouse0", "frames 20");
