@@ -173,6 +173,7 @@ public class ShadowMaskModule : NetModuleBase
                     brickArr[j, i] = true;
                     continue;
                 }
+                brickArr[j, i] = Map.isWall(myGame.mapModule.getTile(x, y));
             }
         }
 
