@@ -484,7 +484,7 @@ public class BuffModule : NetModuleBase
         {
             return true;
         }
-        else if (effect.attackTargetCondeition == 1 && ent is Creature)
+        else if (effect.attackTargetCondeition == 1 && ent is Creature && !(ent is Player))
         {
             return true;
         }
