@@ -258,6 +258,7 @@ public class MyUtility
             return null;
         }
         BinaryFormatter bf = new BinaryFormatter();
+        bf.Binder = new MyDataBinder();
         MemoryStream ms = new MemoryStream(binData);
         object data = null;
         try {
@@ -649,5 +650,23 @@ public class MyColor
     public Color to()
     {
         return new Color(r, g, b, a);
+    }
+}
+//只還原遊戲自己的class與基本值(與其陣列),其他型別不建立
+public class MyDataBinder : System.Runtime.Serialization.SerializationBinder
+{
+    public override System.Type BindToType(string assemblyName, string typeName)
+    {
+        System.Type type = System.Type.GetType(typeName + ", " + assemblyName);
+        System.Type element = type;
+        while (element != null && element.IsArray)
+        {
+            element = element.GetElementType();
+        }
+        if (element == null || (element.Assembly != typeof(MyUtility).Assembly && !element.IsPrimitive && element != typeof(string)))
+        {
+            throw new System.Runtime.Serialization.SerializationException("type not allowed: " + typeName);
+        }
+        return type;
     }
 }
